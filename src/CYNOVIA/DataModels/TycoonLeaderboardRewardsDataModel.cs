@@ -1,0 +1,10 @@
+using System;
+
+namespace CYNOVIA.DataModels
+{
+    [Serializable]
+    public class TycoonLeaderboardRewardsDataModel
+    {
+        public PossibleRewardDataModel[] possibleRewards;
+    }
+}

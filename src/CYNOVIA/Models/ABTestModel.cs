@@ -1,0 +1,19 @@
+using System;
+using CYNOVIA.DataModels;
+using Newtonsoft.Json;
+using MC.Enums;
+using SyneMex.ServerComs.Models;
+using SimpleJSON;
+using UnityEngine;
+
+namespace CYNOVIA.Models
+{
+    [Serializable]
+    public class ABTestModel : BaseModel<ABTestModel>
+    {
+        public AutoPopOOCLogicDataModel autoPopOOCLogic;
+        public CustomerServerFlow customerServiceFlow;
+        public DisableFacebookConnectDataModel disableFacebookConnect;
+        public FriendImageLoaderDataModel friendImageLoader;
+    }
+}

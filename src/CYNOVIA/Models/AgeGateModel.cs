@@ -1,0 +1,11 @@
+using System;
+using SyneMex.ServerComs.Models;
+
+namespace CYNOVIA.Models
+{
+    public class AgeGateModel : BaseModel<AgeGateModel>
+    {
+        public int minAge;
+        public String[] countryCodes;
+    }
+}

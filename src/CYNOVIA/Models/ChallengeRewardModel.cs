@@ -1,0 +1,15 @@
+using SyneMex.ServerComs.Models;
+using CYNOVIA.DataModels;
+using MC.Enums;
+using MC.Managers;
+using CYNOVIA.PopupManagement;
+using CYNOVIA.UI.Utils;
+
+
+namespace CYNOVIA.Models
+{
+    public class ChallengeRewardModel : BaseModel<ChallengeRewardModel>
+    {
+        public RewardDataModel[] rewards;
+    }
+}

@@ -1,0 +1,13 @@
+using SyneMex.ServerComs.Managers;
+using SyneMex.ServerComs.Models;
+using CYNOVIA.DataModels;
+using UnityEngine;
+
+namespace CYNOVIA.Models
+{
+    public class FacebookIDsForBusinessModel : BaseModel<FacebookIDsForBusinessModel>
+    {
+        public FacebookIDsForBusinessDataModel[] data;
+        public FacebookPagingDataModel paging;
+    }
+}

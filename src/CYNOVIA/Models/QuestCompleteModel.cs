@@ -1,0 +1,9 @@
+using SyneMex.ServerComs.Models;
+
+namespace CYNOVIA.Models
+{
+	public class QuestCompleteModel : BaseModel<QuestCompleteModel>
+	{
+		public DialogEventDataModel[] dialogEventSequence = null;
+	}
+}

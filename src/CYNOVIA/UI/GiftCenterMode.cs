@@ -1,0 +1,9 @@
+namespace CYNOVIA.UI
+{
+    public enum GiftCenterMode
+    {
+        GIFTS,
+        INCOME,
+        INVITES
+    }
+}

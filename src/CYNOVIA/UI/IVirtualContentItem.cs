@@ -1,0 +1,8 @@
+namespace CYNOVIA.UI
+{
+    public interface IVirtualContentItem
+    {
+        void SetItemVisible(bool isVisible);
+        void PlayStartAnim();
+    }
+}

@@ -1,0 +1,11 @@
+using UnityEngine;
+
+namespace CYNOVIA.UI.Lobby
+{
+    [System.Serializable]
+    public struct CameraFocusPosition
+    {
+        public Transform positionMarker;
+        public string assetName;
+    }
+}

@@ -1,0 +1,8 @@
+namespace CYNOVIA.UI.TycoonMode
+{
+    public enum TycoonHubTab
+    {
+        Rewards,
+        Leaderboard
+    }
+}

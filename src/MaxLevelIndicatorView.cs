@@ -1,0 +1,30 @@
+using CYNOVIA.AssetManagement;
+using CYNOVIA.DataModels;
+using CYNOVIA.Localisation;
+using CYNOVIA.ProcessManagement;
+using SyneMex.Events;
+using SyneMex.ServerComs.RestApi.Models;
+using TMPro;
+using UnityEngine;
+using UnityEngine.UI;
+
+public class MaxLevelIndicatorView : ManagedMonoBehaviour {
+
+    [SerializeField]
+    protected Image _icon;
+
+    public void AppearOccupied()
+    {
+        _icon.gameObject.SetActive(false);
+    }
+
+    public void AppearNormal()
+    {
+        _icon.gameObject.SetActive(true);
+    }
+
+    public void OnClicked()
+    {
+        
+    }
+}

@@ -1,0 +1,8 @@
+namespace SyneMex.BackgroundLoaderManagement
+{
+    public interface IBackgroundLoadList
+    {
+        bool HasNext();
+        string GetNext();
+    }
+}

@@ -1,0 +1,8 @@
+namespace SyneMex.ServerComs.Server
+{
+	public enum HttpRequestMethod
+	{
+		get,
+		post
+	}
+}

@@ -1,0 +1,12 @@
+using UnityEngine;
+using UnityEngine.UI;
+
+namespace TMPro
+{
+    public interface ITextElement
+    {
+        Material sharedMaterial { get; }
+        void Rebuild(CanvasUpdate update);
+        int GetInstanceID();
+    }
+}

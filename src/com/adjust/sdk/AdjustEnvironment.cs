@@ -1,0 +1,8 @@
+namespace com.adjust.sdk
+{
+    public enum AdjustEnvironment
+    {
+        Sandbox,
+        Production
+    };
+}
