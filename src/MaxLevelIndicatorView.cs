@@ -1,9 +1,6 @@
-using CYNOVIA.AssetManagement;
 using CYNOVIA.DataModels;
-using CYNOVIA.Localisation;
 using CYNOVIA.ProcessManagement;
 using SyneMex.Events;
-using SyneMex.ServerComs.RestApi.Models;
 using TMPro;
 using UnityEngine;
 using UnityEngine.UI;

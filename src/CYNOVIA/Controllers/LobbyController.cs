@@ -1,6 +1,5 @@
 using UnityEngine;
 using CYNOVIA.UI;
-using CYNOVIA.UI.CameraControls;
 using CYNOVIA.UI.Lobby;
 using CYNOVIA.FTUE;
 using CYNOVIA.Models;
@@ -9,7 +8,6 @@ using CYNOVIA.Stats;
 using UnityEngine.Analytics;
 using CYNOVIA.ProcessManagement;
 using CYNOVIA.PopupManagement;
-using MC.Tutorials;
 
 namespace CYNOVIA.Controllers
 {

@@ -3,7 +3,6 @@ using System;
 using System.IO;
 using System.Collections.Generic;
 using SyneMex.ServerComs;
-using SyneMex.ServerComs.Models.Configurations;
 using SyneMex.ServerComs.Models;
 using SyneMex.ServerComs.Utils;
 using CYNOVIA.Models;

@@ -7,21 +7,15 @@ using SyneMex.Utils;
 using SyneMex.AssetLoading;
 using SyneMex.Audio;
 using SyneMex.ServerComs.Models;
-using SyneMex.ServerComs.Contracts.Results;
 using CYNOVIA.AssetBundles;
 using CYNOVIA.Audio;
-using MC.Contracts.Calls;
-using MC.Contracts.Results;
 using CYNOVIA.DataModels;
-using CYNOVIA.FTUE.Events;
 using CYNOVIA.Facebook;
 using CYNOVIA.Models;
 using CYNOVIA.Stats;
 using CYNOVIA.StateMachine;
 using CYNOVIA.UI;
-using MC.Utility;
 using CYNOVIA.PopupManagement;
-using MC.VideoPlayer;
 
 namespace CYNOVIA.FTUE
 {
@@ -128,7 +122,7 @@ namespace CYNOVIA.FTUE
 			(
 				States.SlotLoadingState,
 				slot.id,
-				State.SlotGameState.SLOT_TRACK
+				StateMachine.State.SlotGameState.SLOT_TRACK
 			);
 		}
 

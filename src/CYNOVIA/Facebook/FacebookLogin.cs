@@ -31,7 +31,7 @@ namespace CYNOVIA.Facebook
 		{
 			Settings.SetBool( INCENTIVIZED, ( String.IsNullOrEmpty( BaseModel<PlayerModel>.Instance.facebook.fbid ) ) );
 
-			if ( SceneStateMachine.CurrentState == State.SlotGameState.STATE_NAME )
+			if ( SceneStateMachine.CurrentState == StateMachine.State.SlotGameState.STATE_NAME )
 				Settings.SetString( INCENTIVIZED_LOCATION, "slot" );
 			else
 				Settings.SetString( INCENTIVIZED_LOCATION, "lobby" );

@@ -1,21 +1,14 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using Amazon;
 using Facebook.Unity;
-using CYNOVIA.Actors;
 using CYNOVIA.DataModels;
-using CYNOVIA.DataModels.Levels;
-using CYNOVIA.Parsers;
-using CYNOVIA.Providers;
-using CYNOVIA.Session;
 using CYNOVIA.Stats;
 using CYNOVIA.Utils;
 using SyneMex.ServerComs;
 using UnityEngine;
 using CYNOVIA.Models;
 using SyneMex.ServerComs.Models;
-using CYNOVIA.Events;
 
 namespace CYNOVIA.Facebook
 {

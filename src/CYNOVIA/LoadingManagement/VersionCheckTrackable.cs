@@ -3,7 +3,6 @@ using CYNOVIA.Models;
 using CYNOVIA.PopupManagement;
 using CYNOVIA.UI.Utils;
 using CYNOVIA.Utils;
-using MC.ViewControllers;
 using SyneMex.ServerComs.Models;
 using UnityEngine;
 

@@ -8,14 +8,11 @@ using System.Linq;
 using SyneMex.Events;
 using SyneMex.ServerComs.Models;
 using CYNOVIA.PopupManagement;
-using CYNOVIA.Connectivity;
-using CYNOVIA.Achievements;
 using CYNOVIA.Utils;
 using CYNOVIA.Models;
 using CYNOVIA.DataModels;
 using CYNOVIA.Facebook;
 using CYNOVIA.Stats;
-using SyneMex.Sound;
 
 
 namespace CYNOVIA.Mail

@@ -1,9 +1,7 @@
 using System;
 using CYNOVIA.DataModels;
 using Newtonsoft.Json;
-using MC.Enums;
 using SyneMex.ServerComs.Models;
-using SimpleJSON;
 using UnityEngine;
 
 namespace CYNOVIA.Models

@@ -1,6 +1,5 @@
 using SyneMex.ServerComs.Models;
 using CYNOVIA.DataModels;
-using MC.Enums;
 using UnityEngine;
 
 namespace CYNOVIA.Models

@@ -1,7 +1,5 @@
 using SyneMex.ServerComs.Models;
 using CYNOVIA.DataModels;
-using MC.Enums;
-using MC.Managers;
 using CYNOVIA.PopupManagement;
 using CYNOVIA.UI.Utils;
 

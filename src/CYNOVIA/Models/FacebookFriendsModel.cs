@@ -1,4 +1,3 @@
-using MC.Enums;
 using SyneMex.ServerComs.Models;
 using CYNOVIA.DataModels;
 

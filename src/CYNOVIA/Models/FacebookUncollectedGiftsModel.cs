@@ -1,4 +1,3 @@
-using SyneMex.ServerComs.Managers;
 using SyneMex.ServerComs.Models;
 using CYNOVIA.DataModels;
 using UnityEngine;

@@ -123,7 +123,7 @@ namespace CYNOVIA.Models
                 foreach( SlotDataModel slot in slots )
                 {
                     var state = slot.GetPreviewState();
-                    if( state != SlotDataModel.PreviewStates.NONE )
+                    if( state != SlotDataModel.PreviewStates.NOT_PREVIEW )
                         return slot;
                 }
             }

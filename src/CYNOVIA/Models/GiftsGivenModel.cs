@@ -1,6 +1,5 @@
 using CYNOVIA.DataModels;
 using SyneMex.ServerComs.Models;
-using MC.Enums;
 
 namespace CYNOVIA.Models
 {

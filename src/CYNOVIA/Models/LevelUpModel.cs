@@ -2,7 +2,7 @@ using CYNOVIA.DataModels;
 using CYNOVIA.Stats;
 using SyneMex.ServerComs.Models;
 using SyneMex.Utils;
-using MC.Enums;
+using RewardType = CYNOVIA.DataModels.RewardDataModel.RewardType;
 using CYNOVIA.Utils;
 using UnityEngine;
 
@@ -56,7 +56,7 @@ namespace CYNOVIA.Models
             {
                 foreach( RewardDataModel reward in rewards )
                 {
-	                if( reward.id == (long)RewardType.CREDITS )
+	                if( reward.id == (long)RewardType.CHIPS )
 		                _coinReward += reward.quantity;
 
 	                if( reward.id == (long)RewardType.MONOPOLY_BUCKS )

@@ -4,7 +4,6 @@ using Facebook.Unity;
 using SyneMex.ServerComs.Models;
 using UnityEngine;
 using CYNOVIA.DataModels;
-using MC.Enums;
 using SyneMex.ServerComs.Utils;
 
 namespace CYNOVIA.Models

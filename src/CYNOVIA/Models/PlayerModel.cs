@@ -1,6 +1,5 @@
 using SyneMex.ServerComs.Models;
 using UnityEngine;
-using SimpleJSON;
 using System.Linq;
 using System;
 using JetBrains.Annotations;

@@ -40,7 +40,7 @@ namespace CYNOVIA.Models
 			Dictionary<string, string> parameters = new Dictionary<string,string>();
 			parameters.Add( "playerId", BaseModel<PlayerModel>.Instance.id.ToString() );
 			ServerRequestUtil.Send( "apiOffered", parameters );
-			IAP.Purchasing.AskForReview();
+			MC.IAP.Purchasing.AskForReview();
 		}
 	}
 }

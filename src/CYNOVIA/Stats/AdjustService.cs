@@ -1,6 +1,7 @@
 using UnityEngine;
 
 using com.adjust.sdk;
+using CYNOVIA.Models;
 using CYNOVIA.Utils;
 
 namespace CYNOVIA.Stats

@@ -8,11 +8,8 @@ using CYNOVIA.Audio;
 using CYNOVIA.Utils;
 using CYNOVIA.Models;
 using CYNOVIA.AssetBundles;
-using RENNOTIA.Services.Upsight;
 using SyneMex.Tools;
 using SyneMex.Tools.SystemInfoPlus;
-using RENNOTIA.Services.Aws;
-using RENNOTIA.Services.Kochava;
 using RENNOTIA.Foundation.Slot;
 using SyneMex.Tools.IPCountryMapper;
 
@@ -284,7 +281,7 @@ namespace CYNOVIA.Stats
             Send(StatsId.monetization);
 
             Debug.LogFormat("Sending purchase stat to Adjust - Cost: {0} First Purchase: {1}", cost, !hasPurchased);
-            AdjustService.Events adjustEvents = hasPurchased ? AdjustService.Events.SEND_SECOND_PURCHASE_EVENT : AdjustService.Events.SEND_FIRST_PURCHASE_EVENT;
+            AdjustService.Events adjustEvents = hasPurchased ? AdjustService.Events.purchase : AdjustService.Events.firstPurchase;
             AdjustService.TrackPurchaseEvent(adjustEvents, cost, transactionId, BaseModel<PlayerModel>.Instance.id.ToString());
         }
 
@@ -297,19 +294,19 @@ namespace CYNOVIA.Stats
 
             SetAttribute("connection_type", Application.internetReachability == NetworkReachability.ReachableViaCarrierDataNetwork ? "cellular" : "wifi/ethernet");
             SetAttribute("consecutive_days_played", BaseModel<StatsAttributesModel>.Instance.consecutiveDaysPlayed);
-            SetAttribute("facebook_friends", Facebook.Unity.FB.IsLoggedIn ? BaseModel<FriendsModel>.Instance.totalFriends : 0);
-            SetAttribute("facebook_id", Facebook.Unity.FB.IsLoggedIn ? Facebook.Unity.AccessToken.CurrentAccessToken.UserId : "-");
+            SetAttribute("facebook_friends", global::Facebook.Unity.FB.IsLoggedIn ? BaseModel<FriendsModel>.Instance.totalFriends : 0);
+            SetAttribute("facebook_id", global::Facebook.Unity.FB.IsLoggedIn ? global::Facebook.Unity.AccessToken.CurrentAccessToken.UserId : "-");
             SetAttribute("player_first_name", BaseModel<PlayerModel>.Instance.firstName);
             SetAttribute("player_last_name", BaseModel<PlayerModel>.Instance.lastName);
             RedshiftService.SetAttribute("facebook_first_name", BaseModel<PlayerModel>.Instance.firstName);
             RedshiftService.SetAttribute("facebook_last_name", BaseModel<PlayerModel>.Instance.lastName);
-            SetAttribute("gender", Facebook.Unity.FB.IsLoggedIn ? BaseModel<StatsAttributesModel>.Instance.gender : "Unknown");
+            SetAttribute("gender", global::Facebook.Unity.FB.IsLoggedIn ? BaseModel<StatsAttributesModel>.Instance.gender : "Unknown");
             SetAttribute("install_date", BaseModel<StatsAttributesModel>.Instance.createDate);
             SetAttribute("platform_install_date", BaseModel<StatsAttributesModel>.Instance.platformInstallDate);
             SetAttribute("is_spender", BaseModel<PlayerModel>.Instance.isSpender);
             SetAttribute("is_tester", BaseModel<StatsAttributesModel>.Instance.isTester);
             SetAttribute("level_track", BaseModel<StatsAttributesModel>.Instance.levelTrack);
-            SetAttribute("login_type", Facebook.Unity.FB.IsLoggedIn ? "Facebook" : "Guest");
+            SetAttribute("login_type", global::Facebook.Unity.FB.IsLoggedIn ? "Facebook" : "Guest");
             SetAttribute("task_track", BaseModel<StatsAttributesModel>.Instance.taskList);
             SetAttribute("last_logins", BaseModel<StatsAttributesModel>.Instance.lastLogins);
             SetAttribute("last_login_days", BaseModel<StatsAttributesModel>.Instance.lastLoginDays);
@@ -323,7 +320,7 @@ namespace CYNOVIA.Stats
 
             SetAttribute(CACHED_ATTRIBUTE_PLAYER_ID, playerId.ToString());
             SetAttribute("global_id", BaseModel<PlayerModel>.Instance.globalId);
-            SetAttribute("playing_friends", Facebook.Unity.FB.IsLoggedIn ? BaseModel<StatsAttributesModel>.Instance.playingFriends : 0);
+            SetAttribute("playing_friends", global::Facebook.Unity.FB.IsLoggedIn ? BaseModel<StatsAttributesModel>.Instance.playingFriends : 0);
             SetAttribute("session_id", BaseModel<PlayerModel>.Instance.totalLifetimeSessions);
             SetAttribute("slot_track", BaseModel<StatsAttributesModel>.Instance.slotTrack);
             SetAttribute("uuid", BaseModel<StatsAttributesModel>.Instance.uuid);

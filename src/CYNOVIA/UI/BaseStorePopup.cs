@@ -1,6 +1,5 @@
 using CYNOVIA.PopupManagement;
 using SyneMex.Events;
-using SyneMex.Processing;
 using System;
 
 namespace CYNOVIA.UI {

@@ -1,4 +1,3 @@
-using MC.Asset;
 using CYNOVIA.FTUE;
 using CYNOVIA.ProcessManagement;
 using CYNOVIA.PopupManagement;
@@ -167,7 +166,7 @@ namespace CYNOVIA.UI
             float tabYPosition = (float)paramList[1];
             bool hasPrestigeQuest = (bool)paramList[2];
             
-            if (_questLogTab == QuestLogPopup.QuestLogTab.TASKS)
+            if (_questLogTab == QuestLogPopup.QuestLogTab.CHALLENGES)
             {
                 SetSpotlightTabSize(_clickBlockerHoleTask, tabHeight, tabYPosition, hasPrestigeQuest);
             }

@@ -1,7 +1,6 @@
 using UnityEngine;
 using SyneMex.Events;
 using CYNOVIA.FTUE;
-using SyneMex.Processing;
 
 namespace CYNOVIA.UI
 {

@@ -4,7 +4,6 @@ using CYNOVIA.Utils;
 using SyneMex.Events;
 using CYNOVIA.DataModels;
 using SyneMex.AnimationManagement;
-using MC.AssetManagement;
 using CYNOVIA.Models;
 using SyneMex.ServerComs.Models;
 using CYNOVIA.UI.Dashboard;

@@ -336,7 +336,7 @@ namespace CYNOVIA.UI
 		public void OnViewConsoleClick()
 		{
 			_console.SetActive( true );
-			foreach ( string line in Utils.LogUtil.Log ) _logBuilder.Append( line );
+			foreach ( string line in CYNOVIA.Utils.LogUtil.Log ) _logBuilder.Append( line );
 
 			_consoleText.text = _logBuilder.ToString();
 			GUIUtility.systemCopyBuffer = _consoleText.text;

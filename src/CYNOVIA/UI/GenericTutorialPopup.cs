@@ -1,4 +1,3 @@
-using MC.Asset;
 using CYNOVIA.Audio;
 using CYNOVIA.PopupManagement;
 using CYNOVIA.StateMachine;

@@ -16,7 +16,7 @@ namespace CYNOVIA.UI
     using UnityEngine;
     using UnityEngine.UI;
 
-    using PLATFORM = CYNOVIA.Utils.Common.Platform;
+    using PLATFORM = CYNOVIA.Utils.Platform;
     using TMPro;
 
     public class GiftCenterGiftView : ProcessManagement.ManagedMonoBehaviour, IVirtualContentItem

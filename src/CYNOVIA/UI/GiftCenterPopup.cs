@@ -5,7 +5,6 @@ using System.Linq;
 using UnityEngine;
 using UnityEngine.UI;
 
-using CYNOVIA.UI.Components;
 using CYNOVIA.DataModels;
 using CYNOVIA.Facebook;
 using CYNOVIA.FTUE;

@@ -9,7 +9,6 @@ using CYNOVIA.Mail;
 using CYNOVIA.Utils;
 using System;
 using CYNOVIA.Facebook;
-using MC.Rest;
 using CYNOVIA.Audio;
 namespace CYNOVIA.UI {
     public class IncomeVirtualScroller : VirtualContentScroller {

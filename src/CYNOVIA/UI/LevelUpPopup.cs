@@ -266,7 +266,7 @@ namespace CYNOVIA.UI
                         new object[]
                             {
                                 _slotData.id,
-                                State.SlotGameState.LEVEL_UP
+                                StateMachine.State.SlotGameState.LEVEL_UP
                             }
                     );
                 }

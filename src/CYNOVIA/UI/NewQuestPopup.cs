@@ -6,7 +6,6 @@ using SyneMex.ServerComs.Utils;
 using CYNOVIA.Models;
 using UnityEngine;
 using CYNOVIA.PopupManagement;
-using CYNOVIA.Utils.Menu;
 using CYNOVIA.StateMachine;
 using CYNOVIA.Utils;
 using CYNOVIA.Stats;

@@ -1,6 +1,5 @@
 using CYNOVIA.UI.Utils;
 using SyneMex.Events;
-using SyneMex.Processing;
 using System;
 using TMPro;
 using UnityEngine;

@@ -6,7 +6,6 @@ using TMPro;
 using CYNOVIA.PopupManagement;
 using CYNOVIA.DataModels;
 using CYNOVIA.StateMachine;
-using CYNOVIA.UI.CoreUI;
 using CYNOVIA.UI.PopupControllers;
 using CYNOVIA.UI.Utils;
 using CYNOVIA.Stats;
@@ -174,7 +173,7 @@ namespace CYNOVIA.UI
                     new object[]
                     {
                         slotIdToPlay,
-                        State.SlotGameState.PREVIEW_SLOT
+                        StateMachine.State.SlotGameState.PREVIEW_SLOT
                     }
                 );
             }

@@ -9,7 +9,6 @@ using SyneMex.ServerComs.Models;
 using UnityEngine;
 using UnityEngine.UI;
 using CYNOVIA.Models;
-using CYNOVIA.Utils.Menu;
 
 namespace CYNOVIA.UI
 {

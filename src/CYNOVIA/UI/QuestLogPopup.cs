@@ -1015,7 +1015,7 @@ namespace CYNOVIA.UI
                     return;
                 }
                 _slotLoading = true;
-                SceneStateMachine.ChangeState(States.SlotLoadingState, selectedTask.slotId , State.SlotGameState.TASK_MANAGER);
+                SceneStateMachine.ChangeState(States.SlotLoadingState, selectedTask.slotId , StateMachine.State.SlotGameState.TASK_MANAGER);
             }
             if (!FTUEManager.IsCurrentStageFinished && !_settingFTUEFlag)
             {
@@ -1443,7 +1443,7 @@ namespace CYNOVIA.UI
                     isBundleList.Add(isWorldData.lobbyData);
 
                     _dataTracker = LoadingManager.CreateLoadTracker(BUNDLE_DATA_LOADER_ID);
-                    _dataTracker.AddTrackable(new LoadClientAssetBundlesTrackable(isBundleList, OnLoadedLobbyData, OnBundleLoadError));
+                    _dataTracker.AddTrackable(new LoadClientAssetBundlesTrackable(isBundleList, OnLoadedLobbyData, OnBundleLoadError), 1);
                     _dataTracker.StartLoading();
                 }
 
@@ -1458,7 +1458,7 @@ namespace CYNOVIA.UI
             List<string> isBundleList = isLobbyData.GetCurrentBundles();
 
             _bundleTracker = LoadingManager.CreateLoadTracker(BUNDLE_LOADER_ID);
-            _bundleTracker.AddTrackable(new LoadClientAssetBundlesTrackable(isBundleList, OnLoadedBundles, OnBundleLoadError));
+            _bundleTracker.AddTrackable(new LoadClientAssetBundlesTrackable(isBundleList, OnLoadedBundles, OnBundleLoadError), 1);
             _bundleTracker.StartLoading();
         }
 
@@ -1601,7 +1601,7 @@ namespace CYNOVIA.UI
                 }
                 else
                 {
-                    SceneStateMachine.ChangeState(States.SlotLoadingState, _taskSlotId , State.SlotGameState.TASK_MANAGER);
+                    SceneStateMachine.ChangeState(States.SlotLoadingState, _taskSlotId , StateMachine.State.SlotGameState.TASK_MANAGER);
                     _slotLoading = true;
                 }
             }

@@ -87,7 +87,7 @@ namespace CYNOVIA.UI
                     "UpdatePopupData", 
                     "Before You Go…", 
                     "You’ve made progress in this slot. Please check it before you go.", 
-                    "OK");
+                    "OK", null);
 				// Move the player straight to the casion when this happens, its the cleanest
 				EventManager.TriggerEvent("requestCashOut");
 				_parentPopup.OnCloseButton();

@@ -2,9 +2,7 @@ using System;
 using UnityEngine;
 using UnityEngine.UI;
 using SyneMex.AnimationManagement;
-using SyneMex.AssetManagement;
 using CYNOVIA.Audio;
-using MC.GameControl.Commands;
 using SyneMex.Events;
 using CYNOVIA.ProcessManagement;
 using SyneMex.Utils;
@@ -176,7 +174,7 @@ namespace CYNOVIA.UI
             if(FB.IsLoggedIn) {
                 Stat.SettingsLogout();
                 FB.LogOut();
-                Settings.SetInt("LoginMethod", (int)global::Remote.LoginMethod.Guest);
+                Settings.SetInt("LoginMethod", (int)LoginMethodUtil.LoginMethod.Guest);
 
                 StatsManager.ResetCachedAttributes();
                 EventManager.TriggerEvent("reset");
@@ -189,7 +187,7 @@ namespace CYNOVIA.UI
                     Stat.FacebookConnectClickedConnect(Settings.GetString("facebookConnectIncentivizedLocation", string.Empty));
                 }
                 
-                Settings.SetInt("LoginMethod", (int)global::Remote.LoginMethod.FacebookConnect);
+                Settings.SetInt("LoginMethod", (int)LoginMethodUtil.LoginMethod.Facebook);
                 StatsManager.ResetCachedAttributes();
                 EventManager.TriggerEvent("reset");
             }

@@ -47,7 +47,7 @@ namespace CYNOVIA.UI
                     new object[]
                     {
                         _slotToPlay.id,
-                        State.SlotGameState.WORLD_VIEW
+                        StateMachine.State.SlotGameState.WORLD_VIEW
                     }
                 );
             }

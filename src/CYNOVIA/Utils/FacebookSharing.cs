@@ -4,9 +4,9 @@ namespace CYNOVIA.Utils
     {
         public static bool CanShare()
         {
-            if (Facebook.Unity.FB.IsLoggedIn)
+            if (global::Facebook.Unity.FB.IsLoggedIn)
             {
-                string[] permissions = Facebook.Unity.AccessToken.CurrentAccessToken.Permissions;
+                string[] permissions = global::Facebook.Unity.AccessToken.CurrentAccessToken.Permissions;
                 for (int i = 0; i < permissions.Length; i++)
                 {
                     if (permissions[i] == "user_friends")

@@ -1,4 +1,3 @@
-using CYNOVIA.UI.Loader;
 using UnityEngine;
 
 namespace CYNOVIA.Utils

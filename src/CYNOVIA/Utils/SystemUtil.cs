@@ -13,7 +13,7 @@ namespace CYNOVIA.Utils
 		/// </summary>
 		public static void CheckForLowPowerMode()
 		{
-			if (IAP.Purchasing.Pending)
+			if (MC.IAP.Purchasing.Pending)
 			{
 				return;
 			}

@@ -5,7 +5,6 @@ using SyneMex;
 using SyneMex.BackgroundLoaderManagement;
 using SyneMex.Events;
 using SyneMex.LoadingManagement;
-using SyneMex.Logging;
 using SyneMex.ServerComs.Models;
 using RENNOTIA.Foundation.Slot;
 using System.Collections.Generic;

@@ -4,7 +4,6 @@ using CYNOVIA.Models;
 using CYNOVIA.Stats;
 using SyneMex;
 using SyneMex.Events;
-using SyneMex.Logging;
 using SyneMex.ServerComs.Models;
 using SyneMex.Utils;
 using UnityEngine;

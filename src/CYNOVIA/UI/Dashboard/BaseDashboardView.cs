@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
-using SyneMex.DataManagement;
 using SyneMex.Events;
 using SyneMex.ServerComs.Models;
 using SyneMex.AnimationManagement;

@@ -32,7 +32,7 @@ namespace CYNOVIA.UI.Dashboard
                 Stat.FacebookConnectClickedConnect(SyneMex.Utils.Settings.GetString("facebookConnectIncentivizedLocation", string.Empty));
             }
 
-            SyneMex.Utils.Settings.SetInt("LoginMethod", (int)FacebookLogin.AuthProvider.Facebook);
+            SyneMex.Utils.Settings.SetInt("LoginMethod", (int)CYNOVIA.Utils.LoginMethodUtil.LoginMethod.Facebook);
             StatsManager.ResetCachedAttributes();
             EventManager.TriggerEvent("reset");
         }

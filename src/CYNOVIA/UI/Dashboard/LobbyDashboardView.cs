@@ -14,10 +14,6 @@ namespace CYNOVIA.UI.Dashboard
     using UI.Utils;
     using PopupManagement;
     using Utils;
-    using ServerComs;
-    using Platform;
-    using ReactEvents;
-    using Platform.Platform_Bridge;
     using SyneMex.Events;
     using Mail;
     using SyneMex.Utils;

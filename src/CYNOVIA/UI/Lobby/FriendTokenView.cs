@@ -2,8 +2,6 @@ using UnityEngine;
 using UnityEngine.UI;
 using SyneMex.Events;
 using SyneMex.AnimationManagement;
-using MC.Amazon;
-using MC.FlowStateManagement;
 using CYNOVIA.PopupManagement;
 using CYNOVIA.ProcessManagement;
 using SyneMex.ServerComs.Models;

@@ -1,4 +1,3 @@
-using CYNOVIA.ContentManagement;
 using CYNOVIA.DataModels;
 using CYNOVIA.Models;
 using CYNOVIA.PopupManagement;

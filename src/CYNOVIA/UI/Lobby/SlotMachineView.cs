@@ -144,9 +144,9 @@ namespace CYNOVIA.UI.Lobby
             {
                 //Notify of a slot launch
                 EventManager.TriggerEvent("launchSlotEvent");
-                SceneStateMachine.ChangeState(States.SlotLoadingState, _slotData.id, preview ? State.SlotGameState.PREVIEW_SLOT : State.SlotGameState.SLOT_TRACK);
+                SceneStateMachine.ChangeState(States.SlotLoadingState, _slotData.id, preview ? StateMachine.State.SlotGameState.PREVIEW_SLOT : StateMachine.State.SlotGameState.SLOT_TRACK);
             }
-            else if (state == SlotDataModel.PreviewStates.INACTIVE && !_slotData.unlocked)
+            else if (state == SlotDataModel.PreviewStates.NOT_PREVIEW && !_slotData.unlocked)
             {
 
                 StatsManager.SetField("slot_name", _slotData.ModifiedSlotName);

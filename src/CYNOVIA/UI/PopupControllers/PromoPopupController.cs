@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 
 using CYNOVIA.DataModels;
-using CYNOVIA.Debugger;
 using CYNOVIA.Facebook;
 using CYNOVIA.FTUE;
 using CYNOVIA.Models;

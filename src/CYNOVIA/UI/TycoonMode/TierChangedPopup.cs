@@ -1,5 +1,4 @@
 using CYNOVIA.DataModels;
-using MC.ImageManagement;
 using CYNOVIA.Models;
 using CYNOVIA.PopupManagement;
 using CYNOVIA.ProcessManagement;

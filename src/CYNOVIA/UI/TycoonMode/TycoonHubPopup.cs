@@ -13,7 +13,6 @@ using System.Collections.Generic;
 
 using UnityEngine;
 using TMPro;
-using MC.ImageManagement;
 using UnityEngine.UI;
 using CYNOVIA.Models;
 

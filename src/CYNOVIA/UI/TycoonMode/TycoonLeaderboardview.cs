@@ -1,7 +1,6 @@
 using CYNOVIA.DataModels;
 using CYNOVIA.PopupManagement;
 using CYNOVIA.ProcessManagement;
-using CYNOVIA.UI.Common;
 using CYNOVIA.Utils;
 
 using SyneMex.Events;

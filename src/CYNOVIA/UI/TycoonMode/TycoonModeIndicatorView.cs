@@ -1,8 +1,6 @@
 using CYNOVIA.DataModels;
-using MC.ImageManagement;
 using CYNOVIA.PopupManagement;
 using CYNOVIA.ProcessManagement;
-using MC.ServerComs.DataModels;
 
 using SyneMex.ServerComs.Models;
 using UnityEngine;

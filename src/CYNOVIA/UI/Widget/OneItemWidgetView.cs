@@ -1,5 +1,3 @@
-using SyneMex.Localization;
-using SyneMex.Processing;
 using System;
 using SyneMex.Events;
 

@@ -45,7 +45,7 @@ namespace SyneMex.ServerComs.Server
 
 		public AsyncOperation Send()
 		{
-			if (_requestMethod == HttpRequestMethod.GET)
+			if (_requestMethod == HttpRequestMethod.get)
 			{
 				if (_data.Count > 0)
 				{

@@ -6,7 +6,7 @@ namespace SyneMex.ServerComs.Server
 {
 	public static class ServerComsManager
 	{
-		private static HttpRequestMethod _requestMethod = HttpRequestMethod.GET;
+		private static HttpRequestMethod _requestMethod = HttpRequestMethod.get;
 		private static List<Request> _requestsToAdd = new List<Request>();
 		private static List<Request> _serverRequests = new List<Request>();
 		private static List<Request> _requestsToRemove = new List<Request>();

@@ -38,8 +38,8 @@ namespace SyneMex.Tools.SystemInfoPlus
 
             _deviceOS = string.Format("Android ({0})", AndroidUtils.Instance.SystemInfo.OSCodeName);
 
-            tokens = SystemInfo.operatingSystem.Split(' ');
-            _deviceOSVersion = tokens.Length >= 5 ? string.Format("{0} {1}", tokens[2], tokens[4]) : tokens[2];
+            var osTokens = SystemInfo.operatingSystem.Split(' ');
+            _deviceOSVersion = osTokens.Length >= 5 ? string.Format("{0} {1}", osTokens[2], osTokens[4]) : osTokens[2];
 
             _locale = AndroidUtils.Instance.SystemInfo.LocaleDescription;
         }

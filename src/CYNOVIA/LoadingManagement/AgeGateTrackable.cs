@@ -1,0 +1,58 @@
+using System;
+using CYNOVIA.Models;
+using CYNOVIA.PopupManagement;
+using CYNOVIA.Stats;
+using SyneMex.LoadingManagement;
+using SyneMex.Tools.IPCountryMapper;
+
+namespace CYNOVIA.LoadingManagement
+{
+	/// <summary>
+	/// Shows the age gate (<c>AgeGatePopupData</c>) when the <see cref="AgeGateModel"/> lists the player's country
+	/// (from the config's IP address), and is done when the popup has closed; otherwise done at once.
+	/// </summary>
+	public class AgeGateTrackable : ILoadingTrackable
+	{
+		private const string AGE_GATE_POPUP = "AgeGatePopupData";
+
+		private bool _isDone;
+
+		public bool isDone
+		{
+			get { return _isDone; }
+		}
+
+		public float progress
+		{
+			get { return _isDone ? 1f : 0f; }
+		}
+
+		public uint weight { get; set; }
+
+		public void StartLoad()
+		{
+			string[] countryCodes = AgeGateModel.Instance.countryCodes;
+			string countryCode = IPCountryInfo.GetCountryCode(ConfigModel.Instance.ipAddress);
+
+			if(countryCodes != null && Array.Exists(countryCodes, code => string.Equals(code, countryCode, StringComparison.OrdinalIgnoreCase)))
+			{
+				Stat.AgeGateShow();
+
+				//Set this to false so the popup starts in the LowLevelOverlay layer
+				PopupManager.UseIgnoreDepthFilter = false;
+				PopupManager.AddPopup(AGE_GATE_POPUP, (Action)OnAgeGateClosed);
+				PopupManager.UseIgnoreDepthFilter = true;
+			}
+			else
+			{
+				_isDone = true;
+			}
+		}
+
+		private void OnAgeGateClosed()
+		{
+			Stat.AgeGateClose();
+			_isDone = true;
+		}
+	}
+}

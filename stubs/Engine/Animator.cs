@@ -1,0 +1,141 @@
+// Stand-in for Unity's UnityEngine.Animator (engine stand-in; Unity cannot run here).
+// It keeps its parameters. Its controller is content: the entries of _events name, for a parameter set (a trigger, or a bool
+// or number set to a value), the methods that Unity's animation clips would call on the GameObject ("anim method"s);
+// the stand-in calls them, in order, on a later frame.
+using System;
+using System.Collections.Generic;
+using System.Globalization;
+using System.Linq;
+
+namespace UnityEngine
+{
+	/// <summary>
+	/// One entry of an animator's controller: when <see cref="parameter"/> is set (a trigger; or a bool, int or float changed to
+	/// <see cref="value"/>, written "true", "false" or the number; an empty value matches any change), the GameObject's
+	/// <see cref="methods"/> are called on a later frame.
+	/// </summary>
+	[Serializable]
+	public class AnimatorEventEntry
+	{
+		public string parameter;
+		public string value;
+		public string[] methods;
+	}
+
+	public class Animator : Behaviour
+	{
+		[SerializeField]
+		private List<AnimatorEventEntry> _events = new List<AnimatorEventEntry>();
+
+		private readonly Dictionary<string, object> _parameters = new Dictionary<string, object>();
+		private readonly HashSet<string> _triggers = new HashSet<string>();
+		private readonly List<KeyValuePair<string, string>> _pending = new List<KeyValuePair<string, string>>();
+
+		public void SetTrigger(string name)
+		{
+			_triggers.Add(name);
+			Raise(name, null);
+		}
+
+		public void ResetTrigger(string name)
+		{
+			_triggers.Remove(name);
+			_pending.RemoveAll(p => p.Key == name);
+		}
+
+		public void SetBool(string name, bool value)
+		{
+			Set(name, value, value ? "true" : "false");
+		}
+
+		public bool GetBool(string name)
+		{
+			object value;
+			return _triggers.Contains(name) || (_parameters.TryGetValue(name, out value) && value is bool b && b);
+		}
+
+		public void SetFloat(string name, float value)
+		{
+			Set(name, value, value.ToString(CultureInfo.InvariantCulture));
+		}
+
+		public float GetFloat(string name)
+		{
+			object value;
+			return _parameters.TryGetValue(name, out value) && value is float f ? f : 0f;
+		}
+
+		public void SetInteger(string name, int value)
+		{
+			Set(name, value, value.ToString(CultureInfo.InvariantCulture));
+		}
+
+		public int GetInteger(string name)
+		{
+			object value;
+			return _parameters.TryGetValue(name, out value) && value is int i ? i : 0;
+		}
+
+		/// <summary>Evaluates the animator now; the stand-in has no poses, so only the parameters stand.</summary>
+		public void Update(float deltaTime)
+		{
+		}
+
+		private void Set(string name, object value, string text)
+		{
+			object old;
+			if (_parameters.TryGetValue(name, out old) && Equals(old, value))
+			{
+				return;
+			}
+			if (old == null && (Equals(value, false) || Equals(value, 0) || Equals(value, 0f)))
+			{
+				_parameters[name] = value;
+				return;
+			}
+			_parameters[name] = value;
+			Raise(name, text);
+		}
+
+		private void Raise(string name, string text)
+		{
+			bool wasIdle = _pending.Count == 0;
+			foreach (AnimatorEventEntry entry in _events.Where(e => e.parameter == name && (string.IsNullOrEmpty(e.value) || string.Equals(e.value, text, StringComparison.OrdinalIgnoreCase))))
+			{
+				foreach (string method in entry.methods ?? new string[0])
+				{
+					_pending.Add(new KeyValuePair<string, string>(name, method));
+				}
+			}
+			if (wasIdle && _pending.Count > 0)
+			{
+				EngineLoop.AddFrameCallback(CallPending);
+			}
+		}
+
+		/// <summary>Calls the pending methods once the animator is alive and playing; answers true when nothing is left.</summary>
+		private bool CallPending()
+		{
+			if (_destroyed || gameObject == null)
+			{
+				_pending.Clear();
+				return true;
+			}
+			if (!isActiveAndEnabled)
+			{
+				return _pending.Count == 0;
+			}
+			List<KeyValuePair<string, string>> calls = _pending.ToList();
+			_pending.Clear();
+			foreach (KeyValuePair<string, string> call in calls)
+			{
+				_triggers.Remove(call.Key);
+				if (!_destroyed)
+				{
+					gameObject.SendMessage(call.Value, null, SendMessageOptions.DontRequireReceiver);
+				}
+			}
+			return true;
+		}
+	}
+}
