@@ -17,20 +17,32 @@ namespace Tests
 		public void AnAnswersTypedModelIsFilledAndItsUpdateFires()
 		{
 			string uri = Frames.Server.BaseUrl + "api/config";
-			if (!ModelManager.Has<ConfigModel>())
+			bool added = !ModelManager.Has<ConfigModel>();
+			if (added)
 			{
 				ModelManager.Add<ConfigModel>(ConfigModel.Instance);
 			}
-			ConfigModel.Instance.clientAssetsUri = null;
-			bool updated = false;
-			bool completed = false;
-			ConfigModel.Instance.AddListener(() => updated = true);
+			try
+			{
+				ConfigModel.Instance.clientAssetsUri = null;
+				bool updated = false;
+				bool completed = false;
+				ConfigModel.Instance.AddListener(() => updated = true);
 
-			ServerComsManager.SendRequest(HttpRequestMethod.post, uri, ConfigFields(), 0, () => completed = true, null);
+				ServerComsManager.SendRequest(HttpRequestMethod.post, uri, ConfigFields(), 0, () => completed = true, null);
 
-			Assert.True(Frames.Until(() => completed, eachFrame: ServerComsManager.Update));
-			Assert.True(updated);
-			Assert.StartsWith(Frames.Server.BaseUrl, ConfigModel.Instance.clientAssetsUri);
+				Assert.True(Frames.Until(() => completed, eachFrame: ServerComsManager.Update));
+				Assert.True(updated);
+				Assert.StartsWith(Frames.Server.BaseUrl, ConfigModel.Instance.clientAssetsUri);
+			}
+			finally
+			{
+				// The shared game (TheGame) registers its own models when it starts; a second Add would throw.
+				if (added)
+				{
+					ModelManager.Remove<ConfigModel>();
+				}
+			}
 		}
 
 		[Fact]

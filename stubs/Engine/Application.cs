@@ -126,6 +126,10 @@ namespace UnityEngine
 			if (PrintLog)
 			{
 				Console.WriteLine("[{0:F2}] {1}: {2}", Time.time, type, message);
+				if (type == LogType.Exception)
+				{
+					Console.WriteLine(stackTrace);
+				}
 			}
 			logMessageReceived?.Invoke(message, stackTrace ?? string.Empty, type);
 		}

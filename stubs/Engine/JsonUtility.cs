@@ -168,6 +168,14 @@ namespace UnityEngine
 					}
 				}
 			}
+			if (references != null && target is ISerializationCallbackReceiver)
+			{
+				// Content is read as Unity's serializer does: arrays and lists are never null when the callback runs.
+				foreach (FieldInfo empty in fields.Where(f => ElementType(f.FieldType) != null && f.GetValue(target) == null))
+				{
+					empty.SetValue(target, empty.FieldType.IsArray ? Array.CreateInstance(ElementType(empty.FieldType), 0) : Activator.CreateInstance(empty.FieldType));
+				}
+			}
 			(target as ISerializationCallbackReceiver)?.OnAfterDeserialize();
 		}
 

@@ -1,7 +1,5 @@
 // Stand-in for TextMesh Pro's text components (TMPro: TMP_Text, TextMeshProUGUI, TMP_InputField, TMP_Dropdown, TMP_FontAsset) (engine stand-in; Unity cannot run here).
 // The project's own TMPro files in src/TMPro stay the project's; these are only the components it uses, holding their values.
-using System;
-using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;
 
@@ -40,53 +38,11 @@ namespace TMPro
 	{
 	}
 
-	public class TMP_InputField : Selectable
+	public class TMP_InputField : InputField
 	{
-		[SerializeField]
-		private string _text = string.Empty;
-
-		public string text
-		{
-			get { return _text; }
-			set { _text = value ?? string.Empty; }
-		}
 	}
 
-	public class TMP_Dropdown : Selectable
+	public class TMP_Dropdown : Dropdown
 	{
-		[Serializable]
-		public class OptionData
-		{
-			[SerializeField]
-			private string _text;
-
-			public OptionData(string text)
-			{
-				_text = text;
-			}
-
-			public string text
-			{
-				get { return _text; }
-				set { _text = value; }
-			}
-		}
-
-		[SerializeField]
-		private List<OptionData> _options = new List<OptionData>();
-		[SerializeField]
-		private int _value;
-
-		public List<OptionData> options
-		{
-			get { return _options; }
-			set { _options = value; }
-		}
-
-		public int value
-		{
-			get { return _value; }
-			set { _value = value; }
-		}
 	}
 }

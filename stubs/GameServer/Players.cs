@@ -3,6 +3,7 @@ using System;
 using System.Collections.Generic;
 using System.Globalization;
 using System.Linq;
+using System.Text;
 using Newtonsoft.Json.Linq;
 
 namespace GameServer
@@ -147,8 +148,8 @@ namespace GameServer
 				case "challengeClaim": return ChallengeClaim(p, f.Get("challengeId"));
 				case "viewedQuest": QuestSet(f); p.QuestViewed = true; return new List<JObject> { QuestModel(p) };
 				case "completeQuest": QuestSet(f); return CompleteQuest(p);
-				case "verifyPayment": f.Get("receipt"); return VerifyPayment(p, f);
-				case "verifyFacebookPayment": f.Get("signedRequest"); return VerifyPayment(p, f);
+				case "verifyPayment": return VerifyPayment(p, f, f.Optional("purchaseToken") ?? OrderId(f.Get("data")));
+				case "verifyFacebookPayment": f.Get("signedRequest"); return VerifyPayment(p, f, f.Get("transactionId"));
 				case "tycoonLeaderboard": p.TycoonIntroSeen = true; return new List<JObject> { LeaderboardModel(), TycoonModel(p) };
 				case "gaveFeedback": return GaveFeedback(p, (int)f.Long("stars"));
 				case "userSetData": return UserSetData(p, f.Get("fullName"), f.Get("email"));
@@ -635,9 +636,24 @@ namespace GameServer
 			return new List<JObject> { PlayerModel(p), QuestModel(p), Model("QuestCompleteModel", new { dialogEventSequence = sequence }) };
 		}
 
-		private List<JObject> VerifyPayment(PlayerState p, Fields f)
+		/// <summary>The Google order id inside a receipt's base64 <c>data</c> (the purchase's original JSON).</summary>
+		private static string OrderId(string data)
 		{
-			string productId = f.Get("productId"), transactionId = f.Get("transactionId");
+			try
+			{
+				string orderId = (string)JObject.Parse(Encoding.UTF8.GetString(Convert.FromBase64String(data)))["orderId"];
+				if (!string.IsNullOrEmpty(orderId))
+					return orderId;
+			}
+			catch (Exception e) when (e is FormatException || e is Newtonsoft.Json.JsonException)
+			{
+			}
+			throw new BadRequestException("bad field data");
+		}
+
+		private List<JObject> VerifyPayment(PlayerState p, Fields f, string transactionId)
+		{
+			string productId = f.Get("productId");
 			var item = Stores.SelectMany(s => s.items).FirstOrDefault(i => PRODUCT_PREFIX + i.product == productId);
 			if (item.product == null)
 				throw new BadRequestException("unknown product " + productId);

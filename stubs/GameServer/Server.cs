@@ -49,7 +49,8 @@ namespace GameServer
 
 	/// <summary>
 	/// The game server stand-in: <c>api/&lt;request&gt;</c> answers the runtime config's requests, <c>content/…/&lt;bundle&gt;~&lt;hash&gt;</c>
-	/// serves <c>content/&lt;bundle&gt;.json</c>, <c>zendesk/…</c> takes support tickets. Tests start it in-process.
+	/// serves <c>content/&lt;bundle&gt;.json</c> (slot bundles and loose files from <c>content/slots/</c>), the client and slots
+	/// manifests built from those files, <c>zendesk/…</c> takes support tickets. Tests start it in-process.
 	/// </summary>
 	public partial class Server
 	{
@@ -252,34 +253,85 @@ namespace GameServer
 				name = name.Substring(0, tilde);
 			lock (_lock)
 				_received.Add(new ReceivedRequest { Name = path, Method = "GET", Fields = new Dictionary<string, string>() });
-			string file = ContentFile(name);
-			if (file == null)
+			string folder = rest.StartsWith("slots/") ? SlotsFolder : ContentRoot;
+			byte[] manifest = name == CLIENT_MANIFEST || name == SLOTS_MANIFEST ? Manifest(name) : null;
+			string file = ContentFile(folder, name);
+			if (manifest == null && file == null)
 				Write(context, 404, "text/plain", Encoding.UTF8.GetBytes("no bundle " + name));
 			else
-				Write(context, 200, "application/octet-stream", File.ReadAllBytes(file));
+				Write(context, 200, "application/octet-stream", manifest ?? File.ReadAllBytes(file));
 		}
 
-		private string ContentFile(string name)
+		private string SlotsFolder
 		{
-			if (ContentRoot == null || name.Length == 0 || name.Contains(".."))
+			get { return ContentRoot == null ? null : Path.Combine(ContentRoot, "slots"); }
+		}
+
+		private static string ContentFile(string folder, string name)
+		{
+			if (folder == null || name.Length == 0 || name.Contains(".."))
 				return null;
 			foreach (string candidate in new[] { name + ".json", name })
 			{
-				string file = Path.Combine(ContentRoot, candidate);
+				string file = Path.Combine(folder, candidate);
 				if (File.Exists(file))
 					return file;
 			}
 			return null;
 		}
 
-		/// <summary>A manifest's name with the MD5 of its file (<c>ManifestBundle</c> checks it), or the bare name.</summary>
+		private static string Md5(byte[] data)
+		{
+			using (MD5 md5 = MD5.Create())
+				return BitConverter.ToString(md5.ComputeHash(data)).Replace("-", string.Empty).ToLower();
+		}
+
+		/// <summary>A manifest's name with the MD5 of its bytes (<c>ManifestBundle</c> checks it).</summary>
 		private string ManifestName(string name)
 		{
-			string file = ContentFile(name);
-			if (file == null)
-				return name;
-			using (MD5 md5 = MD5.Create())
-				return name + "~" + BitConverter.ToString(md5.ComputeHash(File.ReadAllBytes(file))).Replace("-", string.Empty).ToLower();
+			return name + "~" + Md5(Manifest(name));
+		}
+
+		/// <summary>
+		/// The client (<c>content/*.json</c>) or slots (<c>content/slots/</c>) manifest in the client's <c>BundlesManifest</c> form
+		/// (version 3): the bundle JSON holding the <c>AssetBundleManifest</c> (each bundle's hash is the MD5 of its file),
+		/// then the loose files (a slot folder's other files: name -> <c>name~md5</c>), and no sizes or asset map.
+		/// </summary>
+		private byte[] Manifest(string name)
+		{
+			string folder = name == SLOTS_MANIFEST ? SlotsFolder : ContentRoot;
+			string[] files = folder != null && Directory.Exists(folder) ? Directory.GetFiles(folder) : new string[0];
+			Array.Sort(files, StringComparer.Ordinal);
+			var bundles = new JArray();
+			var loose = new SortedDictionary<string, string>(StringComparer.Ordinal);
+			foreach (string file in files)
+			{
+				string hash = Md5(File.ReadAllBytes(file));
+				if (file.EndsWith(".json"))
+					bundles.Add(new JObject { ["name"] = Path.GetFileNameWithoutExtension(file), ["hash"] = hash });
+				else if (name == SLOTS_MANIFEST)
+					loose[Path.GetFileName(file)] = Path.GetFileName(file) + "~" + hash;
+			}
+			var unityManifest = new JObject { ["name"] = name, ["assets"] = new JArray(new JObject { ["name"] = "AssetBundleManifest", ["type"] = "AssetBundleManifest", ["fields"] = new JObject { ["bundles"] = bundles } }) };
+			byte[] manifest = Encoding.UTF8.GetBytes(unityManifest.ToString(Formatting.None));
+			using (var stream = new MemoryStream())
+			{
+				using (var w = new BinaryWriter(stream))
+				{
+					w.Write(3);
+					w.Write(manifest.Length);
+					w.Write(manifest);
+					w.Write(loose.Count);
+					foreach (var pair in loose)
+					{
+						w.Write(pair.Key);
+						w.Write(pair.Value);
+					}
+					w.Write(0);
+					w.Write(0);
+				}
+				return stream.ToArray();
+			}
 		}
 
 		private static string FindContentRoot()
@@ -351,6 +403,13 @@ namespace GameServer
 			if (!_fields.TryGetValue(key, out value) || string.IsNullOrEmpty(value))
 				throw new BadRequestException("missing field " + key);
 			return value;
+		}
+
+		/// <summary>The field, or null when it is missing or empty.</summary>
+		public string Optional(string key)
+		{
+			string value;
+			return _fields.TryGetValue(key, out value) && !string.IsNullOrEmpty(value) ? value : null;
 		}
 
 		public long Long(string key)
