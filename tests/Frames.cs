@@ -20,6 +20,7 @@ namespace Tests
 				if (_server == null)
 				{
 					_server = new GameServer.Server();
+					_server.SyslogServer = SyslogListener.Address;
 					_server.Start();
 				}
 				return _server;

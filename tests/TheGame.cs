@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using CYNOVIA;
 using CYNOVIA.Controllers;
 using CYNOVIA.StateMachine;
@@ -73,9 +74,13 @@ namespace Tests
 			}
 		}
 
-		/// <summary>Raises the game's own <c>reset</c> event (as the settings and Facebook flows do) without waiting.</summary>
+		/// <summary>
+		/// Raises the game's own <c>reset</c> event (as the settings and Facebook flows do), once the popups that the lobby
+		/// opened on its own have loaded (up to a second): <c>PopupManager</c> cannot take a reset while a popup's bundle loads.
+		/// </summary>
 		public static void RaiseReset()
 		{
+			Frames.Until(() => CYNOVIA.PopupManagement.PopupManager.GetPopupCount() == 0, 1);
 			PreloaderTracker = null;
 			EventManager.TriggerEvent(Game.RESET_EVENT);
 		}
@@ -85,6 +90,26 @@ namespace Tests
 		{
 			RaiseReset();
 			StartedInLobby(seconds);
+		}
+
+		/// <summary>
+		/// Restarts the game as a new guest player (a new device id), whom the server stand-in sets up before its login answer;
+		/// a test that needs a player of its own starts here, and the tests after it get their own in turn.
+		/// </summary>
+		public static GameServer.PlayerState RestartAsNewPlayer(Action<GameServer.PlayerState> setup = null, double seconds = 30)
+		{
+			StartedInLobby(seconds);
+			SystemInfo.deviceUniqueIdentifier = "tests-" + Guid.NewGuid().ToString("N");
+			Frames.Server.OnNewPlayer = setup;
+			try
+			{
+				Restart(seconds);
+			}
+			finally
+			{
+				Frames.Server.OnNewPlayer = null;
+			}
+			return Frames.Server.Players.Single(p => p.Uuid == SystemInfo.deviceUniqueIdentifier);
 		}
 
 		/// <summary>Runs frames (see <see cref="Frames.Until"/>) until the condition holds, keeping the preloader's tracker.</summary>

@@ -1,6 +1,7 @@
 // Stand-in for Unity's Android bridge: AndroidJavaObject, AndroidJavaClass, AndroidJavaException (engine stand-in; Unity cannot run here).
 // There is no Java VM here, as off a device: the objects construct, and every call throws AndroidJavaException, so that
-// the callers' own catch takes their off-device path.
+// the callers' own catch takes their off-device path; but for the app's own badge plugin (ShortcutBadgerManager, shipped
+// in the app's Android plugins), whose getBadge/setBadge answer with the launcher icon's badge count.
 using System;
 
 namespace UnityEngine
@@ -14,6 +15,10 @@ namespace UnityEngine
 
 	public class AndroidJavaObject : IDisposable
 	{
+		private const string BADGE_PLUGIN = "com.nordavo.shortcutbadgermanager.ShortcutBadgerManager";
+
+		private static int _badge;
+
 		private readonly string _className;
 
 		public AndroidJavaObject(string className, params object[] args)
@@ -28,11 +33,18 @@ namespace UnityEngine
 
 		public T CallStatic<T>(string methodName, params object[] args)
 		{
+			if (_className == BADGE_PLUGIN && methodName == "getBadge")
+				return (T)(object)_badge;
 			throw NoJava(methodName);
 		}
 
 		public void CallStatic(string methodName, params object[] args)
 		{
+			if (_className == BADGE_PLUGIN && methodName == "setBadge")
+			{
+				_badge = (int)args[0];
+				return;
+			}
 			throw NoJava(methodName);
 		}
 

@@ -1,6 +1,7 @@
 // Stand-in for Unity's asset deserialization (engine stand-in; Unity cannot run here): builds the assets, prefabs and
 // scenes that Resources files, asset bundles and the host's built-in scenes describe in the stand-in's JSON form
-// (/work/notes/CONTENT.md). Null references to engine objects are filled with blank placeholders; art is always blank.
+// (/work/notes/CONTENT.md). Null references to engine objects are filled with blank placeholders (unless written as
+// null: Unity's "None"); art is always blank.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -296,7 +297,7 @@ namespace UnityEngine
 				object value = field.GetValue(target);
 				if (typeof(Object).IsAssignableFrom(type))
 				{
-					if (ReferenceEquals(value, null) && !field.IsDefined(typeof(HideInInspector)))
+					if (ReferenceEquals(value, null) && !field.IsDefined(typeof(HideInInspector)) && !SerializedData.IsNone(target, field))
 					{
 						field.SetValue(target, CreatePlaceholder(type, field.Name, owner, hierarchyRefs));
 					}

@@ -60,6 +60,14 @@ namespace UnityEngine
 	{
 		private const int MaxDepth = 10;
 		private static readonly Dictionary<Type, FieldInfo[]> _fields = new Dictionary<Type, FieldInfo[]>();
+		private static readonly System.Runtime.CompilerServices.ConditionalWeakTable<object, HashSet<string>> _noneFields = new System.Runtime.CompilerServices.ConditionalWeakTable<object, HashSet<string>>();
+
+		/// <summary>Whether content wrote the object reference field as null (Unity's "None"), which then gets no placeholder.</summary>
+		public static bool IsNone(object target, FieldInfo field)
+		{
+			HashSet<string> names;
+			return _noneFields.TryGetValue(target, out names) && names.Contains(field.Name);
+		}
 
 		/// <summary>Parses JSON text as Unity does (dates stay strings); null for empty text.</summary>
 		public static JToken Parse(string json)
@@ -154,6 +162,10 @@ namespace UnityEngine
 				object value;
 				if (field != null)
 				{
+					if (references != null && property.Value.Type == JTokenType.Null && typeof(Object).IsAssignableFrom(field.FieldType))
+					{
+						_noneFields.GetOrCreateValue(target).Add(field.Name);
+					}
 					if (TryRead(property.Value, field.FieldType, field.GetValue(target), references, depth, out value))
 					{
 						field.SetValue(target, value);

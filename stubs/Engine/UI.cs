@@ -268,10 +268,17 @@ namespace UnityEngine.UI
 			}
 		}
 
+		[Serializable]
+		public class DropdownEvent : UnityEvent<int>
+		{
+		}
+
 		[SerializeField]
 		private List<OptionData> _options = new List<OptionData>();
 		[SerializeField]
 		private int _value;
+		[SerializeField]
+		private DropdownEvent _onValueChanged = new DropdownEvent();
 
 		public List<OptionData> options
 		{
@@ -279,10 +286,19 @@ namespace UnityEngine.UI
 			set { _options = value; }
 		}
 
+		/// <summary>The chosen option's index; a change (the player's pick) raises the wired value-changed event.</summary>
 		public int value
 		{
 			get { return _value; }
-			set { _value = value; }
+			set
+			{
+				if (_value == value)
+				{
+					return;
+				}
+				_value = value;
+				_onValueChanged.Invoke(value);
+			}
 		}
 
 		public void ClearOptions()

@@ -54,7 +54,14 @@ namespace GameServer
 		public Queue<long> NextWins = new Queue<long>();
 		public List<string> Widgets = new List<string>();
 		public List<JObject> Popups = new List<JObject>();
+		/// <summary>The quests that the <c>newQuestsAvailable</c> promo announces (<c>QuestModel.newQuestsAvailable</c>).</summary>
+		public List<JObject> NewQuests = new List<JObject>();
+		/// <summary>The rating refresh's <c>callOSRate</c>: the server wants the store's review page offered, until <c>apiOffered</c>.</summary>
+		public bool OfferOSRate;
 		public string HelpDesk = "both";
+		/// <summary>The game list's <c>minPreviewLevel</c>, and a slot's preview times (coming-soon start, preview start, preview end; server seconds).</summary>
+		public int MinPreviewLevel;
+		public Dictionary<int, double[]> SlotPreviews = new Dictionary<int, double[]>();
 	}
 
 	public partial class Server
@@ -82,6 +89,7 @@ namespace GameServer
 			("store_out_of_coins", "out_of_coins", "ThreeItemPopupData", new[] { ("coins_499", 4.99, 110000L), ("coins_999", 9.99, 250000L), ("coins_1999", 19.99, 550000L) }),
 		};
 		private const string PRODUCT_PREFIX = "com.nordavo.monopolyslots.";
+		private static readonly (string id, string name, int playerId, int level, int token)[] FacebookFriends = { ("100000000000002", "Alice Example", 2001, 2, 2), ("100000000000003", "Bob Example", 2002, 3, 3) };
 
 		private readonly List<PlayerState> _players = new List<PlayerState>();
 		private readonly Random _random = new Random(8471);
@@ -92,6 +100,16 @@ namespace GameServer
 		{
 			get { lock (_lock) return _players.ToArray(); }
 		}
+
+		/// <summary>The config answer's <c>clientBackgroundTimeout</c> (seconds in the background before the client resets).</summary>
+		public double ClientBackgroundTimeout { get; set; } = 600;
+
+		/// <summary>The config answer's <c>ipAddress</c>: the address the server sees the client at.</summary>
+		public string ClientIpAddress { get; set; } = "127.0.0.1";
+
+		/// <summary>The <c>AgeGateModel</c> of the config and login answers: the countries whose players the age gate asks, and the age it asks for.</summary>
+		public string[] AgeGateCountries { get; set; } = new string[0];
+		public int AgeGateMinAge { get; set; } = 13;
 
 		/// <summary>Ends the Tycoon season now (the next <c>tycoon_mode</c> refresh starts a new one and pays the old).</summary>
 		public void EndSeason()
@@ -114,7 +132,7 @@ namespace GameServer
 			if (name == "config")
 			{
 				f.Get("uniqueId");
-				return new List<JObject> { ConfigModel(), Model("BundleMapperModel", new { bundleMap = new object[0] }), Model("AgeGateModel", new { minAge = 13, countryCodes = new string[0] }) };
+				return new List<JObject> { ConfigModel(), Model("BundleMapperModel", new { bundleMap = new object[0] }), Model("AgeGateModel", new { minAge = AgeGateMinAge, countryCodes = AgeGateCountries }) };
 			}
 			if (name == "login")
 				return Login(PlayerByUuid(f.Get("uuid")));
@@ -160,8 +178,8 @@ namespace GameServer
 				case "viewedGamified":
 				case "localNotificationsClick":
 				case "specialAward":
-				case "apiOffered":
 					return new List<JObject>();
+				case "apiOffered": p.OfferOSRate = false; return new List<JObject>();
 				case "cheatTool":
 				case "cheatToolListQuests":
 				case "cheatToolListTasks":
@@ -181,7 +199,8 @@ namespace GameServer
 		private PlayerState NewPlayer(string uuid)
 		{
 			long now = (long)Now;
-			var p = new PlayerState { Id = 1001 + _players.Count, Uuid = uuid, InstallDate = Date(DateTime.UtcNow), SeasonId = _seasonId };
+			// the first daily bonus is due a day after install (a test makes one due by setting BonusNextTime)
+			var p = new PlayerState { Id = 1001 + _players.Count, Uuid = uuid, InstallDate = Date(DateTime.UtcNow), SeasonId = _seasonId, BonusNextTime = now + DAY };
 			p.Inbox.Add(new Gift { Id = "income_boardwalk", Type = "income", SubType = "periodic", Name = "Boardwalk", Message = "Your Boardwalk income is ready!", Amount = 2500, Interval = 4 * 3600, AvailableAt = now, ExpiresAt = now + 365 * DAY, CreativeId = "income_ready" });
 			p.Inbox.Add(new Gift { Id = "income_parkplace", Type = "income", SubType = "periodic", Name = "Park Place", Message = "Your Park Place income is ready!", Amount = 5000, Interval = 8 * 3600, AvailableAt = now, ExpiresAt = now + 365 * DAY, CreativeId = "income_ready" });
 			p.Inbox.Add(new Gift { Id = "gift_welcome", Name = "Welcome Gift", Message = "Welcome to Monopoly City!", Amount = 10000, AvailableAt = now, ExpiresAt = now + 7 * DAY });
@@ -201,10 +220,23 @@ namespace GameServer
 			var models = new List<JObject> { PlayerModel(p), Model("BundleMapperModel", new { bundleMap = new object[0] }), GameListModel(p), TokenListModel(), StoreListModel(), ProductListModel(),
 				DailyBonusModel(p), MailboxModel(p), GiftingModel(p), FlagsModel(p), Model("FtueModel", new { enabled = p.FtueEnabled, tasksLevel = 2 }),
 				QuestModel(p), QuestListModel(), TaskListModel(p), ChallengeInfoModel(p), ChallengeModel(p), TycoonModel(p),
-				Model("PopupManagerModel", new { popups = p.Popups, eventLimits = new object[0] }), Model("WidgetModel", new { widgets = p.Widgets.Select(w => new { id = w }) }),
+				Model("PopupManagerModel", new { popups = p.Popups, eventLimits = new[] { new { type = "enter_game", viewLimit = 2 }, new { type = "returnToLobby", viewLimit = 2 } } }), Model("WidgetModel", new { widgets = p.Widgets.Select(w => new { id = w }) }),
 				Model("ABTestModel", new { autoPopOOCLogic = new { enabled = false }, customerServiceFlow = new { helpDesk = p.HelpDesk }, disableFacebookConnect = new { enabled = false }, friendImageLoader = new { enabled = true, delay = 0.1, maxRequests = 200 } }),
-				Model("AgeGateModel", new { minAge = 13, countryCodes = new string[0] }), StatsAttributesModel(p), Model("PeriodicCoinBonusModel", new { active = false }) };
+				Model("AgeGateModel", new { minAge = AgeGateMinAge, countryCodes = AgeGateCountries }), StatsAttributesModel(p), Model("PeriodicCoinBonusModel", new { active = false }) };
+			if (p.FacebookId != null)
+				models.AddRange(FacebookModels());
 			return models;
+		}
+
+		/// <summary>
+		/// A linked player's Facebook user and game friends, as the server reads them from Graph: the Facebook stand-in's test
+		/// user and its friends who play (the same ids and names as that stand-in's), each picture the one served from content/.
+		/// </summary>
+		private List<JObject> FacebookModels()
+		{
+			var picture = new { data = new { url = BaseUrl + "content/pictures/facebook_picture.png" } };
+			var friends = FacebookFriends.Select(f => new { id = f.id, name = f.name, picture = picture, activeTokenId = f.token, playerId = f.playerId, level = f.level }).ToArray();
+			return new List<JObject> { Model("UserFacebookModel", new { name = "Test User", picture = picture }), Model("FriendsModel", new { friendList = friends, totalFriends = friends.Length }) };
 		}
 
 		private List<JObject> FacebookLogin(Fields f)
@@ -244,7 +276,7 @@ namespace GameServer
 					case "shop": models.Add(StoreListModel()); models.Add(ProductListModel()); break;
 					case "task": models.Add(TaskListModel(p)); models.Add(ChallengeInfoModel(p)); models.Add(ChallengeModel(p)); break;
 					case "tycoon_mode": models.AddRange(TycoonRefresh(p)); break;
-					case "rating": models.Add(Model("RatingModel", new { rateUsPopupUp = false, showFeedback = p.Spins >= 50 && !p.RatingGiven, callOSRate = false, possibleReward = new[] { Possible("CHIPS", 5000) } })); break;
+					case "rating": models.Add(Model("RatingModel", new { rateUsPopupUp = false, showFeedback = p.Spins >= 50 && !p.RatingGiven, callOSRate = p.OfferOSRate, possibleReward = new[] { Possible("CHIPS", 5000) } })); break;
 					default: throw new BadRequestException("unknown refresh kind " + kind);
 				}
 			}
@@ -264,7 +296,7 @@ namespace GameServer
 				slotsAssetsUri = BaseUrl + "content/slots/", slotsManifest = ManifestName(SLOTS_MANIFEST),
 				slotsStreamingAssetServer = BaseUrl + "content/streaming/", feedPostIconsUri = BaseUrl + "content/feed/",
 				adjustToken = "standin", adjustSandbox = true, clientCacheExpireTime = 14 * DAY, slotsCacheExpireTime = 14 * DAY,
-				clientBackgroundTimeout = 600, ipAddress = "127.0.0.1", xpPerCredit = XP_PER_CREDIT, winCheatThreshold = 100000000, forceToGuest = false,
+				clientBackgroundTimeout = ClientBackgroundTimeout, ipAddress = ClientIpAddress, xpPerCredit = XP_PER_CREDIT, winCheatThreshold = 100000000, forceToGuest = false,
 			});
 		}
 
@@ -286,10 +318,15 @@ namespace GameServer
 		{
 			return Model("GameListModel", new
 			{
-				maximumWorld = 1, minPreviewLevel = 0,
+				maximumWorld = 1, minPreviewLevel = p.MinPreviewLevel,
 				worlds = new[] { new { id = 1, slotCount = Slots.Length, sceneBundle = "scenes_world01", sceneName = "World01", lobbyData = "lobbydata_world01" } },
-				slots = Slots.Select(s => new { id = s.id, level = s.level, unlocked = p.Level >= s.level, comingSoonStartTime = 0, previewStartTime = 0, previewEndTime = 0 }),
+				slots = Slots.Select(s => new { id = s.id, level = s.level, unlocked = p.Level >= s.level, comingSoonStartTime = Preview(p, s.id, 0), previewStartTime = Preview(p, s.id, 1), previewEndTime = Preview(p, s.id, 2) }),
 			});
+		}
+
+		private static double Preview(PlayerState p, int slotId, int index)
+		{
+			return p.SlotPreviews.TryGetValue(slotId, out double[] times) ? times[index] : 0;
 		}
 
 		private static JObject TokenListModel()
@@ -377,7 +414,7 @@ namespace GameServer
 						buildingStates = Quests.Select(x => new { asset = x.block, buildingState = p.BuildingStates.TryGetValue(x.block, out int state) ? state : 0 }),
 					},
 				},
-				newQuestsAvailable = new object[0],
+				newQuestsAvailable = p.NewQuests,
 			});
 		}
 
@@ -574,7 +611,7 @@ namespace GameServer
 				int tier = TierIndex(p.Trophies);
 				models.Add(Model("TycoonModeTrophiesEarnedModel", new { trophiesEarned = earned, currentTier = tier >= 0 ? Tier(Tiers[tier]) : null, nextTier = Tier(Tiers[Math.Min(tier + 1, Tiers.Length - 1)]), endDate = Date(_seasonEnd), rewards = new[] { Reward("CHIPS", 1000 * earned) } }));
 			}
-			models.Add(Model("RENNOTIA.Foundation.Slot.SingleSpin, Sdks", new { slotId = slotId, bet = bet, win = win, credits = p.Credits }));
+			models.Add(Model("RENNOTIA.Foundation.Slot.SlotSpinModel, Sdks", new { slotId = slotId, bet = bet, win = win, credits = p.Credits }));
 			return models;
 		}
 
@@ -667,11 +704,13 @@ namespace GameServer
 
 		private List<JObject> GaveFeedback(PlayerState p, int stars)
 		{
-			if (stars < 1 || stars > 5)
+			if (stars < 0 || stars > 5)
 				throw new BadRequestException("bad stars " + stars);
 			if (p.RatingGiven)
 				return new List<JObject>();
 			p.RatingGiven = true;
+			if (stars == 0)
+				return new List<JObject>(); // closed without a rating: not asked again, no reward
 			p.Credits += 5000;
 			return new List<JObject> { PlayerModel(p), Model("RatingRewardModel", new { rewards = new[] { Reward("CHIPS", 5000) } }) };
 		}

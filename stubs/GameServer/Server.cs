@@ -78,8 +78,11 @@ namespace GameServer
 		/// <summary>Called on each new player before the login answer (tests tweak new players here).</summary>
 		public Action<PlayerState> OnNewPlayer { get; set; }
 
-		/// <summary>The <c>host:port</c> that <c>PlayerModel.syslogServer</c> names; empty turns the client's syslog off.</summary>
-		public string SyslogServer { get; set; } = string.Empty;
+		/// <summary>
+		/// The <c>host:port</c> that <c>PlayerModel.syslogServer</c> names (a UDP listener there reads the client's log lines,
+		/// e.g. <c>nc -klu 127.0.0.1 5514</c>); empty turns the client's syslog off.
+		/// </summary>
+		public string SyslogServer { get; set; } = "127.0.0.1:5514";
 
 		/// <summary>The port from the first argument, else the environment variable, else 8471.</summary>
 		public static int PortFrom(string[] args)

@@ -1,12 +1,12 @@
 using CYNOVIA.AssetBundles;
 using SyneMex.AssetBundles.Bundles;
 using SyneMex.LoadingManagement;
-using UnityEngine;
 
 namespace CYNOVIA.LoadingManagement
 {
 	/// <summary>
-	/// Downloads one of a slot's asset bundles (named as the slot lists it, e.g. <c>Name.unity3d</c>) to the slot cache, where the slot framework loads it from.
+	/// Downloads one of a slot's asset bundles (named as the slot lists it, e.g. <c>Name.unity3d</c>) to the slot cache, where the slot framework loads it from;
+	/// done when the bundle is (a download-only bundle holds no reference in the loader, which calls no completion for it).
 	/// A failed load stays not done (the bundle loader logs the error).
 	/// </summary>
 	public class DownloadSlotAssetBundleTrackable : ILoadingTrackable
@@ -14,7 +14,6 @@ namespace CYNOVIA.LoadingManagement
 		private readonly string _assetBundleName;
 
 		private BaseBundle _bundle;
-		private bool _isDone;
 
 		public DownloadSlotAssetBundleTrackable(string assetBundleName)
 		{
@@ -23,24 +22,19 @@ namespace CYNOVIA.LoadingManagement
 
 		public bool isDone
 		{
-			get { return _isDone; }
+			get { return _bundle != null && _bundle.isDone; }
 		}
 
 		public float progress
 		{
-			get { return _isDone ? 1f : _bundle != null ? _bundle.progress : 0f; }
+			get { return _bundle != null ? _bundle.progress : 0f; }
 		}
 
 		public uint weight { get; set; }
 
 		public void StartLoad()
 		{
-			_bundle = AssetBundleManager.DownloadSlotsAssetBundle(AssetBundleManager.GetSlotsAssetBundleFileName(_assetBundleName), OnLoaded);
-		}
-
-		private void OnLoaded(AssetBundle bundle)
-		{
-			_isDone = true;
+			_bundle = AssetBundleManager.DownloadSlotsAssetBundle(AssetBundleManager.GetSlotsAssetBundleFileName(_assetBundleName));
 		}
 	}
 }

@@ -1,0 +1,163 @@
+// Stand-in for the slot-game framework's running slot game (RENNOTIA.Foundation.Slot) on the app's SlotGame scene, and the
+// model its spin answer fills. A plain stand-in: no reels; the game server's spin answer decides every win.
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.Reflection;
+using UnityEngine;
+
+namespace RENNOTIA.Foundation.Slot
+{
+	/// <summary>
+	/// The framework's slot game: loads the slot that the scene was loaded for (the scene payload's slot id) from its bundle
+	/// in the slot cache, tells the app (<c>slotGameInitialized</c> with its <see cref="SGSlotGameInterface"/>, the loading
+	/// tracker's deferred <c>slotLoad</c>), spins through the game server's <c>spin</c> request and shows the app's
+	/// popups for the answer, and on a cash-out (<c>requestCashOut</c>, or its lobby button) goes back to the lobby.
+	/// </summary>
+	public class SGSlotGame : MonoBehaviour
+	{
+		private const string POPUP_MANAGER = "CYNOVIA.PopupManagement.PopupManager";
+		private const string EVENT_MANAGER = "SyneMex.Events.EventManager";
+
+		private int _slotId;
+		private AssetBundle _bundle;
+		private SGSlotGameInterface _machine;
+		private bool _spinning;
+		private bool _cashedOut;
+		private int _levelBeforeSpin;
+
+		public SGSlotGameInterface Machine
+		{
+			get { return _machine; }
+		}
+
+		private IEnumerator Start()
+		{
+			object[] payload = App.Get("CYNOVIA.SceneManagement.PayloadSceneManager", "Payload");
+			_slotId = Convert.ToInt32(payload[0]);
+			SGSlotGameInfo info = App.Get("CYNOVIA.Models.GameListModel", "Instance").GetSlotInfoById(_slotId);
+
+			AssetBundleCreateRequest request = AssetBundle.LoadFromFileAsync(PhantomAssetBundle.GetAssetBundlePath(info.AssetBundleNames[0]));
+			yield return request;
+			_bundle = request.assetBundle;
+			_machine = Instantiate((SGSlotGameInterface)_bundle.LoadAllAssets(typeof(SGSlotGameInterface))[0], transform);
+
+			App.Call(EVENT_MANAGER, "StartListening", "requestCashOut", (Action)CashOut);
+			App.TriggerEvent("slotGameInitialized", _machine);
+
+			// the slot is ready: the deferred entry that the app's loading tracker keeps for it completes
+			string trackerId = App.Get("CYNOVIA.StateMachine.State.SlotGameState", "SLOT_GAME_STATE_LOADER_ID");
+			App.Call("SyneMex.LoadingManagement.LoadingManager", "GetTracker", trackerId).CancelDeferredTrackable("slotLoad");
+		}
+
+		private void OnDestroy()
+		{
+			App.Call(EVENT_MANAGER, "StopListening", "requestCashOut", (Action)CashOut);
+			if (_bundle != null)
+			{
+				_bundle.Unload(true);
+			}
+		}
+
+		/// <summary>The spin button: bets the game load's default bet through the game server's <c>spin</c> request.</summary>
+		public void Spin()
+		{
+			if (_machine == null || _spinning || _cashedOut)
+			{
+				return;
+			}
+			_spinning = true;
+			SlotSpinModel.Register();
+			dynamic player = App.Get("CYNOVIA.Models.PlayerModel", "Instance");
+			_levelBeforeSpin = player.level;
+			long bet = App.Get("CYNOVIA.Models.GameLoadModel", "Instance").defaultBet;
+			Dictionary<string, string> fields = new Dictionary<string, string>
+			{
+				{ "playerId", player.id.ToString() },
+				{ "slotId", _slotId.ToString() },
+				{ "bet", bet.ToString() }
+			};
+			App.Call("CYNOVIA.Utils.ServerRequestUtil", "Send", "spin", fields, (Action)OnSpinAnswer, (Action<string>)OnSpinError);
+		}
+
+		/// <summary>The answer has filled the app's models: the win's celebration, the level-up, or the dashboard's count-up.</summary>
+		private void OnSpinAnswer()
+		{
+			_spinning = false;
+			SlotSpinModel spin = SlotSpinModel.Instance;
+			dynamic slotData = App.Get("CYNOVIA.Models.GameListModel", "Instance").GetSlotById(_slotId);
+			int multiplier = spin.bet > 0 ? (int)(spin.win / spin.bet) : 0;
+			int[] thresholds = slotData.BigWinThreshold;
+			int tier = Array.FindLastIndex(thresholds, threshold => multiplier >= threshold);
+			if (tier >= 0 && !slotData.InternalBigWin)
+			{
+				App.Call(POPUP_MANAGER, "AddPopup", "BigWinPopupData", new object[] { slotData, tier, spin.win, multiplier });
+			}
+
+			dynamic player = App.Get("CYNOVIA.Models.PlayerModel", "Instance");
+			if (player.level > _levelBeforeSpin)
+			{
+				App.Call(POPUP_MANAGER, "AddPopup", "LevelUpPopupData", new object[0]);
+				if (player.IsMaxLevel)
+				{
+					App.Call(POPUP_MANAGER, "AddPopup", "MaxLevelPopupData", new object[0]);
+				}
+			}
+			else
+			{
+				App.TriggerEvent("updatecoins");
+			}
+		}
+
+		private void OnSpinError(string error)
+		{
+			_spinning = false;
+		}
+
+		/// <summary>The lobby button, and the answer to the app's <c>requestCashOut</c>: the slot is disposed and the app loads the lobby.</summary>
+		public void CashOut()
+		{
+			if (_cashedOut)
+			{
+				return;
+			}
+			_cashedOut = true;
+			App.TriggerEvent("slotGameDisposed");
+			object lobbyLoading = Enum.Parse(App.Type("CYNOVIA.StateMachine.States"), "LobbyLoadingState");
+			App.Call("CYNOVIA.StateMachine.SceneStateMachine", "ChangeState", lobbyLoading, new object[0]);
+		}
+	}
+
+	/// <summary>
+	/// The framework's model of one spin's outcome, the last entry of the game server's spin answer; the app's request fills
+	/// it like its own models. It is the app's <c>IModel</c>, made at run time (DispatchProxy), since the app's assembly
+	/// references this one; registered once with the app's ModelManager.
+	/// </summary>
+	public class SlotSpinModel : DispatchProxy
+	{
+		public int slotId;
+		public long bet;
+		public long win;
+		public long credits;
+
+		public static SlotSpinModel Instance { get; private set; }
+
+		public static void Register()
+		{
+			if (Instance == null)
+			{
+				Instance = (SlotSpinModel)Create(App.Type("SyneMex.ServerComs.Models.IModel"), typeof(SlotSpinModel));
+			}
+			if (!App.Call("SyneMex.ServerComs.Models.ModelManager", "Has", typeof(SlotSpinModel)))
+			{
+				App.Call("SyneMex.ServerComs.Models.ModelManager", "Add", typeof(SlotSpinModel), Instance);
+			}
+		}
+
+		/// <summary>IModel: <c>Reset</c> keeps this model; listeners, update events and defaults are not used.</summary>
+		protected override object Invoke(MethodInfo method, object[] args)
+		{
+			return method.Name == "Reset" ? this : null;
+		}
+	}
+}

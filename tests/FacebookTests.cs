@@ -1,0 +1,175 @@
+using System.Collections.Generic;
+using System.Linq;
+using CYNOVIA.Controllers;
+using CYNOVIA.DataModels;
+using CYNOVIA.Facebook;
+using CYNOVIA.Mail;
+using CYNOVIA.Models;
+using CYNOVIA.PopupManagement;
+using CYNOVIA.UI.Dashboard;
+using CYNOVIA.UI.Lobby;
+using CYNOVIA.Utils;
+using Facebook.Unity;
+using SyneMex.Utils;
+using UnityEngine.UI;
+using Xunit;
+using Object = UnityEngine.Object;
+
+namespace Tests
+{
+	/// <summary>
+	/// Job 13: the dashboard's Facebook connect (login method, reset, the preloader's Facebook login, <c>facebookLogin</c>), a cancelled
+	/// login back to guest, the invitable friends, and the big-win share's feed post. Each test ends as a new guest, logged out of Facebook.
+	/// </summary>
+	public class FacebookTests
+	{
+		private static int LoginMethod
+		{
+			get { return Settings.GetInt(LoginMethodUtil.LOGIN_METHOD_PREF, 0); }
+		}
+
+		/// <summary>Taps the dashboard's connect widget and runs the reset through the preloader into the lobby again.</summary>
+		private static void ConnectFromTheDashboard()
+		{
+			FacebookWidget widget = null;
+			Assert.True(TheGame.Until(() => (widget = Object.FindObjectOfType<FacebookWidget>()) != null));
+			Settle();
+			widget.transform.Find("ConnectButton").GetComponent<Button>().onClick.Invoke();
+			Assert.True(TheGame.Until(() => Object.FindObjectOfType<PreloaderController>() != null));
+			TheGame.StartedInLobby();
+		}
+
+		/// <summary>
+		/// Runs frames until no popup is loading or shown, for a second at most: a reset while the lobby still loads a popup's
+		/// bundle (PopupManager.OnPopupLoaded with an empty queue) breaks the bundle loader.
+		/// </summary>
+		private static void Settle()
+		{
+			TheGame.Until(() => PopupManager.GetPopupCount() == 0, 1);
+		}
+
+		/// <summary>Restarts as a new guest player whom the server sets up before its login answer.</summary>
+		private static GameServer.PlayerState NewGuest(System.Action<GameServer.PlayerState> setup = null)
+		{
+			TheGame.StartedInLobby();
+			Settle();
+			return TheGame.RestartAsNewPlayer(setup);
+		}
+
+		/// <summary>Logs out of Facebook as the settings' logout does, and restarts as a new guest.</summary>
+		private static void BackToGuest()
+		{
+			FB.LogOut();
+			Settings.SetInt(LoginMethodUtil.LOGIN_METHOD_PREF, (int)LoginMethodUtil.LoginMethod.Guest);
+			NewGuest();
+		}
+
+		[Fact]
+		public void ConnectingRestartsThroughThePreloaderLogsInTheStandInsUserAndTheServerLinksIt()
+		{
+			GameServer.PlayerState guest = NewGuest(p => p.FtueEnabled = false);
+			try
+			{
+				ConnectFromTheDashboard();
+
+				Assert.Equal((int)LoginMethodUtil.LoginMethod.Facebook, LoginMethod);
+				Assert.Equal(FB.TestUserId, AccessToken.CurrentAccessToken.UserId);
+				GameServer.ReceivedRequest login = Frames.Server.Requests.Last(r => r.Name == "facebookLogin");
+				Assert.Equal(new[] { guest.Uuid, FB.TestUserToken, FB.TestUserId }, new[] { login.Fields["uuid"], login.Fields["accessToken"], login.Fields["facebookId"] });
+				// the server links the Facebook user to a player (this guest, or the one it was linked to before) and answers with it
+				Assert.Equal(Frames.Server.Players.First(p => p.FacebookId == FB.TestUserId).Id, PlayerModel.Instance.id);
+				Assert.Equal(FB.TestUserId, PlayerModel.Instance.facebook.fbid);
+				Assert.Equal("Test User", UserFacebookModel.Instance.name);
+				Assert.Equal(new[] { "100000000000002", "100000000000003" }, FriendsModel.Instance.friendList.Select(f => f.id));
+				// the lobby shows the game friends' tokens and loads the player's picture; the connect widget is gone
+				Assert.True(TheGame.Until(() => Object.FindObjectsOfType(typeof(FriendTokenView)).Select(t => t.name).OrderBy(n => n).SequenceEqual(new[] { "Alice Example", "Bob Example" })));
+				Assert.True(TheGame.Until(() => Frames.Server.Requests.Any(r => r.Name == "content/pictures/facebook_picture.png")));
+				Assert.Null(Object.FindObjectOfType<FacebookWidget>());
+			}
+			finally
+			{
+				BackToGuest();
+			}
+		}
+
+		[Fact]
+		public void ACancelledLoginComesBackAsTheSameGuest()
+		{
+			GameServer.PlayerState guest = NewGuest(p => p.FtueEnabled = false);
+			int before = Frames.Server.Requests.Length;
+			try
+			{
+				FB.CancelNextLogin();
+				ConnectFromTheDashboard();
+
+				Assert.Equal((int)LoginMethodUtil.LoginMethod.Guest, LoginMethod);
+				Assert.False(FB.IsLoggedIn);
+				Assert.Equal(new[] { "login" }, Frames.Server.Requests.Skip(before).Select(r => r.Name).Where(n => n == "login" || n == "facebookLogin"));
+				Assert.Equal(guest.Id, PlayerModel.Instance.id);
+				Assert.Null(guest.FacebookId);
+				Assert.True(TheGame.Until(() => Object.FindObjectOfType<FacebookWidget>() != null));
+			}
+			finally
+			{
+				BackToGuest();
+			}
+		}
+
+		[Fact]
+		public void TheInvitableFriendsComeFromTheStandInAndLeaveOutThoseInvitedToday()
+		{
+			NewGuest(p => p.FtueEnabled = false);
+			var lists = new List<string[]>();
+			FacebookManager.FBDelegate<FacebookFriendDataModel[]> listed = friends => lists.Add(friends.Select(f => f.name).ToArray());
+			FacebookManager.RegisterForInvitableFriends(listed);
+			try
+			{
+				ConnectFromTheDashboard();
+
+				FacebookManager.RequestInvitableFriends();
+
+				Assert.Equal(new[] { "Carol Example", "Dave Example" }, lists.Last());
+				FacebookFriendDataModel carol = FacebookFriendsModel.Instance.invitableFriends.getFriend("AVkStandInInvitable0001");
+				Assert.Equal("Carol Example", carol.name);
+				Assert.EndsWith("/AVkStandInInvitable0001/picture?type=large", carol.pictureURL);
+
+				GiftCenter.SendInvites(new[] { carol }, true);
+				Assert.True(TheGame.Until(() => GiftingModel.Instance.invitesSentToday.RecentlyInvited("Carol Example")));
+				FacebookManager.RequestInvitableFriends();
+
+				Assert.Equal(new[] { "Dave Example" }, lists.Last());
+			}
+			finally
+			{
+				FacebookManager.UnRegisterForInvitableFriends(listed);
+				BackToGuest();
+			}
+		}
+
+		[Fact]
+		public void ABigWinShareLogsAGuestInToFacebookAndPostsToTheStandInsFeed()
+		{
+			TheGame.StartedInLobby();
+			FB.LogOut();
+			string message = string.Format("I just won {0} in MONOPOLY Slots!", StringFormatter.CoinFormat(1250000));
+			string url = ConfigModel.Instance.feedPostIconsUri + "BigWin.png";
+			try
+			{
+				// BigWinPopup.OnShareButtonClicked: a guest logs in first, and the login's callback shares (FeedPost)
+				FacebookLogin.Login((token, userId) => FacebookManager.FeedPost(message, url));
+
+				Assert.Equal(message, FB.FeedPosts.Last());
+				Assert.True(FacebookManager.HasPermission(FacebookManager.PERMISSION_PUBLISH));
+
+				// logged in: the share posts at once
+				FacebookManager.FeedPost("Second " + message, url);
+				Assert.Equal("Second " + message, FB.FeedPosts.Last());
+			}
+			finally
+			{
+				FB.LogOut();
+				Settings.SetInt(LoginMethodUtil.LOGIN_METHOD_PREF, (int)LoginMethodUtil.LoginMethod.Guest);
+			}
+		}
+	}
+}
