@@ -131,7 +131,7 @@ namespace Tests
 				Assert.Equal(new[] { "Carol Example", "Dave Example" }, lists.Last());
 				FacebookFriendDataModel carol = FacebookFriendsModel.Instance.invitableFriends.getFriend("AVkStandInInvitable0001");
 				Assert.Equal("Carol Example", carol.name);
-				Assert.EndsWith("/AVkStandInInvitable0001/picture?type=large", carol.pictureURL);
+				Assert.EndsWith("/content/AVkStandInInvitable0001/facebook_picture.png", carol.pictureURL);
 
 				GiftCenter.SendInvites(new[] { carol }, true);
 				Assert.True(TheGame.Until(() => GiftingModel.Instance.invitesSentToday.RecentlyInvited("Carol Example")));

@@ -68,17 +68,24 @@ namespace Tests
 			get { return (long)(DateTime.UtcNow - DateTime.UnixEpoch).TotalSeconds; }
 		}
 
-		private static GameServer.Gift Income(string id, long availableAt, string creativeId)
+		/// <summary>A gift id of its own (the client remembers collected gift ids across resets).</summary>
+		private static string Unique(string id)
 		{
-			return new GameServer.Gift { Id = id, Type = "income", SubType = "periodic", Name = id, Message = id + " is ready!", Amount = 2500, Interval = (int)(4 * HOUR), AvailableAt = availableAt, ExpiresAt = Now + 365 * DAY, CreativeId = creativeId };
+			return id + "_" + Guid.NewGuid().ToString("N");
 		}
 
-		/// <summary>Pauses the game as the OS does (the host's <c>pause</c>), runs a frame, and gives the notifications then scheduled.</summary>
+		private static GameServer.Gift Income(string id, long availableAt, string creativeId)
+		{
+			return new GameServer.Gift { Id = Unique(id), Type = "income", SubType = "periodic", Name = id, Message = id + " is ready!", Amount = 2500, Interval = (int)(4 * HOUR), AvailableAt = availableAt, ExpiresAt = Now + 365 * DAY, CreativeId = creativeId };
+		}
+
+		/// <summary>Pauses the game as the OS does (the host's <c>pause</c>), runs a frame, and gives the notifications it scheduled.</summary>
 		private static TeakNotification[] Pause()
 		{
+			int scheduled = TeakNotification.Scheduled.Count;
 			EngineLoop.Broadcast("OnApplicationPause", true);
 			EngineLoop.RunFrame();
-			return TeakNotification.Scheduled.ToArray();
+			return TeakNotification.Scheduled.Skip(scheduled).ToArray();
 		}
 
 		private static void Resume()
@@ -111,7 +118,7 @@ namespace Tests
 				p.Inbox.Clear();
 				p.Inbox.Add(Income("income_boardwalk", Now + HOUR, "income_ready"));
 				p.Inbox.Add(Income("income_parkplace", Now, "income_ready"));
-				p.Inbox.Add(new GameServer.Gift { Id = "gift_welcome", Name = "Welcome Gift", Message = "Welcome!", Amount = 10000, AvailableAt = Now, ExpiresAt = Now + 7 * DAY });
+				p.Inbox.Add(new GameServer.Gift { Id = Unique("gift_welcome"), Name = "Welcome Gift", Message = "Welcome!", Amount = 10000, AvailableAt = Now, ExpiresAt = Now + 7 * DAY });
 			});
 			Assert.Equal("000000000000000", Teak.AppId);
 			Assert.Equal(player.Id.ToString(), Teak.Instance.UserId);
@@ -119,15 +126,14 @@ namespace Tests
 			int questBadge = QuestModel.Instance.HasUnviewedQuest() || QuestModel.Instance.HasCompletableQuest() ? 1 : 0;
 
 			TeakNotification[] scheduled = Pause();
+			int badge = ShortcutBadger.GetBadge();
+			Resume();
 
 			Assert.Equal(new[] { "income_ready", "daily_bonus" }, scheduled.Select(n => n.CreativeId));
 			Assert.InRange(scheduled[0].DelayInSeconds, HOUR - 60, HOUR);
 			Assert.InRange(scheduled[1].DelayInSeconds, DAY - 60, DAY);
 			Assert.Equal("Your Daily Bonus is ready!", scheduled[1].DefaultMessage);
-			Assert.Equal(questBadge + 2, ShortcutBadger.GetBadge());
-
-			Resume();
-
+			Assert.Equal(questBadge + 2, badge);
 			Assert.Empty(TeakNotification.Scheduled);
 			Assert.Equal(scheduled, TeakNotification.Cancelled.Skip(TeakNotification.Cancelled.Count - 2));
 			Assert.Equal(0, ShortcutBadger.GetBadge());
@@ -143,17 +149,18 @@ namespace Tests
 				p.Inbox.Clear();
 				p.Inbox.Add(Income("income_soon", Now + 30, "income_ready"));
 				p.Inbox.Add(Income("income_plain", Now + 2 * HOUR, null));
-				p.Inbox.Add(new GameServer.Gift { Id = "gift_npc", SubType = "npc", Name = "Rich Uncle", Message = "A gift!", Amount = 1000, AvailableAt = Now + 2 * HOUR, ExpiresAt = Now + 7 * DAY, CreativeId = "npc_gift" });
-				p.Inbox.Add(new GameServer.Gift { Id = "gift_crm", Name = "News", Message = "News!", Amount = 1000, AvailableAt = Now + 2 * HOUR, ExpiresAt = Now + 7 * DAY, CreativeId = "crm_gift" });
+				p.Inbox.Add(new GameServer.Gift { Id = Unique("gift_npc"), SubType = "npc", Name = "Rich Uncle", Message = "A gift!", Amount = 1000, AvailableAt = Now + 2 * HOUR, ExpiresAt = Now + 7 * DAY, CreativeId = "npc_gift" });
+				p.Inbox.Add(new GameServer.Gift { Id = Unique("gift_crm"), Name = "News", Message = "News!", Amount = 1000, AvailableAt = Now + 2 * HOUR, ExpiresAt = Now + 7 * DAY, CreativeId = "crm_gift" });
 			});
 
-			Assert.Equal(new[] { "npc_gift", "daily_bonus" }, Pause().Select(n => n.CreativeId));
+			TeakNotification[] scheduled = Pause();
 			Resume();
+			Assert.Equal(new[] { "npc_gift", "daily_bonus" }, scheduled.Select(n => n.CreativeId));
 
 			TheGame.RaiseReset();
-			Assert.Empty(Pause());
+			TeakNotification[] whileStarting = Pause();
 			TheGame.StartedInLobby();
-			Assert.Empty(TeakNotification.Scheduled);
+			Assert.Empty(whileStarting);
 		}
 
 		[Fact]

@@ -29,7 +29,6 @@ namespace Tests
 		/// <summary>A new player in a quiet lobby (out of the FTUE, with a token, no daily bonus due), set up further by the server.</summary>
 		private static GameServer.PlayerState QuietPlayer(Action<GameServer.PlayerState> setup = null)
 		{
-			try {
 			return TheGame.RestartAsNewPlayer(p =>
 			{
 				p.FtueEnabled = false;
@@ -37,9 +36,6 @@ namespace Tests
 				p.BonusNextTime = Now + DAY;
 				setup?.Invoke(p);
 			});
-			} catch (TimeoutException) {
-				throw new Exception("PROBE tracker=" + (TheGame.PreloaderTracker == null ? "null" : TheGame.PreloaderTracker.isDone + "") + " pre=" + (Object.FindObjectOfType<CYNOVIA.Controllers.PreloaderController>() != null) + " init=" + CYNOVIA.Game.Instance.Initialized + " popups=" + PopupManager.GetPopupCount() + " | " + string.Join(" | ", LogUtil.Log.Where(l => l.Contains("red")).TakeLast(3)));
-			}
 		}
 
 		/// <summary>Waits until a popup of the type is open and has started its show animation (when a player can tap it).</summary>
@@ -79,7 +75,7 @@ namespace Tests
 		[Fact]
 		public void TwoPopupsQueuedBehindAModalShowByPriorityAndAUniqueOneAddedTwiceShowsOnce()
 		{
-			QuietPlayer();
+			GameServer.PlayerState player = QuietPlayer();
 
 			PopupManager.AddPopup("NewQuestPopupData", 0, 1, "The Bank");
 			NewQuestPopup first = Shown<NewQuestPopup>();
@@ -105,6 +101,7 @@ namespace Tests
 			Closed(third);
 			TheGame.Until(() => false, 0.5);
 
+			Assert.Equal("0", Sent("gaveFeedback", player).Single().Fields["stars"]);
 			Assert.Null(Object.FindObjectOfType<RateUsPopup>());
 			Assert.Equal(0, PopupManager.GetPopupCount());
 			Assert.False(PopupManager.IsModalShown());
@@ -171,7 +168,7 @@ namespace Tests
 				EngineLoop.Broadcast("OnApplicationFocus", true);
 				Toaster toaster = Shown<Toaster>();
 				Application.RaiseLowMemory();
-				TheGame.Until(() => false, 3);
+				TheGame.Until(() => false, 1);
 
 				Assert.Single(Object.FindObjectsOfType(typeof(Toaster)));
 				Assert.Equal("No internet connection.", toaster.GetComponentInChildren<TextMeshProUGUI>().text);
@@ -264,7 +261,7 @@ namespace Tests
 
 			ServerRefreshUtil.SendRefreshRequest("rating");
 			Assert.True(TheGame.Until(() => Sent("apiOffered", player).Length == 1));
-			Assert.Equal(2, Application.OpenedUrls.Skip(opened).Count());
+			Assert.Equal(new[] { "market://details?id=com.nordavo.monopolyslots", "market://details?id=com.nordavo.monopolyslots" }, Application.OpenedUrls.Skip(opened));
 
 			ServerRefreshUtil.SendRefreshRequest("rating");
 			TheGame.Until(() => false, 1);
@@ -284,6 +281,7 @@ namespace Tests
 				AgeGatePopup gate = Shown<AgeGatePopup>();
 				TextMeshProUGUI message = gate.transform.Find("Panel/Error").GetComponent<TextMeshProUGUI>();
 				PlayWithYear(gate, 12);
+				Assert.True(gate.GetComponent<Animator>().GetBool("bShowText"));
 				Assert.Equal("You are not old enough to play MONOPOLY Slots.", message.text);
 				Assert.False(Settings.HasKey("ageGateLocked"));
 				PlayWithYear(gate, 10);

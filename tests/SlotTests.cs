@@ -1,15 +1,21 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using CYNOVIA.AssetBundles;
+using CYNOVIA.Controllers;
 using CYNOVIA.Models;
+using CYNOVIA.PopupManagement;
 using CYNOVIA.StateMachine;
 using CYNOVIA.StateMachine.State;
 using CYNOVIA.UI;
 using CYNOVIA.UI.Lobby;
+using RENNOTIA.Foundation.Slot;
+using CYNOVIA.Utils;
 using SyneMex.Events;
 using SyneMex.LoadingManagement;
 using TMPro;
 using UnityEngine;
+using UnityEngine.UI;
 using Xunit;
 using Object = UnityEngine.Object;
 
@@ -47,7 +53,7 @@ namespace Tests
 
 		private static void Click(Component root, string path)
 		{
-			root.transform.Find(path).GetComponent<UnityEngine.UI.Button>().onClick.Invoke();
+			root.transform.Find(path).GetComponent<Button>().onClick.Invoke();
 		}
 
 		/// <summary>The popup once it shows (its animator's bShow set).</summary>
@@ -58,24 +64,36 @@ namespace Tests
 			return popup;
 		}
 
-		/// <summary>Taps the play button of the lobby's machine for the slot; its loading tracker, caught while it loads, is returned once done.</summary>
-		private static LoadingTracker EnterSlot(int slotId)
+		/// <summary>Taps the play button of the lobby's machine for the slot.</summary>
+		private static void TapPlay(int slotId)
 		{
 			SlotMachineView machine = Object.FindObjectsOfType(typeof(SlotMachineView)).Cast<SlotMachineView>().Single(m => m.SlotId == slotId);
-			machine.transform.Find("PlayButton").GetComponent<UnityEngine.UI.Button>().onClick.Invoke();
+			machine.transform.Find("PlayButton").GetComponent<Button>().onClick.Invoke();
+		}
+
+		private static void EnterSlot(int slotId)
+		{
+			TapPlay(slotId);
+			Loaded();
+		}
+
+		/// <summary>Runs frames until the slot's loading tracker, caught while it loads, is done and the loading screen gone.</summary>
+		private static void Loaded()
+		{
 			LoadingTracker tracker = null;
 			Assert.True(TheGame.Until(() => (tracker = tracker ?? LoadingManager.GetTracker(SlotGameState.SLOT_GAME_STATE_LOADER_ID)) != null && tracker.isDone));
-			Assert.True(TheGame.Until(() => Object.FindObjectOfType<CYNOVIA.Controllers.LoadingController>() == null));
-			return tracker;
+			Assert.True(TheGame.Until(() => Object.FindObjectOfType<LoadingController>() == null));
 		}
 
 		[Fact]
 		public void EnteringASlotFromTheLobbyLoadsItsSpinChangesTheDashboardAndHomeReturnsToTheLobby()
 		{
-			TheGame.StartedInLobby();
 			GameServer.PlayerState player = SlotPlayer();
 
-			EnterSlot(1);
+			TapPlay(1);
+			Assert.True(TheGame.Until(() => Object.FindObjectOfType<LoadingController>() is LoadingController screen
+				&& Text(screen, "SlotIcon/FeatureText") == "Free Spins" && screen.transform.Find("SlotIcon").gameObject.activeSelf));
+			Loaded();
 			Assert.Equal(States.SlotGameState, SceneStateMachine.GetCurrentState());
 			GameServer.ReceivedRequest gameLoad = Frames.Server.Requests.Last(r => r.Name == "gameLoad");
 			Assert.Equal(player.Id.ToString(), gameLoad.Fields["playerId"]);
@@ -84,7 +102,8 @@ namespace Tests
 			{
 				Assert.Contains(Frames.Server.Requests, r => r.Name.StartsWith(bundle));
 			}
-			Assert.NotNull(Object.FindObjectOfType<RENNOTIA.Foundation.Slot.SGSlotGame>().Machine);
+			Assert.True(AssetBundleManager.HasClientAssetBundle("scenes_slotgame") && AssetBundleManager.HasClientAssetBundle("levelup"));
+			Assert.Equal("MonopolyClassic(Clone)", Object.FindObjectOfType<SGSlotGameInterface>().name);
 			Assert.Equal("100,000", Text("Dashboard/Currencies/Coins"));
 
 			Frames.Server.Change(player.Id, p => p.NextWins.Enqueue(500));
@@ -93,7 +112,7 @@ namespace Tests
 			Assert.Equal("100", Frames.Server.Requests.Last(r => r.Name == "spin").Fields["bet"]);
 
 			Assert.True(Host.GameHost.Click("HomeButton"));
-			Assert.True(TheGame.Until(() => TheGame.InLobby && Object.FindObjectOfType<CYNOVIA.Controllers.LoadingController>() == null));
+			Assert.True(TheGame.Until(() => TheGame.InLobby && Object.FindObjectOfType<LoadingController>() == null));
 		}
 
 		[Fact]
@@ -123,22 +142,71 @@ namespace Tests
 			Assert.Equal("3", Text("Dashboard/LevelBar/Level"));
 
 			EventManager.TriggerEvent("requestCashOut");
-			Assert.True(TheGame.Until(() => TheGame.InLobby && Object.FindObjectOfType<CYNOVIA.Controllers.LoadingController>() == null));
+			Assert.True(TheGame.Until(() => TheGame.InLobby && Object.FindObjectOfType<LoadingController>() == null));
 		}
 
 		[Fact]
-		public void ALockedSlotDoesNotLoadButPlaysLockedAndShowsTheLockedSlotTutorialForAWhile()
+		public void PlayNowOnALevelUpThatUnlockedASlotEntersThatSlot()
 		{
-			GameServer.PlayerState player = SlotPlayer();
-			SlotMachineView machine = Object.FindObjectsOfType(typeof(SlotMachineView)).Cast<SlotMachineView>().Single(m => m.SlotId == 3);
+			GameServer.PlayerState player = SlotPlayer(p => p.Xp = 950);
+			EnterSlot(1);
 
-			machine.transform.Find("PlayButton").GetComponent<UnityEngine.UI.Button>().onClick.Invoke();
+			Assert.True(Host.GameHost.Click("Spin"));
+			LevelUpPopup popup = Shown<LevelUpPopup>();
+			Assert.True(popup.GetComponent<Animator>().GetBool("bNewSlot"));
+			Assert.Equal("RichUncle_icon", popup.transform.Find("Panel/NewSlot").GetComponent<Image>().sprite.name);
+			Click(popup, "Panel/PlayNow");
+			Assert.True(TheGame.Until(() => Frames.Server.Requests.Any(r => r.Name == "gameLoad" && r.Fields["playerId"] == player.Id.ToString() && r.Fields["slotId"] == "2")));
+			Assert.True(TheGame.Until(() => SceneStateMachine.GetCurrentState() == States.SlotGameState && LoadingManager.GetTracker(SlotGameState.SLOT_GAME_STATE_LOADER_ID) == null
+				&& Object.FindObjectOfType<SGSlotGameInterface>()?.name == "RichUncle(Clone)"));
+
+			Assert.True(Host.GameHost.Click("HomeButton"));
+			Assert.True(TheGame.Until(() => TheGame.InLobby && Object.FindObjectOfType<LoadingController>() == null));
+		}
+
+		[Fact]
+		public void AGameLoadTheServerRefusesShowsTheErrorDialogAndTheSlotDoesNotLaunch()
+		{
+			SlotPlayer();
+			Frames.Server.ErrorAnswers["gameLoad"] = "slot closed";
+			try
+			{
+				TapPlay(1);
+				Assert.True(TheGame.Until(() => Object.FindObjectOfType<GenericPopup>() != null));
+				Assert.Contains(LogUtil.Log, line => line.Contains("slot closed"));
+				Assert.False(LoadingManager.GetTracker(SlotGameState.SLOT_GAME_STATE_LOADER_ID).isDone);
+				Assert.Null(Object.FindObjectOfType<SGSlotGame>());
+			}
+			finally
+			{
+				Frames.Server.ErrorAnswers.Remove("gameLoad");
+			}
+			TheGame.Restart();
+		}
+
+		[Fact]
+		public void ALockedSlotDoesNotLoadButPlaysLockedAndShowsTheLockedSlotTutorialUnlessItIsInPreview()
+		{
+			double now = (DateTime.UtcNow - DateTime.UnixEpoch).TotalSeconds;
+			GameServer.PlayerState player = SlotPlayer(p =>
+			{
+				p.MinPreviewLevel = 1;
+				p.SlotPreviews[2] = new[] { now - 200, now - 100, now + 3 * 86400 };
+			});
+
+			TapPlay(3);
 			Assert.Contains(EngineLoop.AllObjects.SelectMany(go => go.GetComponents<AudioSource>()), s => s.isPlaying && s.clip.name == "locked");
 			GenericTutorialPopup popup = Shown<GenericTutorialPopup>();
 			Assert.True(TheGame.Until(() => Text(popup, "Panel/Text") == "This slot unlocks at level 4."));
 			Assert.True(TheGame.Until(() => Object.FindObjectOfType<GenericTutorialPopup>() == null, 10));
 			Assert.Equal(States.LobbyState, SceneStateMachine.GetCurrentState());
 			Assert.DoesNotContain(Frames.Server.Requests, r => r.Name == "gameLoad" && r.Fields["playerId"] == player.Id.ToString());
+
+			EnterSlot(2);
+			Assert.Equal("2", Frames.Server.Requests.Last(r => r.Name == "gameLoad" && r.Fields["playerId"] == player.Id.ToString()).Fields["slotId"]);
+			Assert.Equal(States.SlotGameState, SceneStateMachine.GetCurrentState());
+			Assert.True(Host.GameHost.Click("HomeButton"));
+			Assert.True(TheGame.Until(() => TheGame.InLobby && Object.FindObjectOfType<LoadingController>() == null));
 		}
 
 		[Fact]
@@ -153,7 +221,7 @@ namespace Tests
 			EnterSlot(1);
 			var shown = new List<string>();
 			Action<object[]> onShown = args => shown.Add((string)args[0]);
-			EventManager.StartListening(CYNOVIA.PopupManagement.PopupManager.INITIALIZE_POPUP_EVENT, onShown);
+			EventManager.StartListening(PopupManager.INITIALIZE_POPUP_EVENT, onShown);
 
 			Assert.True(Host.GameHost.Click("Spin"));
 			BigWinPopup bigWin = Shown<BigWinPopup>();
@@ -165,12 +233,12 @@ namespace Tests
 			MaxLevelPopup maxLevel = Shown<MaxLevelPopup>();
 			Assert.Equal("100", Text(maxLevel, "Panel/Level"));
 			Click(maxLevel, "Panel/Close");
-			Assert.True(TheGame.Until(() => CYNOVIA.PopupManagement.PopupManager.GetPopupCount() == 0 && !CYNOVIA.PopupManagement.PopupManager.IsModalShown()));
-			EventManager.StopListening(CYNOVIA.PopupManagement.PopupManager.INITIALIZE_POPUP_EVENT, onShown);
+			Assert.True(TheGame.Until(() => PopupManager.GetPopupCount() == 0 && !PopupManager.IsModalShown()));
+			EventManager.StopListening(PopupManager.INITIALIZE_POPUP_EVENT, onShown);
 			Assert.Equal(new[] { "BigWinPopupData", "LevelUpPopupData", "MaxLevelPopupData" }, shown);
 
 			Assert.True(Host.GameHost.Click("HomeButton"));
-			Assert.True(TheGame.Until(() => TheGame.InLobby && Object.FindObjectOfType<CYNOVIA.Controllers.LoadingController>() == null));
+			Assert.True(TheGame.Until(() => TheGame.InLobby && Object.FindObjectOfType<LoadingController>() == null));
 		}
 	}
 }

@@ -1,7 +1,7 @@
 // Stand-in for Unity's UnityEngine.Animator (engine stand-in; Unity cannot run here).
 // It keeps its parameters. Its controller is content: the entries of _events name, for a parameter set (a trigger, or a bool
 // or number set to a value), the methods that Unity's animation clips would call on the GameObject ("anim method"s);
-// the stand-in calls them, in order, on a later frame.
+// the stand-in calls them, in order, in its LateUpdate (after the behaviours' Update, where Unity fires animation events). The entries of _defaults give the controller's starting values that are not false/0.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -26,6 +26,10 @@ namespace UnityEngine
 	{
 		[SerializeField]
 		private List<AnimatorEventEntry> _events = new List<AnimatorEventEntry>();
+
+		/// <summary>The controller's starting values that are not false/0 (entries with a parameter and a value; no methods).</summary>
+		[SerializeField]
+		private List<AnimatorEventEntry> _defaults = new List<AnimatorEventEntry>();
 
 		private readonly Dictionary<string, object> _parameters = new Dictionary<string, object>();
 		private readonly HashSet<string> _triggers = new HashSet<string>();
@@ -88,7 +92,8 @@ namespace UnityEngine
 			{
 				return;
 			}
-			if (old == null && (Equals(value, false) || Equals(value, 0) || Equals(value, 0f)))
+			AnimatorEventEntry initial = old == null ? _defaults.Find(d => d.parameter == name) : null;
+			if (old == null && (initial != null ? string.Equals(initial.value, text, StringComparison.OrdinalIgnoreCase) : Equals(value, false) || Equals(value, 0) || Equals(value, 0f)))
 			{
 				_parameters[name] = value;
 				return;
@@ -99,7 +104,6 @@ namespace UnityEngine
 
 		private void Raise(string name, string text)
 		{
-			bool wasIdle = _pending.Count == 0;
 			foreach (AnimatorEventEntry entry in _events.Where(e => e.parameter == name && (string.IsNullOrEmpty(e.value) || string.Equals(e.value, text, StringComparison.OrdinalIgnoreCase))))
 			{
 				foreach (string method in entry.methods ?? new string[0])
@@ -107,24 +111,11 @@ namespace UnityEngine
 					_pending.Add(new KeyValuePair<string, string>(name, method));
 				}
 			}
-			if (wasIdle && _pending.Count > 0)
-			{
-				EngineLoop.AddFrameCallback(CallPending);
-			}
 		}
 
-		/// <summary>Calls the pending methods once the animator is alive and playing; answers true when nothing is left.</summary>
-		private bool CallPending()
+		/// <summary>The animation update of a playing animator (after the behaviours' Update): the pending methods are called.</summary>
+		private void LateUpdate()
 		{
-			if (_destroyed || gameObject == null)
-			{
-				_pending.Clear();
-				return true;
-			}
-			if (!isActiveAndEnabled)
-			{
-				return _pending.Count == 0;
-			}
 			List<KeyValuePair<string, string>> calls = _pending.ToList();
 			_pending.Clear();
 			foreach (KeyValuePair<string, string> call in calls)
@@ -135,7 +126,6 @@ namespace UnityEngine
 					gameObject.SendMessage(call.Value, null, SendMessageOptions.DontRequireReceiver);
 				}
 			}
-			return true;
 		}
 	}
 }

@@ -190,7 +190,8 @@ namespace UnityEngine
 				candidates = found.ToArray();
 				_methods[(type, methodName)] = candidates;
 			}
-			MethodInfo method = candidates.FirstOrDefault(m => m.GetParameters().Length == args.Length)
+			MethodInfo method = candidates.FirstOrDefault(m => Accepts(m.GetParameters(), args))
+				?? candidates.FirstOrDefault(m => m.GetParameters().Length == args.Length)
 				?? candidates.FirstOrDefault(m => m.GetParameters().Length == 0);
 			if (method == null)
 			{
@@ -210,6 +211,13 @@ namespace UnityEngine
 				Debug.LogException(e.InnerException);
 			}
 			return true;
+		}
+
+		/// <summary>Whether the arguments fit the parameters by type (an overload is chosen by its argument's type).</summary>
+		private static bool Accepts(ParameterInfo[] parameters, object[] args)
+		{
+			return parameters.Length == args.Length
+				&& parameters.Select((p, i) => args[i] == null ? !p.ParameterType.IsValueType : p.ParameterType.IsInstanceOfType(args[i])).All(fits => fits);
 		}
 
 		internal static void ScheduleDestroy(Object obj, float delay)

@@ -46,8 +46,11 @@ namespace UnityEngine.Events
 			MethodInfo method = null;
 			for (Type t = receiver.GetType(); t != null && method == null; t = t.BaseType)
 			{
+				// an argument picks the overload that takes it (Unity stores the argument's type with the call)
 				method = t.GetMethods(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly)
-					.FirstOrDefault(m => m.Name == methodName && m.GetParameters().Length <= 1);
+					.Where(m => m.Name == methodName && m.GetParameters().Length <= 1)
+					.OrderBy(m => string.IsNullOrEmpty(argument) || (m.GetParameters().Length == 1 && TakesArgument(m.GetParameters()[0].ParameterType)) ? 0 : 1)
+					.FirstOrDefault();
 			}
 			if (method == null)
 			{
@@ -75,6 +78,11 @@ namespace UnityEngine.Events
 				value = type.IsEnum ? Enum.Parse(type, argument) : Convert.ChangeType(argument, type, System.Globalization.CultureInfo.InvariantCulture);
 			}
 			EngineLoop.SendMessage(receiver, methodName, value);
+		}
+
+		private static bool TakesArgument(Type type)
+		{
+			return type.IsPrimitive || type.IsEnum || type == typeof(string);
 		}
 	}
 

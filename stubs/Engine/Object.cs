@@ -328,7 +328,8 @@ namespace UnityEngine
 				}
 				return copy;
 			}
-			if (value.GetType().IsValueType)
+			// a project's [Serializable] struct is copied field by field too (its references remapped), as Unity does
+			if (value.GetType().IsValueType && (value.GetType().Namespace == "UnityEngine" || !value.GetType().IsSerializable))
 			{
 				return value;
 			}

@@ -238,13 +238,30 @@ namespace UnityEngine.UI
 
 	public class InputField : Selectable
 	{
+		[Serializable]
+		public class OnChangeEvent : UnityEvent<string>
+		{
+		}
+
 		[SerializeField]
 		private string _text = string.Empty;
+		[SerializeField]
+		private OnChangeEvent _onValueChanged = new OnChangeEvent();
 
+		/// <summary>The text; a change (a player's typing) runs the value-change handlers the prefab wires.</summary>
 		public string text
 		{
 			get { return _text; }
-			set { _text = value ?? string.Empty; }
+			set
+			{
+				value = value ?? string.Empty;
+				if (_text == value)
+				{
+					return;
+				}
+				_text = value;
+				_onValueChanged.Invoke(value);
+			}
 		}
 	}
 

@@ -62,6 +62,8 @@ namespace GameServer
 		/// <summary>The game list's <c>minPreviewLevel</c>, and a slot's preview times (coming-soon start, preview start, preview end; server seconds).</summary>
 		public int MinPreviewLevel;
 		public Dictionary<int, double[]> SlotPreviews = new Dictionary<int, double[]>();
+		/// <summary>The starter pack's and the hot offer's end (server seconds); the store is offered while its end is to come.</summary>
+		public double StarterPackEnd, HotOfferEnd;
 	}
 
 	public partial class Server
@@ -73,8 +75,8 @@ namespace GameServer
 		private static readonly (int id, string name, string asset, int cost)[] TokenList = { (1, "Top Hat", "token_tophat", 0), (2, "Race Car", "token_racecar", 0), (3, "Scottie Dog", "token_scottie", 0), (4, "Battleship", "token_battleship", 0), (5, "Cat", "token_cat", 50) };
 		private static readonly (string id, string title, string type, int goal, int slotId, int bucks)[] ChallengePool =
 		{
-			("task_spin_10", "Spin # times", "spins", 10, 0, 2), ("task_win_5", "Win # times", "wins", 5, 0, 2), ("task_bet_20000", "Bet # coins", "coins_bet", 20000, 0, 3),
-			("task_won_10000", "Win # coins", "coins_won", 10000, 0, 3), ("task_spin_25_slot1", "Spin # times here", "spins", 25, 1, 4), ("task_win_10", "Win # times", "wins", 10, 0, 4),
+			("task_spin_10", "Spin # times", "spins", 10, 1, 2), ("task_win_5", "Win # times", "wins", 5, 1, 2), ("task_bet_20000", "Bet # coins", "coins_bet", 20000, 1, 3),
+			("task_won_10000", "Win # coins", "coins_won", 10000, 1, 3), ("task_spin_25_slot1", "Spin # times here", "spins", 25, 1, 4), ("task_win_10", "Win # times", "wins", 10, 1, 4),
 		};
 		private static readonly (string id, string block, string name, int cost, long coins)[] Quests =
 		{
@@ -83,10 +85,12 @@ namespace GameServer
 		};
 		private static readonly (string name, int trophies, string reward, int amount)[] Tiers = { ("Bronze", 3, "CHIPS", 25000), ("Silver", 10, "CHIPS", 100000), ("Gold", 25, "MONOPOLY_BUCKS", 10) };
 		private static readonly (string name, int trophies)[] Rivals = { ("Rich Uncle", 12), ("Banker Bob", 8), ("Lucky Lou", 3) };
-		private static readonly (string id, string type, string theme, (string product, double cost, long coins)[] items)[] Stores =
+		private static readonly (string id, string type, string theme, string title, (string product, double cost, long coins, int bucks)[] items)[] Stores =
 		{
-			("store_buy_coins", "buy_coins", "SixItemPopupData", new[] { ("coins_199", 1.99, 40000L), ("coins_499", 4.99, 110000L), ("coins_999", 9.99, 250000L), ("coins_1999", 19.99, 550000L), ("coins_4999", 49.99, 1500000L), ("coins_9999", 99.99, 3500000L) }),
-			("store_out_of_coins", "out_of_coins", "ThreeItemPopupData", new[] { ("coins_499", 4.99, 110000L), ("coins_999", 9.99, 250000L), ("coins_1999", 19.99, 550000L) }),
+			("store_buy_coins", "buy_coins", "SixItemPopupData", "Coin Store", new[] { ("coins_199", 1.99, 40000L, 0), ("coins_499", 4.99, 110000L, 0), ("coins_999", 9.99, 250000L, 0), ("coins_1999", 19.99, 550000L, 0), ("coins_4999", 49.99, 1500000L, 0), ("coins_9999", 99.99, 3500000L, 0) }),
+			("store_out_of_coins", "out_of_coins", "ThreeItemPopupData", "Out of Coins", new[] { ("coins_499", 4.99, 110000L, 0), ("coins_999", 9.99, 250000L, 0), ("coins_1999", 19.99, 550000L, 0) }),
+			("store_starter_pack", "starter_pack", "StarterPackPopupData", "Starter Pack", new[] { ("starter_pack_499", 4.99, 500000L, 25) }),
+			("store_hot_offer", "hot_offer", "OneItemPopupData", "Hot Offer", new[] { ("hot_offer_299", 2.99, 300000L, 0) }),
 		};
 		private const string PRODUCT_PREFIX = "com.nordavo.monopolyslots.";
 		private static readonly (string id, string name, int playerId, int level, int token)[] FacebookFriends = { ("100000000000002", "Alice Example", 2001, 2, 2), ("100000000000003", "Bob Example", 2002, 3, 3) };
@@ -111,11 +115,13 @@ namespace GameServer
 		public string[] AgeGateCountries { get; set; } = new string[0];
 		public int AgeGateMinAge { get; set; } = 13;
 
-		/// <summary>Ends the Tycoon season now (the next <c>tycoon_mode</c> refresh starts a new one and pays the old).</summary>
-		public void EndSeason()
+		/// <summary>Ends the Tycoon season now, or in the seconds given (then the next request starts a new one; a player of the old one
+		/// is paid at the next <c>tycoon_mode</c> refresh, or at login).</summary>
+		public void EndSeason(double inSeconds = -1)
 		{
+			DateTime end = DateTime.UtcNow.AddSeconds(inSeconds);
 			lock (_lock)
-				_seasonEnd = DateTime.UtcNow.AddSeconds(-1);
+				_seasonEnd = end.AddTicks(-(end.Ticks % TimeSpan.TicksPerSecond));
 		}
 
 		private PlayerState FindPlayer(int id)
@@ -217,14 +223,20 @@ namespace GameServer
 		{
 			p.Sessions++;
 			p.LoginDate = Date(DateTime.UtcNow);
-			var models = new List<JObject> { PlayerModel(p), Model("BundleMapperModel", new { bundleMap = new object[0] }), GameListModel(p), TokenListModel(), StoreListModel(), ProductListModel(),
+			// a player back after their Tycoon season ended is paid now, and told by the season's end promo when they had trophies
+			JObject seasonEnd = p.SeasonId != _seasonId && p.Trophies > 0 ? TycoonRefresh(p).Last() : null;
+			p.SeasonId = _seasonId;
+			var popups = seasonEnd == null ? p.Popups : p.Popups.Append(JObject.FromObject(new { id = "season_end_" + _seasonId, type = "tycoonSeasonEnd", category = "tycoonSeasonEnd", availableTime = 0, triggers = new[] { new { type = "enter_game", priority = 0 } } })).ToList();
+			var models = new List<JObject> { PlayerModel(p), Model("BundleMapperModel", new { bundleMap = new object[0] }), GameListModel(p), TokenListModel(), StoreListModel(p), ProductListModel(),
 				DailyBonusModel(p), MailboxModel(p), GiftingModel(p), FlagsModel(p), Model("FtueModel", new { enabled = p.FtueEnabled, tasksLevel = 2 }),
 				QuestModel(p), QuestListModel(), TaskListModel(p), ChallengeInfoModel(p), ChallengeModel(p), TycoonModel(p),
-				Model("PopupManagerModel", new { popups = p.Popups, eventLimits = new[] { new { type = "enter_game", viewLimit = 2 }, new { type = "returnToLobby", viewLimit = 2 } } }), Model("WidgetModel", new { widgets = p.Widgets.Select(w => new { id = w }) }),
+				Model("PopupManagerModel", new { popups = popups, eventLimits = new[] { new { type = "enter_game", viewLimit = 2 }, new { type = "returnToLobby", viewLimit = 2 } } }), Model("WidgetModel", new { widgets = p.Widgets.Select(w => new { id = w }) }),
 				Model("ABTestModel", new { autoPopOOCLogic = new { enabled = false }, customerServiceFlow = new { helpDesk = p.HelpDesk }, disableFacebookConnect = new { enabled = false }, friendImageLoader = new { enabled = true, delay = 0.1, maxRequests = 200 } }),
 				Model("AgeGateModel", new { minAge = AgeGateMinAge, countryCodes = AgeGateCountries }), StatsAttributesModel(p), Model("PeriodicCoinBonusModel", new { active = false }) };
 			if (p.FacebookId != null)
 				models.AddRange(FacebookModels());
+			if (seasonEnd != null)
+				models.Add(seasonEnd);
 			return models;
 		}
 
@@ -273,14 +285,14 @@ namespace GameServer
 					case "has_seen_flags": models.Add(FlagsModel(p)); break;
 					case "periodic_coin_bonus": models.Add(Model("PeriodicCoinBonusModel", new { active = false })); break;
 					case "quest": models.Add(QuestModel(p)); models.Add(QuestListModel()); break;
-					case "shop": models.Add(StoreListModel()); models.Add(ProductListModel()); break;
+					case "shop": models.Add(StoreListModel(p)); models.Add(ProductListModel()); break;
 					case "task": models.Add(TaskListModel(p)); models.Add(ChallengeInfoModel(p)); models.Add(ChallengeModel(p)); break;
 					case "tycoon_mode": models.AddRange(TycoonRefresh(p)); break;
 					case "rating": models.Add(Model("RatingModel", new { rateUsPopupUp = false, showFeedback = p.Spins >= 50 && !p.RatingGiven, callOSRate = p.OfferOSRate, possibleReward = new[] { Possible("CHIPS", 5000) } })); break;
 					default: throw new BadRequestException("unknown refresh kind " + kind);
 				}
 			}
-			return models.GroupBy(m => (string)m["$type"]).Select(g => g.First()).ToList();
+			return models.GroupBy(m => (string)m["$type"]).Select(g => g.Last()).ToList();
 		}
 
 		#endregion
@@ -329,28 +341,40 @@ namespace GameServer
 			return p.SlotPreviews.TryGetValue(slotId, out double[] times) ? times[index] : 0;
 		}
 
+		/// <summary>A locked slot is playable from its preview start to its preview end, for a player at the game list's minPreviewLevel.</summary>
+		private static bool InPreview(PlayerState p, int slotId)
+		{
+			return p.Level >= p.MinPreviewLevel && Preview(p, slotId, 0) > 0 && Preview(p, slotId, 1) <= Now && Now <= Preview(p, slotId, 2);
+		}
+
 		private static JObject TokenListModel()
 		{
 			return Model("TokenListModel", new { tokenList = TokenList.Select(t => new { id = t.id, type = t.cost > 0 ? 1 : 0, name = t.name, asset = t.asset, cost = t.cost, packageId = 0 }) });
 		}
 
-		private static JObject StoreListModel()
+		/// <summary>The player's stores: the coin stores (for a week), the starter pack and the hot offer until their ends, with their timers shown.</summary>
+		private static JObject StoreListModel(PlayerState p)
 		{
 			return Model("StoreListModel", new
 			{
-				stores = Stores.Select(s => new
+				stores = Stores.Where(s => StoreEnd(p, s.type) > Now).Select(s => new
 				{
-					id = s.id, type = s.type, durationEnd = Now + 7 * DAY, shopThemeId = 1, shopLogicId = "standard", shopEventId = string.Empty, roll = 0, fromFreshRoll = false, shopEvent = false,
-					shopTheme = new { asset = s.theme, title = "Coin Store", showTimer = false },
+					id = s.id, type = s.type, durationEnd = StoreEnd(p, s.type), shopThemeId = 1, shopLogicId = "standard", shopEventId = string.Empty, roll = 0, fromFreshRoll = false, shopEvent = false,
+					shopTheme = new { asset = s.theme, title = s.title, showTimer = s.type == "starter_pack" || s.type == "hot_offer" },
 					items = s.items.Select((item, i) => new
 					{
 						id = s.id + "_" + i, multiplier = 1f, multiplierText = string.Empty, iconName = "coins_" + (i + 1), cost = item.cost, visualEffect = new string[0],
 						platformSpecificIdentifier = PRODUCT_PREFIX + item.product, offerId = s.id + "_offer_" + i, percentBonus = string.Empty, starterPackItemWas = 0f, oneItemPriceWas = 0f,
-						displayPossibilities = new[] { new { internalName = "CHIPS", min = item.coins, ids = new int[0], asset = string.Empty, bundle = string.Empty } },
+						displayPossibilities = new[] { ("CHIPS", item.coins), ("MONOPOLY_BUCKS", (long)item.bucks) }.Where(r => r.Item2 > 0).Select(r => new { internalName = r.Item1, min = r.Item2, ids = new int[0], asset = string.Empty, bundle = string.Empty }),
 						strikeThroughPossibilities = new object[0],
 					}),
 				}),
 			});
+		}
+
+		private static double StoreEnd(PlayerState p, string type)
+		{
+			return type == "starter_pack" ? p.StarterPackEnd : type == "hot_offer" ? p.HotOfferEnd : Now + 7 * DAY;
 		}
 
 		private static JObject ProductListModel()
@@ -375,7 +399,7 @@ namespace GameServer
 			{
 				inbox = p.Inbox.Where(g => g.ExpiresAt > Now).Select(g => new
 				{
-					id = g.Id, vendorId = string.Empty, creativeId = g.CreativeId, type = g.Type, subType = g.SubType, bundle = string.Empty, asset = string.Empty, message = g.Message, defaultMessage = g.Message,
+					id = g.Id, vendorId = string.Empty, creativeId = g.CreativeId, type = g.Type, subType = g.SubType, bundle = "giftcenter", asset = g.Type + "_" + g.SubType, message = g.Message, defaultMessage = g.Message,
 					unavailableMessage = "Not ready yet", senderFacebookId = g.Sender, availableTimestamp = g.AvailableAt, expirationTimestamp = g.ExpiresAt, name = g.Name, periodInterval = g.Interval,
 					recentlyCollected = false, possibleRewards = new[] { Possible(g.Reward, g.Amount) },
 				}),
@@ -464,7 +488,7 @@ namespace GameServer
 		private List<(int id, string name, int token, int trophies, long xp)> Ranking(PlayerState only)
 		{
 			return Rivals.Select((r, i) => (id: 900001 + i, name: r.name, token: 1 + i, trophies: r.trophies, xp: 0L))
-				.Concat(_players.Where(p => only == null ? p.SeasonId == _seasonId && p.Level >= TYCOON_UNLOCK : p == only).Select(p => (id: p.Id, name: p.FirstName, token: p.ActiveTokenId, trophies: p.Trophies, xp: p.TycoonXp)))
+				.Concat(_players.Where(p => (only == null ? p.SeasonId == _seasonId && p.Level >= TYCOON_UNLOCK : p == only) && p.Trophies > 0).Select(p => (id: p.Id, name: p.FirstName, token: p.ActiveTokenId, trophies: p.Trophies, xp: p.TycoonXp)))
 				.OrderByDescending(r => r.trophies).ThenByDescending(r => r.xp).Take(50).ToList();
 		}
 
@@ -505,7 +529,7 @@ namespace GameServer
 
 		private List<JObject> MailboxClaim(PlayerState p, string[] ids)
 		{
-			var rewards = new List<object>();
+			var rewards = new List<Gift>();
 			foreach (Gift gift in p.Inbox.Where(g => ids.Contains(g.Id)).ToList())
 			{
 				bool playerGift = gift.Type == "gift" && gift.SubType == "gift";
@@ -515,7 +539,7 @@ namespace GameServer
 					p.Credits += gift.Amount;
 				else
 					p.Bucks += (int)gift.Amount;
-				rewards.Add(Reward(gift.Reward, gift.Amount));
+				rewards.Add(gift);
 				if (gift.Type == "income")
 					gift.AvailableAt = (long)Now + gift.Interval;
 				else
@@ -523,7 +547,7 @@ namespace GameServer
 				if (playerGift)
 					p.GiftsAcceptedToday++;
 			}
-			return new List<JObject> { Model("RewardsOpenedModel", new { rewards = rewards }), PlayerModel(p), MailboxModel(p), GiftingModel(p) };
+			return new List<JObject> { Model("RewardsOpenedModel", new { rewards = rewards.GroupBy(g => g.Reward).Select(r => Reward(r.Key, r.Sum(g => g.Amount))) }), PlayerModel(p), MailboxModel(p) };
 		}
 
 		private List<JObject> GiftSend(PlayerState p, string[] recipients)
@@ -554,7 +578,7 @@ namespace GameServer
 			var slot = Slots.FirstOrDefault(s => s.id == slotId);
 			if (slot.id == 0)
 				throw new BadRequestException("unknown slot " + slotId);
-			if (p.Level < slot.level)
+			if (p.Level < slot.level && !InPreview(p, slotId))
 				throw new BadRequestException("slot " + slotId + " is locked");
 			p.LastSlotId = slotId;
 			long[] bets = BetsPerLine(p.Level);
@@ -664,11 +688,15 @@ namespace GameServer
 			p.BuildingStates[q.block] = (p.BuildingStates.TryGetValue(q.block, out int state) ? state : 0) + 1;
 			p.QuestIndex++;
 			p.QuestViewed = false;
+			// the lobby of the quest's world, a pan to its block, a word from the NPC, a cut back to the block, its upgrade, the reward
 			var sequence = new object[]
 			{
+				new { type = "goToLobby", worldId = 1 },
+				new { type = "goToBlock", asset = q.block, worldId = 1 },
 				new { type = "npcDialog", messageText = "Great work! " + q.name + " is open for business.", image = "npc_mrmonopoly", imagePosition = "left", worldId = 1 },
+				new { type = "cutToBlock", asset = q.block, worldId = 1 },
 				new { type = "buildingUpgrade", asset = q.block, skipPan = false, worldId = 1 },
-				new { type = "questReward", eRewards = new[] { Reward("CHIPS", q.coins) }, worldId = 1 },
+				new { type = "questReward", eRewards = new[] { new { id = RewardId("CHIPS"), quantity = q.coins, type = "standard", internalName = "CHIPS" } }, worldId = 1 },
 			};
 			return new List<JObject> { PlayerModel(p), QuestModel(p), Model("QuestCompleteModel", new { dialogEventSequence = sequence }) };
 		}
@@ -697,9 +725,11 @@ namespace GameServer
 			if (!p.Transactions.Add(transactionId))
 				throw new BadRequestException("transaction " + transactionId + " was already used");
 			p.Credits += item.coins;
+			p.Bucks += item.bucks;
 			p.Purchases++;
 			p.LastPurchaseDate = Date(DateTime.UtcNow);
-			return new List<JObject> { PlayerModel(p), Model("PurchaseRewardModel", new { status = 2, platformSpecificId = productId, costPennies = (long)Math.Round(item.cost * 100), transactionId = transactionId, rewards = new[] { Reward("CHIPS", item.coins) } }) };
+			var rewards = item.bucks > 0 ? new[] { Reward("CHIPS", item.coins), Reward("MONOPOLY_BUCKS", item.bucks) } : new[] { Reward("CHIPS", item.coins) };
+			return new List<JObject> { PlayerModel(p), Model("PurchaseRewardModel", new { status = 2, platformSpecificId = productId, costPennies = (long)Math.Round(item.cost * 100), transactionId = transactionId, rewards = rewards }) };
 		}
 
 		private List<JObject> GaveFeedback(PlayerState p, int stars)
@@ -740,9 +770,9 @@ namespace GameServer
 			if (p.SeasonId != _seasonId)
 			{
 				int tier = TierIndex(p.Trophies);
-				var tierRewards = tier >= 0 ? new[] { Reward(Tiers[tier].reward, Tiers[tier].amount) } : new object[0];
+				var tierRewards = tier >= 0 ? new[] { SeasonReward(Tiers[tier].reward, Tiers[tier].amount) } : new object[0];
 				int place = Ranking(p).FindIndex(r => r.id == p.Id);
-				var boardRewards = place >= 0 && place < 3 ? new[] { Reward("CHIPS", new[] { 500000, 250000, 100000 }[place]) } : new object[0];
+				var boardRewards = place >= 0 && place < 3 ? new[] { SeasonReward("CHIPS", new[] { 500000, 250000, 100000 }[place]) } : new object[0];
 				if (tier >= 0)
 				{
 					if (Tiers[tier].reward == "CHIPS")
@@ -752,7 +782,7 @@ namespace GameServer
 				}
 				if (place >= 0 && place < 3)
 					p.Credits += new[] { 500000, 250000, 100000 }[place];
-				models.Add(Model("TycoonModeSeasonRewardModel", new { trophyCount = p.Trophies, currentTier = tier >= 0 ? Tier(Tiers[tier]) : null, tierERewards = tierRewards, leaderboardRewards = boardRewards, topPlayers = TopPlayers(p) }));
+				models.Add(Model("TycoonModeSeasonRewardModel", new { trophyCount = p.Trophies, currentTier = tier >= 0 ? Tier(Tiers[tier]) : new { name = (string)null }, tierERewards = tierRewards, leaderboardRewards = boardRewards, topPlayers = TopPlayers(p) }));
 				p.Trophies = 0;
 				p.TycoonXp = 0;
 				p.SeasonId = _seasonId;
@@ -828,6 +858,12 @@ namespace GameServer
 		private static object Possible(string name, long amount)
 		{
 			return new { id = RewardId(name), internalName = name, min = amount, max = amount };
+		}
+
+		/// <summary>A season reward: a standard reward (its icon in the common sprite book).</summary>
+		private static object SeasonReward(string name, long amount)
+		{
+			return new { id = RewardId(name), quantity = amount, type = "standard", internalName = name };
 		}
 
 		private static object Reward(string name, long amount)

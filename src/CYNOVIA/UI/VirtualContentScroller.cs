@@ -8,7 +8,8 @@ namespace CYNOVIA.UI
 	/// The content of a scroll view that shows a long list with a small pool of elements.
 	/// Elements are laid out in lines along the scroll direction (rows that scroll left/right, or columns that scroll up/down);
 	/// as the content moves, the pool is re-placed on the visible lines and each element is handed its data index
-	/// through <see cref="UpdateElementAtIndex"/>. Indices past the end of the data are handed over too, so views can hide.
+	/// through <see cref="UpdateElementAtIndex"/>. Indices past the end of the data are handed over too, so views can hide;
+	/// with no data at all (a scroller's list may then be null) the elements that are <see cref="IVirtualContentItem"/>s are hidden instead.
 	/// </summary>
 	public abstract class VirtualContentScroller : ManagedMonoBehaviour
 	{
@@ -201,6 +202,7 @@ namespace CYNOVIA.UI
 		private void PlaceElements(int firstLine)
 		{
 			_firstLine = firstLine;
+			bool noData = GetDataLength() == 0;
 
 			for(int i = 0; i < _elements.Count; i++)
 			{
@@ -213,7 +215,15 @@ namespace CYNOVIA.UI
 					? new Vector3(across * (_elementSize.x + spacing.x), -line * Stride, 0f)
 					: new Vector3(line * Stride, -across * (_elementSize.y + spacing.y), 0f);
 
-				UpdateElementAtIndex(element, index);
+				IVirtualContentItem item = element.GetComponent<IVirtualContentItem>();
+				if(noData && item != null)
+				{
+					item.SetItemVisible(false);
+				}
+				else
+				{
+					UpdateElementAtIndex(element, index);
+				}
 			}
 		}
 

@@ -31,7 +31,7 @@ namespace CYNOVIA.Utils
 				return;
 			}
 
-			var amt = (long)a_args[0];
+			var amt = System.Convert.ToInt64(a_args[0]);
 
 			if (amt >= m_truncateThreshold)
 			{

@@ -28,6 +28,8 @@ namespace Facebook.Unity
 		public const string TestUserToken = "EAAStandInTestUserToken";
 		private const string APP_ID = "100000000000000";
 		private const string APP_NAME = "Monopoly Slots";
+		// Pictures come from the game server stand-in (InitialConfig's baseServerURL), which serves content/facebook_picture.png under any folder: no run calls the internet.
+		private const string PICTURE_URL = "http://127.0.0.1:8471/content/{0}/facebook_picture.png";
 
 		// Friends who play the game, and friends who may be invited (Graph gives those a token instead of an id).
 		private static readonly string[][] _appFriends = { new[] { "100000000000002", "Alice Example" }, new[] { "100000000000003", "Bob Example" } };
@@ -51,6 +53,9 @@ namespace Facebook.Unity
 		private static readonly JsonSerializerOptions JSON_OPTIONS = new JsonSerializerOptions { Encoder = JavaScriptEncoder.UnsafeRelaxedJsonEscaping };
 		private static bool _cancelNextLogin;
 		private static int _nextId = 1;
+
+		/// <summary>App requests that the test user sent (gifts, invites): their data and recipients, oldest first.</summary>
+		public static readonly List<(string data, string[] to)> SentRequests = new List<(string data, string[] to)>();
 
 		/// <summary>Messages posted to the test user's feed (me/feed POST), oldest first.</summary>
 		public static readonly List<string> FeedPosts = new List<string>();
@@ -113,6 +118,7 @@ namespace Facebook.Unity
 			else
 			{
 				string requestId = NextId();
+				SentRequests.Add((data, recipients));
 				result = new Result(Json(new { request = requestId, to = string.Join(",", recipients) })) { RequestID = requestId, To = recipients };
 			}
 
@@ -184,7 +190,7 @@ namespace Facebook.Unity
 				return Page(new[] { new { id = TestUserId, app = new { category = "Games", link = "https://apps.facebook.com/example-app/", name = APP_NAME, id = APP_ID } } });
 
 			if (method == HttpMethod.GET && path == "me/invitable_friends")
-				return Page(_invitableFriends.Select(f => new { id = f[0], name = f[1], picture = new { data = new { is_silhouette = false, url = "https://graph.facebook.com/" + f[0] + "/picture?type=large" } } }));
+				return Page(_invitableFriends.Select(f => new { id = f[0], name = f[1], picture = new { data = new { is_silhouette = false, url = string.Format(PICTURE_URL, f[0]) } } }));
 
 			if (method == HttpMethod.GET && path == "me/apprequests")
 				return Page(_requests);

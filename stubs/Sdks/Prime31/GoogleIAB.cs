@@ -2,26 +2,37 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using UnityEngine;
 
 namespace Prime31
 {
 	/// <summary>
-	/// The plugin's calls. Every purchase fails as cancelled by the user, unless a test has called
-	/// <see cref="SetNextPurchaseSucceeds"/>; answers come at once through <see cref="GoogleIABManager"/>.
+	/// The plugin's calls. Every purchase fails unpaid (billing unavailable: the stand-in has no Play account), unless a test
+	/// has called <see cref="SetNextPurchaseSucceeds"/> or <see cref="SetNextPurchaseUnanswered"/>. A purchase's answer comes
+	/// through <see cref="GoogleIABManager"/> once Google's purchase screen would close (<see cref="PURCHASE_SCREEN_SECONDS"/>
+	/// of game time later), the other answers at once.
 	/// </summary>
 	public static class GoogleIAB
 	{
-		private const int BILLING_RESPONSE_RESULT_USER_CANCELED = 1;
+		private const int BILLING_RESPONSE_RESULT_BILLING_UNAVAILABLE = 3;
+		private const float PURCHASE_SCREEN_SECONDS = 0.5f;
 
 		// Purchases made and not yet consumed, as the store keeps them.
 		private static readonly List<GooglePurchase> _owned = new List<GooglePurchase>();
 		private static bool _nextPurchaseSucceeds;
+		private static bool _nextPurchaseUnanswered;
 		private static int _orderCount;
 
 		/// <summary>Test hook: the next purchaseProduct call is paid and succeeds (unsigned: signature is empty).</summary>
 		public static void SetNextPurchaseSucceeds()
 		{
 			_nextPurchaseSucceeds = true;
+		}
+
+		/// <summary>Test hook: the next purchaseProduct call never answers (the purchase screen is left open).</summary>
+		public static void SetNextPurchaseUnanswered()
+		{
+			_nextPurchaseUnanswered = true;
 		}
 
 		public static void init(string publicKey)
@@ -37,14 +48,28 @@ namespace Prime31
 
 		public static void purchaseProduct(string sku)
 		{
-			if (!_nextPurchaseSucceeds)
+			bool paid = _nextPurchaseSucceeds, unanswered = _nextPurchaseUnanswered;
+			_nextPurchaseSucceeds = _nextPurchaseUnanswered = false;
+			float answerAt = Time.time + PURCHASE_SCREEN_SECONDS;
+			EngineLoop.AddFrameCallback(() =>
+			{
+				if (Time.time < answerAt)
+					return false;
+				if (!unanswered)
+					AnswerPurchase(sku, paid);
+				return true;
+			});
+		}
+
+		private static void AnswerPurchase(string sku, bool paid)
+		{
+			if (!paid)
 			{
 				if (GoogleIABManager.purchaseFailedEvent != null)
-					GoogleIABManager.purchaseFailedEvent("User canceled. (response: 1:User Canceled)", BILLING_RESPONSE_RESULT_USER_CANCELED);
+					GoogleIABManager.purchaseFailedEvent("Unable to buy item (response: 3:Billing Unavailable)", BILLING_RESPONSE_RESULT_BILLING_UNAVAILABLE);
 				return;
 			}
 
-			_nextPurchaseSucceeds = false;
 			_orderCount++;
 			GooglePurchase purchase = new GooglePurchase
 			{

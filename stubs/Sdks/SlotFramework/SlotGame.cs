@@ -26,11 +26,6 @@ namespace RENNOTIA.Foundation.Slot
 		private bool _cashedOut;
 		private int _levelBeforeSpin;
 
-		public SGSlotGameInterface Machine
-		{
-			get { return _machine; }
-		}
-
 		private IEnumerator Start()
 		{
 			object[] payload = App.Get("CYNOVIA.SceneManagement.PayloadSceneManager", "Payload");
@@ -85,6 +80,7 @@ namespace RENNOTIA.Foundation.Slot
 		{
 			_spinning = false;
 			SlotSpinModel spin = SlotSpinModel.Instance;
+			Debug.LogFormat("Slot {0}: bet {1}, win {2}, credits {3}", _slotId, spin.bet, spin.win, spin.credits);
 			dynamic slotData = App.Get("CYNOVIA.Models.GameListModel", "Instance").GetSlotById(_slotId);
 			int multiplier = spin.bet > 0 ? (int)(spin.win / spin.bet) : 0;
 			int[] thresholds = slotData.BigWinThreshold;

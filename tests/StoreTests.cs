@@ -1,0 +1,305 @@
+using System;
+using System.Linq;
+using System.Text.RegularExpressions;
+using CYNOVIA.DataModels;
+using CYNOVIA.Models;
+using CYNOVIA.PopupManagement;
+using CYNOVIA.UI;
+using Newtonsoft.Json.Linq;
+using Prime31;
+using TMPro;
+using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
+using Object = UnityEngine.Object;
+
+namespace Tests
+{
+	/// <summary>
+	/// Job 4: the stores that the server lists (dashboard buy button, promo, offer widgets) and purchases through
+	/// <c>Purchasing</c> over the Google billing stand-in, which answers unpaid unless a test pays one purchase.
+	/// </summary>
+	public class StoreTests
+	{
+		private const int DAY = 86400;
+
+		private static double Now
+		{
+			get { return Math.Floor((DateTime.UtcNow - DateTime.UnixEpoch).TotalSeconds); }
+		}
+
+		/// <summary>A new player out of the FTUE, with a token and no daily bonus due, set up further by the server.</summary>
+		private static GameServer.PlayerState StorePlayer(Action<GameServer.PlayerState> setup = null)
+		{
+			return TheGame.RestartAsNewPlayer(p =>
+			{
+				p.FtueEnabled = false;
+				p.ActiveTokenId = 1;
+				p.BonusNextTime = Now + DAY;
+				setup?.Invoke(p);
+			});
+		}
+
+		private static T Shown<T>(double seconds = 5) where T : Component
+		{
+			T popup = null;
+			Assert.True(TheGame.Until(() => (popup = Object.FindObjectOfType<T>()) != null, seconds), typeof(T).Name + " did not show");
+			return popup;
+		}
+
+		private static void Click(Component root, string name)
+		{
+			root.GetComponentsInChildren<Button>().Single(b => b.name == name).onClick.Invoke();
+		}
+
+		private static string Text(Component root, string path)
+		{
+			return root.transform.Find(path).GetComponent<TextMeshProUGUI>().text;
+		}
+
+		private static string[] Texts(Component root)
+		{
+			return root.GetComponentsInChildren<TextMeshProUGUI>().Select(t => t.text).ToArray();
+		}
+
+		private static int VerifyPayments
+		{
+			get { return Frames.Server.Requests.Count(r => r.Name == "verifyPayment"); }
+		}
+
+		/// <summary>Nothing left open or blocked: no popup, the queue running, no dashboard input blocker.</summary>
+		private static void AssertLobbyFree()
+		{
+			Assert.True(TheGame.Until(() => PopupManager.GetPopupCount() == 0 && !PopupManager.IsModalShown(), 5));
+			Assert.False(PopupManager.PausePopupQueue);
+			Assert.DoesNotContain(EngineLoop.AllObjects, go => go.name.StartsWith("InputBlocker"));
+		}
+
+		/// <summary>Opens the coin store from the dashboard; it has shown once its items have their icons.</summary>
+		private static SixItemPopup CoinStore()
+		{
+			Assert.True(Host.GameHost.Click("BuyCoinsButton"));
+			SixItemPopup store = Shown<SixItemPopup>();
+			Assert.True(TheGame.Until(() => store.GetComponentsInChildren<StoreItem>().Select(i => i.transform.Find("Icon").GetComponent<Image>().sprite)
+				.Count(s => s != null && s.name.StartsWith("coins_")) == 6));
+			return store;
+		}
+
+		/// <summary>Buys the coin store's second item ($4.99).</summary>
+		private static void BuyFromTheCoinStore()
+		{
+			Click(CoinStore().GetComponentsInChildren<StoreItem>()[1], "BuyItemButton");
+			Shown<PurchaseProcessingPopup>();
+		}
+
+		private static GenericPopup PurchaseFailedPopup()
+		{
+			GenericPopup failed = Shown<GenericPopup>();
+			Assert.Equal("Purchase Failed", Text(failed, "Panel/Title"));
+			return failed;
+		}
+
+		[Fact]
+		public void APurchaseThatTheTestPaysIsVerifiedOnceAndShowsTheServersRewards()
+		{
+			GameServer.PlayerState player = StorePlayer();
+			int verified = VerifyPayments;
+
+			GoogleIAB.SetNextPurchaseSucceeds();
+			BuyFromTheCoinStore();
+
+			PurchaseSuccessfulPopup success = Shown<PurchaseSuccessfulPopup>();
+			Assert.Null(Object.FindObjectOfType<SixItemPopup>());
+			Assert.Null(Object.FindObjectOfType<PurchaseProcessingPopup>());
+			GameServer.ReceivedRequest verify = Frames.Server.Requests.Last(r => r.Name == "verifyPayment");
+			Assert.Equal(verified + 1, VerifyPayments);
+			Assert.Equal("com.nordavo.monopolyslots.coins_499", verify.Fields["productId"]);
+			Assert.Equal("store_buy_coins_offer_1", verify.Fields["offerId"]);
+			Assert.Equal(player.Id.ToString(), verify.Fields["playerId"]);
+			Assert.True(TheGame.Until(() => success.transform.Find("Panel/Coins").gameObject.activeSelf));
+			Assert.Equal("110,000", Text(success, "Panel/Coins"));
+			Assert.Equal(2, PurchaseRewardModel.Instance.status);
+			Assert.Equal(210000, PlayerModel.Instance.credits);
+
+			Click(success, "CollectButton");
+			AssertLobbyFree();
+			// the collected coins fly to the dashboard, which counts up to the server's credits
+			Assert.True(TheGame.Until(() => Text(Object.FindObjectOfType<CYNOVIA.UI.Dashboard.LobbyDashboardView>(), "Currencies/Coins") == "210,000"));
+			Assert.Equal(210000, player.Credits);
+			Assert.Equal(1, player.Purchases);
+			// consumed: the next start has no purchase left to verify
+			TheGame.Restart();
+			Assert.Equal(verified + 1, VerifyPayments);
+		}
+
+		[Fact]
+		public void APaidStarterPackShowsEachOfTheServersRewards()
+		{
+			GameServer.PlayerState player = StorePlayer(p =>
+			{
+				p.StarterPackEnd = Now + DAY;
+				p.Widgets.Add("starterPack");
+			});
+
+			Assert.True(TheGame.Until(() => Host.GameHost.Click("starterPackWidget(Clone)")));
+			StarterPackPopup store = Shown<StarterPackPopup>();
+			Assert.True(TheGame.Until(() => Text(store, "Panel/Price") == "4.99 USD"));
+			GoogleIAB.SetNextPurchaseSucceeds();
+			Click(store, "OfferClaimButton");
+
+			PurchaseSuccessfulPopup success = Shown<PurchaseSuccessfulPopup>();
+			Assert.True(TheGame.Until(() => success.transform.Find("Panel/Item2").gameObject.activeSelf));
+			Assert.Equal(new[] { "500,000 ", "25 " }, new[] { "Panel/Item1/Text", "Panel/Item2/Text" }.Select(path => Text(success, path)));
+			Assert.False(success.transform.Find("Panel/Coins").gameObject.activeSelf);
+			Click(success, "CollectItemsButton");
+			AssertLobbyFree();
+			Assert.Equal((600000L, 35), (player.Credits, player.Bucks));
+			Assert.Equal(35, PlayerModel.Instance.MonopolyBucks);
+		}
+
+		[Fact]
+		public void APurchaseFromARunEndsUnpaidWithThePurchaseFailedPopup()
+		{
+			GameServer.PlayerState player = StorePlayer();
+			int verified = VerifyPayments;
+
+			BuyFromTheCoinStore();
+
+			GenericPopup failed = PurchaseFailedPopup();
+			Assert.Contains("Billing Unavailable", Text(failed, "Panel/Body"));
+			Assert.Null(Object.FindObjectOfType<PurchaseProcessingPopup>());
+			Click(failed, "Yes");
+			AssertLobbyFree();
+			Assert.Equal(verified, VerifyPayments);
+			Assert.Equal(100000, player.Credits);
+			Assert.Equal(100000, PlayerModel.Instance.credits);
+		}
+
+		[Fact]
+		public void TheProcessingPopupsTimeoutEndsAPurchaseThatNeverAnswers()
+		{
+			StorePlayer();
+			int verified = VerifyPayments;
+
+			GoogleIAB.SetNextPurchaseUnanswered();
+			BuyFromTheCoinStore();
+
+			float shown = Time.time;
+			float frameTime = EngineLoop.FrameTime;
+			EngineLoop.FrameTime = 0.5f;
+			try
+			{
+				Assert.True(TheGame.Until(() => Time.time - shown > 61));
+				Assert.NotNull(Object.FindObjectOfType<PurchaseProcessingPopup>());
+				Assert.True(TheGame.Until(() => Object.FindObjectOfType<PurchaseProcessingPopup>() == null, 10));
+			}
+			finally
+			{
+				EngineLoop.FrameTime = frameTime;
+			}
+
+			GenericPopup failed = PurchaseFailedPopup();
+			Assert.Equal("The purchase timed out.", Text(failed, "Panel/Body"));
+			Click(failed, "Yes");
+			AssertLobbyFree();
+			Assert.Equal(verified, VerifyPayments);
+		}
+
+		[Theory]
+		[InlineData("buy_coins", 6)]
+		[InlineData("out_of_coins", 3)]
+		[InlineData("starter_pack", 1)]
+		[InlineData("hot_offer", 1)]
+		public void EachStoreTypeListsTheServersItemsAndPrices(string type, int count)
+		{
+			StorePlayer(p =>
+			{
+				p.StarterPackEnd = p.HotOfferEnd = Now + DAY;
+				p.Widgets.AddRange(new[] { "starterPack", "hotOffer" });
+				if (type == "out_of_coins")
+				{
+					p.Popups.Add(JObject.FromObject(new { id = "promo_ooc", type = type, category = "store", availableTime = 0, triggers = new[] { new { type = "enter_game", priority = 1 } } }));
+				}
+			});
+
+			BaseStorePopup store;
+			string close;
+			switch (type)
+			{
+				case "buy_coins":
+					store = CoinStore();
+					close = "StoreCloseButton";
+					break;
+				case "out_of_coins":
+					store = Shown<ThreeItemPopup>();
+					close = "StoreCloseButton";
+					break;
+				case "starter_pack":
+					Assert.True(TheGame.Until(() => Host.GameHost.Click("starterPackWidget(Clone)")));
+					store = Shown<StarterPackPopup>();
+					close = "OfferCloseButton";
+					break;
+				default:
+					Assert.True(TheGame.Until(() => Host.GameHost.Click("hotOfferWidget(Clone)")));
+					store = Shown<OneItemPopup>();
+					close = "OfferDismissButton";
+					break;
+			}
+
+			StoreItemDataModel[] items = StoreListModel.Instance.GetStoreByType(type).items;
+			Assert.Equal(count, items.Length);
+			foreach (StoreItemDataModel item in items)
+			{
+				string price = item.cost.ToString("0.00");
+				Assert.True(TheGame.Until(() => Texts(store).Any(t => t.Contains(price))), price + " is not listed");
+				foreach (PackagePossibilitiesDataModel reward in item.displayPossibilities)
+				{
+					Assert.Contains(Texts(store), t => t.Contains(reward.min.ToString("#,#0")));
+				}
+			}
+
+			Click(store, close);
+			AssertLobbyFree();
+		}
+
+		[Theory]
+		[InlineData("starterPack")]
+		[InlineData("hotOffer")]
+		public void TheOfferWidgetsAndPopupsCountDownToTheirExpiredState(string widget)
+		{
+			StorePlayer(p =>
+			{
+				p.StarterPackEnd = p.HotOfferEnd = Now + 6;
+				p.Widgets.Add(widget);
+			});
+
+			GameObject view = null;
+			Assert.True(TheGame.Until(() => (view = EngineLoop.AllObjects.LastOrDefault(go => go.activeInHierarchy && go.name == widget + "Widget(Clone)")) != null));
+			Assert.True(TheGame.Until(() => Regex.IsMatch(Text(view.transform, "Timer"), "^0[1-6]s$")));
+			Assert.True(Host.GameHost.Click(widget + "Widget(Clone)"));
+
+			if (widget == "starterPack")
+			{
+				StarterPackPopup popup = Shown<StarterPackPopup>();
+				Assert.True(TheGame.Until(() => Regex.IsMatch(Text(popup, "Panel/Timer/Text"), "^0[1-6]s$")));
+				Assert.True(TheGame.Until(() => Text(popup, "Panel/Timer/Text") == "EXPIRED", 10));
+				Assert.True(popup.transform.Find("Panel/Pack2/Card1/Expired").gameObject.activeSelf);
+				Assert.False(popup.transform.Find("Panel/OfferClaimButton").gameObject.activeSelf);
+				Click(popup, "OfferOkButton");
+			}
+			else
+			{
+				OneItemPopup popup = Shown<OneItemPopup>();
+				Assert.True(TheGame.Until(() => Regex.IsMatch(Text(popup, "Panel/Timer/Expiration"), "^Ends in 0[1-6]s$")));
+				Assert.True(TheGame.Until(() => Text(popup, "Panel/Timer/Expiration") == "Expired", 10));
+				Assert.Equal("OK", Text(popup, "Panel/OfferClaimButton/Text"));
+				Assert.Equal("Offer Ended.", Text(popup, "Panel/Cost"));
+				Click(popup, "OfferDismissButton");
+			}
+
+			AssertLobbyFree();
+			// the widget ran out with its timer and left the dashboard
+			Assert.True(TheGame.Until(() => view == null));
+		}
+	}
+}
