@@ -174,7 +174,8 @@ namespace Tests
 			LobbyPlayer(p =>
 			{
 				p.Level = 2;
-				p.FacebookId = "100000000000001";
+				// linked to a Facebook user of its own (not the stand-in's test user, whom the Facebook tests link)
+				p.FacebookId = "100000000000077";
 			});
 
 			Assert.NotNull(Find("Board/Tile02/Friend/PlayerToken(Clone)"));

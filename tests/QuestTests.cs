@@ -3,6 +3,8 @@ using System.Linq;
 using CYNOVIA.Controllers;
 using CYNOVIA.Models;
 using CYNOVIA.StateMachine;
+using CYNOVIA.StateMachine.State;
+using SyneMex.LoadingManagement;
 using CYNOVIA.UI;
 using TMPro;
 using UnityEngine;
@@ -166,8 +168,11 @@ namespace Tests
 
 			Click(task, "Go");
 			Assert.True(TheGame.Until(() => Sent(player, "challengeSelect") == 1));
-			Assert.True(TheGame.Until(() => SceneStateMachine.GetCurrentState() == States.SlotGameState && Object.FindObjectOfType<LoadingController>() == null));
-			Assert.Null(log);
+			LoadingTracker slotLoad = null;
+			Assert.True(TheGame.Until(() => (slotLoad = slotLoad ?? LoadingManager.GetTracker(SlotGameState.SLOT_GAME_STATE_LOADER_ID)) != null && slotLoad.isDone));
+			Assert.True(TheGame.Until(() => Object.FindObjectOfType<LoadingController>() == null));
+			Assert.Equal(States.SlotGameState, SceneStateMachine.GetCurrentState());
+			Assert.True(log == null);
 			Assert.Equal(id, player.Challenges.Single(c => c.Active).Id);
 			Assert.Equal("1", Frames.Server.Requests.Last(r => r.Name == "gameLoad" && r.Fields["playerId"] == player.Id.ToString()).Fields["slotId"]);
 
