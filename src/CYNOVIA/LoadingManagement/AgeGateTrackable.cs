@@ -2,7 +2,6 @@ using System;
 using CYNOVIA.Models;
 using CYNOVIA.PopupManagement;
 using CYNOVIA.Stats;
-using SyneMex.LoadingManagement;
 using SyneMex.Tools.IPCountryMapper;
 
 namespace CYNOVIA.LoadingManagement
@@ -11,25 +10,11 @@ namespace CYNOVIA.LoadingManagement
 	/// Shows the age gate (<c>AgeGatePopupData</c>) when the <see cref="AgeGateModel"/> lists the player's country
 	/// (from the config's IP address), and is done when the popup has closed; otherwise done at once.
 	/// </summary>
-	public class AgeGateTrackable : ILoadingTrackable
+	public class AgeGateTrackable : LoadingTrackable
 	{
 		private const string AGE_GATE_POPUP = "AgeGatePopupData";
 
-		private bool _isDone;
-
-		public bool isDone
-		{
-			get { return _isDone; }
-		}
-
-		public float progress
-		{
-			get { return _isDone ? 1f : 0f; }
-		}
-
-		public uint weight { get; set; }
-
-		public void StartLoad()
+		public override void StartLoad()
 		{
 			string[] countryCodes = AgeGateModel.Instance.countryCodes;
 			string countryCode = IPCountryInfo.GetCountryCode(ConfigModel.Instance.ipAddress);
@@ -45,14 +30,14 @@ namespace CYNOVIA.LoadingManagement
 			}
 			else
 			{
-				_isDone = true;
+				Done();
 			}
 		}
 
 		private void OnAgeGateClosed()
 		{
 			Stat.AgeGateClose();
-			_isDone = true;
+			Done();
 		}
 	}
 }

@@ -1,5 +1,4 @@
 using CYNOVIA.StateMachine;
-using SyneMex.LoadingManagement;
 
 namespace CYNOVIA.LoadingManagement
 {
@@ -7,11 +6,10 @@ namespace CYNOVIA.LoadingManagement
 	/// Changes the scene state (e.g. from the preloader to the lobby) when its stage starts; done at once.
 	/// The new state adds its own loads to the running tracker.
 	/// </summary>
-	public class ChangeStateTrackable : ILoadingTrackable
+	public class ChangeStateTrackable : LoadingTrackable
 	{
 		private readonly States _state;
 		private readonly object[] _payload;
-		private bool _isDone;
 
 		public ChangeStateTrackable(States state, params object[] payload)
 		{
@@ -19,22 +17,10 @@ namespace CYNOVIA.LoadingManagement
 			_payload = payload;
 		}
 
-		public bool isDone
-		{
-			get { return _isDone; }
-		}
-
-		public float progress
-		{
-			get { return _isDone ? 1f : 0f; }
-		}
-
-		public uint weight { get; set; }
-
-		public void StartLoad()
+		public override void StartLoad()
 		{
 			SceneStateMachine.ChangeState(_state, _payload);
-			_isDone = true;
+			Done();
 		}
 	}
 }

@@ -1,6 +1,5 @@
 using CYNOVIA.AssetBundles;
 using SyneMex.AssetBundles.Bundles;
-using SyneMex.LoadingManagement;
 
 namespace CYNOVIA.LoadingManagement
 {
@@ -9,32 +8,23 @@ namespace CYNOVIA.LoadingManagement
 	/// done when the bundle is (a download-only bundle holds no reference in the loader, which calls no completion for it).
 	/// A failed load stays not done (the bundle loader logs the error).
 	/// </summary>
-	public class DownloadSlotAssetBundleTrackable : ILoadingTrackable
+	public class DownloadSlotAssetBundleTrackable : BundleTrackable
 	{
 		private readonly string _assetBundleName;
-
-		private BaseBundle _bundle;
 
 		public DownloadSlotAssetBundleTrackable(string assetBundleName)
 		{
 			_assetBundleName = assetBundleName;
 		}
 
-		public bool isDone
+		public override bool isDone
 		{
-			get { return _bundle != null && _bundle.isDone; }
+			get { return Bundle != null && Bundle.isDone; }
 		}
 
-		public float progress
+		protected override BaseBundle Load()
 		{
-			get { return _bundle != null ? _bundle.progress : 0f; }
-		}
-
-		public uint weight { get; set; }
-
-		public void StartLoad()
-		{
-			_bundle = AssetBundleManager.DownloadSlotsAssetBundle(AssetBundleManager.GetSlotsAssetBundleFileName(_assetBundleName));
+			return AssetBundleManager.DownloadSlotsAssetBundle(AssetBundleManager.GetSlotsAssetBundleFileName(_assetBundleName));
 		}
 	}
 }

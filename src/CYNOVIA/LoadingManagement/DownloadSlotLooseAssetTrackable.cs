@@ -1,7 +1,5 @@
 using CYNOVIA.AssetBundles;
 using SyneMex.AssetBundles.Bundles;
-using SyneMex.LoadingManagement;
-using UnityEngine;
 
 namespace CYNOVIA.LoadingManagement
 {
@@ -9,38 +7,18 @@ namespace CYNOVIA.LoadingManagement
 	/// Downloads one of a slot's loose assets (a file that is not a bundle, e.g. a movie) to the slot cache.
 	/// A failed load stays not done (the bundle loader logs the error).
 	/// </summary>
-	public class DownloadSlotLooseAssetTrackable : ILoadingTrackable
+	public class DownloadSlotLooseAssetTrackable : BundleTrackable
 	{
 		private readonly string _assetName;
-
-		private BaseBundle _bundle;
-		private bool _isDone;
 
 		public DownloadSlotLooseAssetTrackable(string assetName)
 		{
 			_assetName = assetName;
 		}
 
-		public bool isDone
+		protected override BaseBundle Load()
 		{
-			get { return _isDone; }
-		}
-
-		public float progress
-		{
-			get { return _isDone ? 1f : _bundle != null ? _bundle.progress : 0f; }
-		}
-
-		public uint weight { get; set; }
-
-		public void StartLoad()
-		{
-			_bundle = AssetBundleManager.DownloadSlotsLooseAsset(_assetName, OnLoaded);
-		}
-
-		private void OnLoaded(AssetBundle bundle)
-		{
-			_isDone = true;
+			return AssetBundleManager.DownloadSlotsLooseAsset(_assetName, OnLoaded);
 		}
 	}
 }

@@ -1,7 +1,6 @@
 using System;
 using CYNOVIA.AssetBundles;
 using SyneMex.AssetBundles.Bundles;
-using SyneMex.LoadingManagement;
 using UnityEngine;
 
 namespace CYNOVIA.LoadingManagement
@@ -10,14 +9,11 @@ namespace CYNOVIA.LoadingManagement
 	/// Loads one client asset bundle (and its dependencies) through the <see cref="AssetBundleManager"/>;
 	/// done when the bundle is loaded. A failed load stays not done and hands the error to the error callback.
 	/// </summary>
-	public class LoadClientAssetBundleTrackable : ILoadingTrackable
+	public class LoadClientAssetBundleTrackable : BundleTrackable
 	{
 		private readonly string _bundleName;
 		private readonly Action<AssetBundle> _onComplete;
 		private readonly Action<string> _onError;
-
-		private BaseBundle _bundle;
-		private bool _isDone;
 
 		public LoadClientAssetBundleTrackable(string bundleName, Action<AssetBundle> onComplete = null, Action<string> onError = null)
 		{
@@ -26,26 +22,14 @@ namespace CYNOVIA.LoadingManagement
 			_onError = onError;
 		}
 
-		public bool isDone
+		protected override BaseBundle Load()
 		{
-			get { return _isDone; }
+			return AssetBundleManager.LoadClientAssetBundle(_bundleName, OnLoaded, OnError);
 		}
 
-		public float progress
+		protected override void OnLoaded(AssetBundle bundle)
 		{
-			get { return _isDone ? 1f : _bundle != null ? _bundle.progress : 0f; }
-		}
-
-		public uint weight { get; set; }
-
-		public void StartLoad()
-		{
-			_bundle = AssetBundleManager.LoadClientAssetBundle(_bundleName, OnLoaded, OnError);
-		}
-
-		private void OnLoaded(AssetBundle bundle)
-		{
-			_isDone = true;
+			base.OnLoaded(bundle);
 
 			if(_onComplete != null)
 			{

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using CYNOVIA.AssetBundles;
-using SyneMex.LoadingManagement;
 using UnityEngine;
 
 namespace CYNOVIA.LoadingManagement
@@ -10,14 +9,13 @@ namespace CYNOVIA.LoadingManagement
 	/// Loads a list of client asset bundles through the <see cref="AssetBundleManager"/>; done (and the complete callback called)
 	/// when every one is loaded. An error of any one is handed to the error callback and the list stays not done.
 	/// </summary>
-	public class LoadClientAssetBundlesTrackable : ILoadingTrackable
+	public class LoadClientAssetBundlesTrackable : LoadingTrackable
 	{
 		private readonly List<string> _bundleNames;
 		private readonly Action _onComplete;
 		private readonly Action<string> _onError;
 
 		private int _loadedCount;
-		private bool _isDone;
 
 		public LoadClientAssetBundlesTrackable(List<string> bundleNames, Action onComplete = null, Action<string> onError = null)
 		{
@@ -26,19 +24,12 @@ namespace CYNOVIA.LoadingManagement
 			_onError = onError;
 		}
 
-		public bool isDone
+		protected override float OperationProgress
 		{
-			get { return _isDone; }
+			get { return (float)_loadedCount / _bundleNames.Count; }
 		}
 
-		public float progress
-		{
-			get { return _isDone ? 1f : (float)_loadedCount / _bundleNames.Count; }
-		}
-
-		public uint weight { get; set; }
-
-		public void StartLoad()
+		public override void StartLoad()
 		{
 			if(_bundleNames.Count == 0)
 			{
@@ -72,7 +63,7 @@ namespace CYNOVIA.LoadingManagement
 
 		private void Complete()
 		{
-			_isDone = true;
+			Done();
 
 			if(_onComplete != null)
 			{

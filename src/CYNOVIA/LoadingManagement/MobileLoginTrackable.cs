@@ -4,7 +4,6 @@ using CYNOVIA.Facebook;
 using CYNOVIA.Models;
 using CYNOVIA.Utils;
 using SyneMex.Events;
-using SyneMex.LoadingManagement;
 using SyneMex.Utils;
 using UnityEngine;
 
@@ -17,7 +16,7 @@ namespace CYNOVIA.LoadingManagement
 	/// Done when the server's answer has filled the player models.
 	/// A cancelled or failed Facebook login is handled by <see cref="FacebookLogin"/>: it sets the guest method and resets the game.
 	/// </summary>
-	public class MobileLoginTrackable : ILoadingTrackable
+	public class MobileLoginTrackable : ServerTrackable
 	{
 		private const string DEVICE_ID = "uuid";
 		private const string ACCESS_TOKEN = "accessToken";
@@ -25,27 +24,12 @@ namespace CYNOVIA.LoadingManagement
 
 		private readonly Action _onComplete;
 
-		private AsyncOperation _operation;
-		private bool _isDone;
-
 		public MobileLoginTrackable(Action onComplete)
 		{
 			_onComplete = onComplete;
 		}
 
-		public bool isDone
-		{
-			get { return _isDone; }
-		}
-
-		public float progress
-		{
-			get { return _isDone ? 1f : _operation != null ? _operation.progress : 0f; }
-		}
-
-		public uint weight { get; set; }
-
-		public void StartLoad()
+		public override void StartLoad()
 		{
 			LoginMethodUtil.LoginMethod method = (LoginMethodUtil.LoginMethod)Settings.GetInt(LoginMethodUtil.LOGIN_METHOD_PREF, (int)LoginMethodUtil.LoginMethod.Guest);
 
@@ -82,7 +66,7 @@ namespace CYNOVIA.LoadingManagement
 
 		private void OnLoginComplete()
 		{
-			_isDone = true;
+			Done();
 
 			if(_onComplete != null)
 			{

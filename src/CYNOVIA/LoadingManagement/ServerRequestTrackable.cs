@@ -1,8 +1,6 @@
 using System;
 using System.Collections.Generic;
 using CYNOVIA.Utils;
-using SyneMex.LoadingManagement;
-using UnityEngine;
 
 namespace CYNOVIA.LoadingManagement
 {
@@ -10,15 +8,12 @@ namespace CYNOVIA.LoadingManagement
 	/// Sends one game server request (by its request name) and is done when the answer has filled the models.
 	/// A failed request stays not done: the error is logged (and shown) by the request and handed to the error callback.
 	/// </summary>
-	public class ServerRequestTrackable : ILoadingTrackable
+	public class ServerRequestTrackable : ServerTrackable
 	{
 		private readonly string _requestName;
 		private readonly Dictionary<string, string> _fields;
 		private readonly Action _onComplete;
 		private readonly Action<string> _onError;
-
-		private AsyncOperation _operation;
-		private bool _isDone;
 
 		public ServerRequestTrackable(string requestName, Dictionary<string, string> fields, Action onComplete = null, Action<string> onError = null)
 		{
@@ -28,26 +23,14 @@ namespace CYNOVIA.LoadingManagement
 			_onError = onError;
 		}
 
-		public bool isDone
-		{
-			get { return _isDone; }
-		}
-
-		public float progress
-		{
-			get { return _isDone ? 1f : _operation != null ? _operation.progress : 0f; }
-		}
-
-		public uint weight { get; set; }
-
-		public void StartLoad()
+		public override void StartLoad()
 		{
 			_operation = ServerRequestUtil.Send(_requestName, _fields, OnComplete, OnError);
 		}
 
 		private void OnComplete()
 		{
-			_isDone = true;
+			Done();
 
 			if(_onComplete != null)
 			{
