@@ -165,6 +165,28 @@ namespace Tests
 		}
 
 		[Fact]
+		public void PlayOnTheLobbysPreviewSlotPopupEntersTheLockedPreviewSlot()
+		{
+			double now = (DateTime.UtcNow - DateTime.UnixEpoch).TotalSeconds;
+			GameServer.PlayerState player = SlotPlayer(p => p.SlotPreviews[3] = new[] { now - 200, now - 100, now + 3 * 86400 });
+
+			Assert.True(Host.GameHost.Click("ComingSoonButton"));
+			PreviewSlotPopup popup = Shown<PreviewSlotPopup>();
+			Assert.Equal("Free Spins", Text(popup, "Panel/Feature"));
+			Assert.Equal("BoardwalkBucks_icon", popup.transform.Find("Panel/Slot").GetComponent<Image>().sprite.name);
+			Click(popup, "Panel/Play");
+			Loaded();
+			Assert.Equal(States.SlotGameState, SceneStateMachine.GetCurrentState());
+			GameServer.ReceivedRequest gameLoad = Frames.Server.Requests.Last(r => r.Name == "gameLoad");
+			Assert.Equal(player.Id.ToString(), gameLoad.Fields["playerId"]);
+			Assert.Equal("3", gameLoad.Fields["slotId"]);
+			Assert.Null(Object.FindObjectOfType<PreviewSlotPopup>());
+
+			EventManager.TriggerEvent("requestCashOut");
+			Assert.True(TheGame.Until(() => TheGame.InLobby && Object.FindObjectOfType<LoadingController>() == null));
+		}
+
+		[Fact]
 		public void AGameLoadTheServerRefusesShowsTheErrorDialogAndTheSlotDoesNotLaunch()
 		{
 			SlotPlayer();
