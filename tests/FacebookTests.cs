@@ -5,13 +5,10 @@ using CYNOVIA.DataModels;
 using CYNOVIA.Facebook;
 using CYNOVIA.Mail;
 using CYNOVIA.Models;
-using CYNOVIA.PopupManagement;
 using CYNOVIA.UI.Dashboard;
 using CYNOVIA.UI.Lobby;
 using CYNOVIA.Utils;
 using Facebook.Unity;
-using SyneMex.Utils;
-using UnityEngine.UI;
 using Xunit;
 using Object = UnityEngine.Object;
 
@@ -23,44 +20,28 @@ namespace Tests
 	/// </summary>
 	public class FacebookTests
 	{
-		private static int LoginMethod
-		{
-			get { return Settings.GetInt(LoginMethodUtil.LOGIN_METHOD_PREF, 0); }
-		}
-
 		/// <summary>Taps the dashboard's connect widget and runs the reset through the preloader into the lobby again.</summary>
 		private static void ConnectFromTheDashboard()
 		{
-			FacebookWidget widget = null;
-			Assert.True(TheGame.Until(() => (widget = Object.FindObjectOfType<FacebookWidget>()) != null));
-			Settle();
-			widget.transform.Find("ConnectButton").GetComponent<Button>().onClick.Invoke();
+			FacebookWidget widget = TheGame.Shown<FacebookWidget>();
+			TheGame.Settle();
+			TheGame.Click(widget, "ConnectButton");
 			Assert.True(TheGame.Until(() => Object.FindObjectOfType<PreloaderController>() != null));
 			TheGame.StartedInLobby();
-		}
-
-		/// <summary>
-		/// Runs frames until no popup is loading or shown, for a second at most: a reset while the lobby still loads a popup's
-		/// bundle (PopupManager.OnPopupLoaded with an empty queue) breaks the bundle loader.
-		/// </summary>
-		private static void Settle()
-		{
-			TheGame.Until(() => PopupManager.GetPopupCount() == 0, 1);
 		}
 
 		/// <summary>Restarts as a new guest player whom the server sets up before its login answer.</summary>
 		private static GameServer.PlayerState NewGuest(System.Action<GameServer.PlayerState> setup = null)
 		{
 			TheGame.StartedInLobby();
-			Settle();
+			TheGame.Settle();
 			return TheGame.RestartAsNewPlayer(setup);
 		}
 
 		/// <summary>Logs out of Facebook as the settings' logout does, and restarts as a new guest.</summary>
 		private static void BackToGuest()
 		{
-			FB.LogOut();
-			Settings.SetInt(LoginMethodUtil.LOGIN_METHOD_PREF, (int)LoginMethodUtil.LoginMethod.Guest);
+			TheGame.LogOutOfFacebook();
 			NewGuest();
 		}
 
@@ -72,7 +53,7 @@ namespace Tests
 			{
 				ConnectFromTheDashboard();
 
-				Assert.Equal((int)LoginMethodUtil.LoginMethod.Facebook, LoginMethod);
+				Assert.Equal((int)LoginMethodUtil.LoginMethod.Facebook, TheGame.LoginMethod);
 				Assert.Equal(FB.TestUserId, AccessToken.CurrentAccessToken.UserId);
 				GameServer.ReceivedRequest login = Frames.Server.Requests.Last(r => r.Name == "facebookLogin");
 				Assert.Equal(new[] { guest.Uuid, FB.TestUserToken, FB.TestUserId }, new[] { login.Fields["uuid"], login.Fields["accessToken"], login.Fields["facebookId"] });
@@ -102,7 +83,7 @@ namespace Tests
 				FB.CancelNextLogin();
 				ConnectFromTheDashboard();
 
-				Assert.Equal((int)LoginMethodUtil.LoginMethod.Guest, LoginMethod);
+				Assert.Equal((int)LoginMethodUtil.LoginMethod.Guest, TheGame.LoginMethod);
 				Assert.False(FB.IsLoggedIn);
 				Assert.Equal(new[] { "login" }, Frames.Server.Requests.Skip(before).Select(r => r.Name).Where(n => n == "login" || n == "facebookLogin"));
 				Assert.Equal(guest.Id, PlayerModel.Instance.id);
@@ -167,8 +148,7 @@ namespace Tests
 			}
 			finally
 			{
-				FB.LogOut();
-				Settings.SetInt(LoginMethodUtil.LOGIN_METHOD_PREF, (int)LoginMethodUtil.LoginMethod.Guest);
+				TheGame.LogOutOfFacebook();
 			}
 		}
 	}

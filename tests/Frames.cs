@@ -8,7 +8,7 @@ using Xunit;
 
 namespace Tests
 {
-	/// <summary>The game server stand-in shared by the tests, and frames run until something holds.</summary>
+	/// <summary>The game server stand-in shared by the tests, the clock, and frames run until something holds.</summary>
 	internal static class Frames
 	{
 		private static GameServer.Server _server;
@@ -25,6 +25,12 @@ namespace Tests
 				}
 				return _server;
 			}
+		}
+
+		/// <summary>Now in whole seconds since the Unix epoch (UTC), as the game server stand-in counts its times.</summary>
+		public static long Now
+		{
+			get { return (long)Math.Floor((DateTime.UtcNow - DateTime.UnixEpoch).TotalSeconds); }
 		}
 
 		/// <summary>Runs frames (with the real time that web requests need) until the condition holds or the seconds run out.</summary>

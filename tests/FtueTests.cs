@@ -14,13 +14,6 @@ namespace Tests
 	/// <summary>Jobs 9 and 10: the tutorial (FTUE) stages from the preloader's branch, and choosing a player token.</summary>
 	public class FtueTests
 	{
-		private static T Shown<T>() where T : Object
-		{
-			T found = null;
-			Assert.True(TheGame.Until(() => (found = Object.FindObjectOfType<T>()) != null), typeof(T).Name + " did not show");
-			return found;
-		}
-
 		private static void Click(string button)
 		{
 			Assert.True(Host.GameHost.Click(button), "no button " + button);
@@ -41,7 +34,7 @@ namespace Tests
 
 		private static string[] Sent(GameServer.PlayerState player, string request, string field)
 		{
-			return Frames.Server.Requests.Where(r => r.Name == request && r.Fields["playerId"] == player.Id.ToString()).Select(r => r.Fields[field]).ToArray();
+			return TheGame.Requests(request, player).Select(r => r.Fields[field]).ToArray();
 		}
 
 		private static string[] FtueFlagsSent(GameServer.PlayerState player)
@@ -66,20 +59,20 @@ namespace Tests
 		{
 			GameServer.PlayerState player = TheGame.RestartAsNewPlayer(p => p.ActiveTokenId = 0);
 
-			FTUEIntroPopup intro = Shown<FTUEIntroPopup>();
+			FTUEIntroPopup intro = TheGame.Shown<FTUEIntroPopup>();
 			Assert.True(FTUEManager.IsCurrentStage(FTUEFlag.FTUE_Intro));
 			Assert.True(AssetBundleManager.HasClientAssetBundle("ftue"));
 			ClickUntilClosed(intro, "IntroNext");
 			Assert.Equal(new[] { "FTUE_Intro" }, FtueFlagsSent(player));
 
-			TokenSelectorPopup selector = Shown<TokenSelectorPopup>();
+			TokenSelectorPopup selector = TheGame.Shown<TokenSelectorPopup>();
 			Assert.True(FTUEManager.IsCurrentStage(FTUEFlag.FTUE_TokenSelect));
 			Assert.False(selector.closeButton.activeSelf);
 			Assert.True(TheGame.Until(() => selector.tokenGrid.childCount > 0));
 			Assert.Equal(new[] { "Top Hat", "Race Car", "Scottie Dog", "Battleship" }, selector.tokenGrid.Cast<Transform>().Select(t => t.name));
 			Click("Race Car");
 
-			Shown<FTUEDialoguePopup>();
+			TheGame.Shown<FTUEDialoguePopup>();
 			Assert.True(FTUEManager.IsCurrentStage(FTUEFlag.FTUE_EnterSlot));
 			Assert.Equal(new[] { "2" }, Sent(player, "tokenSet", "tokenId"));
 			Assert.Equal(new[] { "FTUE_Intro", "FTUE_TokenSelect" }, FtueFlagsSent(player));
@@ -116,13 +109,13 @@ namespace Tests
 		{
 			GameServer.PlayerState player = TheGame.RestartAsNewPlayer(p => p.Flags.Add("FTUE_Intro"));
 
-			TokenSelectorPopup selector = Shown<TokenSelectorPopup>();
+			TokenSelectorPopup selector = TheGame.Shown<TokenSelectorPopup>();
 			Assert.True(FTUEManager.IsCurrentStage(FTUEFlag.FTUE_TokenSelect));
 			Assert.Null(Object.FindObjectOfType<FTUEIntroPopup>());
 			Assert.True(TheGame.Until(() => selector.tokenGrid.childCount > 0));
 			Click("Top Hat");
 
-			Shown<FTUEDialoguePopup>();
+			TheGame.Shown<FTUEDialoguePopup>();
 			Assert.Equal(new[] { "FTUE_TokenSelect" }, FtueFlagsSent(player));
 			FinishFtue(player);
 		}
@@ -132,9 +125,9 @@ namespace Tests
 		{
 			GameServer.PlayerState player = TheGame.RestartAsNewPlayer(p => p.FtueEnabled = false);
 
-			FTUEIntroPopup intro = Shown<FTUEIntroPopup>();
+			FTUEIntroPopup intro = TheGame.Shown<FTUEIntroPopup>();
 			ClickUntilClosed(intro, "IntroNext");
-			TokenSelectorPopup selector = Shown<TokenSelectorPopup>();
+			TokenSelectorPopup selector = TheGame.Shown<TokenSelectorPopup>();
 			Assert.True(TheGame.Until(() => selector.tokenGrid.childCount > 0));
 			Click("Battleship");
 
@@ -155,17 +148,17 @@ namespace Tests
 			Assert.True(TheGame.Until(() => LobbyTokenSprite == "token_tophat"));
 
 			Object.FindObjectOfType<PlayerTokenView>().GetComponent<Button>().onClick.Invoke();
-			TokenSelectorPopup selector = Shown<TokenSelectorPopup>();
+			TokenSelectorPopup selector = TheGame.Shown<TokenSelectorPopup>();
 			Assert.True(selector.closeButton.activeSelf);
 			Assert.True(TheGame.Until(() => selector.tokenGrid.childCount > 0));
 			Click("Scottie Dog");
-			TokenConfirmPopup confirm = Shown<TokenConfirmPopup>();
+			TokenConfirmPopup confirm = TheGame.Shown<TokenConfirmPopup>();
 			Click("TokenConfirmCancel");
 			Assert.True(TheGame.Until(() => confirm == null));
 			Assert.Empty(Sent(player, "tokenSet", "tokenId"));
 
 			Click("Scottie Dog");
-			confirm = Shown<TokenConfirmPopup>();
+			confirm = TheGame.Shown<TokenConfirmPopup>();
 			Click("TokenConfirmOk");
 
 			Assert.True(TheGame.Until(() => confirm == null && selector == null && LobbyTokenSprite == "token_scottie"));

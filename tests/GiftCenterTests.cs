@@ -8,7 +8,6 @@ using CYNOVIA.UI.Lobby;
 using CYNOVIA.Utils;
 using Facebook.Unity;
 using SyneMex.Utils;
-using TMPro;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
@@ -26,14 +25,9 @@ namespace Tests
 		private const int DAY = 86400;
 		private const string ALICE = "100000000000002", BOB = "100000000000003";
 
-		private static long Now
-		{
-			get { return (long)Math.Floor((DateTime.UtcNow - DateTime.UnixEpoch).TotalSeconds); }
-		}
-
 		private static GameServer.Gift Gift(string id, string subType = "crm", string sender = "System", string reward = "CHIPS", long amount = 10000)
 		{
-			return new GameServer.Gift { Id = id, SubType = subType, Sender = sender, Reward = reward, Amount = amount, Message = id + " for you", AvailableAt = Now, ExpiresAt = Now + 7 * DAY };
+			return new GameServer.Gift { Id = id, SubType = subType, Sender = sender, Reward = reward, Amount = amount, Message = id + " for you", AvailableAt = Frames.Now, ExpiresAt = Frames.Now + 7 * DAY };
 		}
 
 		/// <summary>A new player in the lobby (no FTUE, a token, no daily bonus due) whose mailbox holds the given gifts besides the two income rows.</summary>
@@ -44,11 +38,8 @@ namespace Tests
 
 		private static GameServer.PlayerState Player(Action<GameServer.PlayerState> setup, params GameServer.Gift[] gifts)
 		{
-			return TheGame.RestartAsNewPlayer(p =>
+			return TheGame.RestartAsPlainPlayer(p =>
 			{
-				p.FtueEnabled = false;
-				p.ActiveTokenId = 1;
-				p.BonusNextTime = Now + DAY;
 				p.Inbox.RemoveAll(g => g.Type == "gift");
 				p.Inbox.AddRange(gifts);
 				setup(p);
@@ -72,8 +63,7 @@ namespace Tests
 
 		private static void BackToGuest()
 		{
-			FB.LogOut();
-			Settings.SetInt(LoginMethodUtil.LOGIN_METHOD_PREF, (int)LoginMethodUtil.LoginMethod.Guest);
+			TheGame.LogOutOfFacebook();
 			Player();
 		}
 
@@ -81,26 +71,15 @@ namespace Tests
 		private static GiftCenterPopup Open(string dashboardButton)
 		{
 			Assert.True(Host.GameHost.Click(dashboardButton));
-			GiftCenterPopup popup = null;
-			Assert.True(TheGame.Until(() => (popup = Object.FindObjectOfType<GiftCenterPopup>()) != null));
+			GiftCenterPopup popup = TheGame.Shown<GiftCenterPopup>();
 			TheGame.Until(() => false, 0.5);
 			return popup;
 		}
 
 		private static void Close(Component popup)
 		{
-			Tap(popup, "Panel/Close");
+			TheGame.Click(popup, "Panel/Close");
 			Assert.True(TheGame.Until(() => popup == null && PopupManager.GetPopupCount() == 0));
-		}
-
-		private static void Tap(Component root, string path)
-		{
-			root.transform.Find(path).GetComponent<Button>().onClick.Invoke();
-		}
-
-		private static string Text(Component root, string path)
-		{
-			return root.transform.Find(path).GetComponent<TextMeshProUGUI>().text;
 		}
 
 		/// <summary>The gift rows that show an item, by gift id.</summary>
@@ -122,12 +101,7 @@ namespace Tests
 		/// <summary>The <c>claimIds</c> of the player's <c>mailboxClaim</c> requests, oldest first.</summary>
 		private static string[] Claims(GameServer.PlayerState player)
 		{
-			return Requests("mailboxClaim", player).Select(r => r.Fields["claimIds"]).ToArray();
-		}
-
-		private static GameServer.ReceivedRequest[] Requests(string name, GameServer.PlayerState player)
-		{
-			return Frames.Server.Requests.Where(r => r.Name == name && r.Fields["playerId"] == player.Id.ToString()).ToArray();
+			return TheGame.Requests("mailboxClaim", player).Select(r => r.Fields["claimIds"]).ToArray();
 		}
 
 		[Fact]
@@ -145,14 +119,14 @@ namespace Tests
 			Assert.True(popup.bottomButton.interactable);
 
 			// one row: sent alone once the 2 s batch is up, and the server's answer leaves it out
-			Tap(GiftRow(popup, "gift_welcome"), "Item/Claim");
+			TheGame.Click(GiftRow(popup, "gift_welcome"), "Item/Claim");
 			Assert.True(TheGame.Until(() => Claims(player).Length == 1));
 			Assert.Equal(new[] { "gift_welcome" }, Claims(player));
 			Assert.True(TheGame.Until(() => MailboxListModel.Instance.Gifts.Select(g => g.id).SequenceEqual(new[] { "gift_bucks" })));
 			Assert.True(TheGame.Until(() => GiftRows(popup).SequenceEqual(new[] { "gift_bucks" })));
 
 			// claim all: the rest, the server's rewards in the reward panel, and no rows left
-			Tap(popup, "Panel/ClaimAll");
+			TheGame.Click(popup, "Panel/ClaimAll");
 			Assert.True(TheGame.Until(() => Claims(player).Length == 2));
 			Assert.Equal("gift_bucks", Claims(player)[1]);
 			Assert.True(TheGame.Until(() => popup.rewardPanel1.activeSelf));
@@ -163,9 +137,9 @@ namespace Tests
 			Assert.Equal(15, PlayerModel.Instance.MonopolyBucks);
 
 			// the income tab lists the server's income rows
-			Tap(popup, "Panel/IncomeTab");
+			TheGame.Click(popup, "Panel/IncomeTab");
 			Assert.True(popup.incomePanel.activeSelf);
-			Assert.Equal("Your Boardwalk income is ready!", Text(IncomeRow(popup, "income_boardwalk"), "Main/Description"));
+			Assert.Equal("Your Boardwalk income is ready!", TheGame.Text(IncomeRow(popup, "income_boardwalk"), "Main/Description"));
 			Close(popup);
 		}
 
@@ -186,13 +160,13 @@ namespace Tests
 
 			Assert.False(claim.interactable);
 			Assert.True(row.transform.Find("Main/Waiting").gameObject.activeSelf);
-			Assert.Equal("3h 59m", Text(row, "Main/Waiting/Timer"));
+			Assert.Equal("3h 59m", TheGame.Text(row, "Main/Waiting/Timer"));
 			Assert.True(IncomeRow(popup, "income_parkplace").transform.Find("Main/Claim").GetComponent<Button>().interactable);
 			Assert.True(TheGame.Until(() => Claims(player).Length == 1));
 			Assert.Equal(new[] { "income_boardwalk" }, Claims(player));
 			Assert.True(TheGame.Until(() => !MailboxListModel.Instance.GetGiftById("income_boardwalk").AvailableToClaim && PlayerModel.Instance.credits == 102500));
-			Assert.Equal("3h 59m", Text(IncomeRow(popup, "income_boardwalk"), "Main/Waiting/Timer"));
-			Assert.InRange(player.Inbox.Single(g => g.Id == "income_boardwalk").AvailableAt, Now + 4 * 3600 - 5, Now + 4 * 3600);
+			Assert.Equal("3h 59m", TheGame.Text(IncomeRow(popup, "income_boardwalk"), "Main/Waiting/Timer"));
+			Assert.InRange(player.Inbox.Single(g => g.Id == "income_boardwalk").AvailableAt, Frames.Now + 4 * 3600 - 5, Frames.Now + 4 * 3600);
 			Assert.Equal(1, GiftCenter.CollectableRevenueCount());
 			Close(popup);
 		}
@@ -251,10 +225,10 @@ namespace Tests
 				// a friend's gift collected in the gift center sends one back (beside it, the server's gift for connecting)
 				GiftCenterPopup center = Open("GiftButton");
 				Assert.True(TheGame.Until(() => GiftRows(center).SequenceEqual(new[] { "gift_from_alice", "gift_fbconnect" })));
-				Tap(GiftRow(center, "gift_from_alice"), "Item/Claim");
-				Assert.True(TheGame.Until(() => Requests("giftSend", player).Length == 1 && Claims(player).Length == 1));
+				TheGame.Click(GiftRow(center, "gift_from_alice"), "Item/Claim");
+				Assert.True(TheGame.Until(() => TheGame.Requests("giftSend", player).Length == 1 && Claims(player).Length == 1));
 				Assert.Equal("gift_from_alice", Claims(player)[0]);
-				Assert.Equal(ALICE, Requests("giftSend", player)[0].Fields["recipients"]);
+				Assert.Equal(ALICE, TheGame.Requests("giftSend", player)[0].Fields["recipients"]);
 				Assert.Equal(new[] { ALICE }, FB.SentRequests.Last().to);
 				Assert.StartsWith("type=gift", FB.SentRequests.Last().data);
 				Assert.True(TheGame.Until(() => GiftingModel.Instance.giftsGivenToday.RecentlyTracked(ALICE)));
@@ -262,15 +236,15 @@ namespace Tests
 
 				// from the lobby: a friend given a gift today is refused, another gets one
 				FriendSendGiftPopup popup = TapFriend("Alice Example");
-				Assert.Equal("Alice Example has already been sent a gift recently.", Text(popup, "Panel/Description"));
+				Assert.Equal("Alice Example has already been sent a gift recently.", TheGame.Text(popup, "Panel/Description"));
 				Assert.False(popup.transform.Find("Panel/Ok").GetComponent<Button>().interactable);
 				Close(popup);
 
 				popup = TapFriend("Bob Example");
-				Assert.Equal("Would you like to send a gift to Bob Example?", Text(popup, "Panel/Description"));
-				Tap(popup, "Panel/Ok");
-				Assert.True(TheGame.Until(() => Requests("giftSend", player).Length == 2 && popup == null));
-				Assert.Equal(BOB, Requests("giftSend", player)[1].Fields["recipients"]);
+				Assert.Equal("Would you like to send a gift to Bob Example?", TheGame.Text(popup, "Panel/Description"));
+				TheGame.Click(popup, "Panel/Ok");
+				Assert.True(TheGame.Until(() => TheGame.Requests("giftSend", player).Length == 2 && popup == null));
+				Assert.Equal(BOB, TheGame.Requests("giftSend", player)[1].Fields["recipients"]);
 				Assert.Equal(new[] { BOB }, FB.SentRequests.Last().to);
 				Assert.True(TheGame.Until(() => GiftingModel.Instance.giftsGivenToday.RecentlyTracked(BOB)));
 				Assert.Equal(new[] { ALICE, BOB }, player.GiftsGivenToday);
@@ -296,10 +270,10 @@ namespace Tests
 				Assert.True(TheGame.Until(() => Frames.Server.Requests.Any(r => r.Name == "content/AVkStandInInvitable0002/facebook_picture.png")));
 				Assert.Equal("Send All", popup.bottomButtonLabel.text);
 
-				Tap(popup, "Panel/ClaimAll");
+				TheGame.Click(popup, "Panel/ClaimAll");
 
-				Assert.True(TheGame.Until(() => Requests("invite", player).Length == 1));
-				Assert.Equal("Carol Example,Dave Example", Requests("invite", player)[0].Fields["recipients"]);
+				Assert.True(TheGame.Until(() => TheGame.Requests("invite", player).Length == 1));
+				Assert.Equal("Carol Example,Dave Example", TheGame.Requests("invite", player)[0].Fields["recipients"]);
 				Assert.Equal("type=invite", FB.SentRequests.Last().data);
 				Assert.Equal(new[] { "AVkStandInInvitable0001", "AVkStandInInvitable0002" }, FB.SentRequests.Last().to);
 				Assert.True(TheGame.Until(() => !popup.GetComponentsInChildren<GiftCenterInviteView>().Any(v => v.enableContent.activeSelf)));

@@ -7,7 +7,6 @@ using CYNOVIA.UI;
 using CYNOVIA.UI.TycoonMode;
 using CYNOVIA.Utils;
 using SyneMex.Events;
-using TMPro;
 using UnityEngine;
 using Xunit;
 using Object = UnityEngine.Object;
@@ -19,46 +18,14 @@ namespace Tests
 	{
 		private const int DAY = 86400;
 
-		private static double Now
-		{
-			get { return Math.Floor((DateTime.UtcNow - DateTime.UnixEpoch).TotalSeconds); }
-		}
-
-		/// <summary>A new player out of the FTUE, with a token (else the token pick opens) and no daily bonus due, set up further by the server.</summary>
-		private static GameServer.PlayerState LobbyPlayer(Action<GameServer.PlayerState> setup = null)
-		{
-			return TheGame.RestartAsNewPlayer(p =>
-			{
-				p.FtueEnabled = false;
-				p.ActiveTokenId = 1;
-				p.BonusNextTime = Now + DAY;
-				setup?.Invoke(p);
-			});
-		}
-
-		private static GameObject Find(string path)
-		{
-			return EngineLoop.AllObjects.LastOrDefault(go => go.activeInHierarchy && PathOf(go.transform) == path);
-		}
-
-		private static string PathOf(Transform transform)
-		{
-			return transform.parent == null ? transform.name : PathOf(transform.parent) + "/" + transform.name;
-		}
-
-		private static string Text(string path)
-		{
-			return Find(path).GetComponent<TextMeshProUGUI>().text;
-		}
-
 		private static Animator Animator(string path)
 		{
-			return Find(path).GetComponent<Animator>();
+			return TheGame.Find(path).GetComponent<Animator>();
 		}
 
 		private static float CameraX
 		{
-			get { return Find("LobbyCamera").transform.position.x; }
+			get { return TheGame.Find("LobbyCamera").transform.position.x; }
 		}
 
 		/// <summary>Taps a dashboard button and runs frames until the camera stops.</summary>
@@ -123,7 +90,7 @@ namespace Tests
 		[Fact]
 		public void TheDashboardShowsTheServersPlayerCountsCoinsUpAndTheLobbyScrolls()
 		{
-			GameServer.PlayerState player = LobbyPlayer(p =>
+			GameServer.PlayerState player = TheGame.RestartAsPlainPlayer(p =>
 			{
 				p.Credits = 123456;
 				p.Bucks = 42;
@@ -131,24 +98,24 @@ namespace Tests
 				p.Xp = 1500;
 			});
 
-			Assert.Equal("123,456", Text("Dashboard/Currencies/Coins"));
-			Assert.Equal("42", Text("Dashboard/Currencies/Bucks"));
-			Assert.Equal("3", Text("Dashboard/LevelBar/Level"));
+			Assert.Equal("123,456", TheGame.Text("Dashboard/Currencies/Coins"));
+			Assert.Equal("42", TheGame.Text("Dashboard/Currencies/Bucks"));
+			Assert.Equal("3", TheGame.Text("Dashboard/LevelBar/Level"));
 			Assert.Equal(0.5f, Animator("Dashboard/LevelBar").GetFloat("fBlend"));
-			Assert.Equal("2", Text("Dashboard/CollectButton/Count"));
+			Assert.Equal("2", TheGame.Text("Dashboard/CollectButton/Count"));
 			Assert.True(Animator("Dashboard/CollectButton").GetBool("bAlert"));
-			Assert.NotNull(Find("Buildings/World01_Block05/World01_Block05_State0(Clone)"));
+			Assert.NotNull(TheGame.Find("Buildings/World01_Block05/World01_Block05_State0(Clone)"));
 
 			Frames.Server.Change(player.Id, p => p.Credits += 100000);
 			ServerRefreshUtil.SendRefreshRequest("player");
 			Assert.True(TheGame.Until(() => PlayerModel.Instance.credits == 223456));
-			Assert.Equal("123,456", Text("Dashboard/Currencies/Coins"));
+			Assert.Equal("123,456", TheGame.Text("Dashboard/Currencies/Coins"));
 			EventManager.TriggerEvent("updatecoins");
-			Assert.True(TheGame.Until(() => Text("Dashboard/Currencies/Coins") != "123,456"));
-			Assert.NotEqual("223,456", Text("Dashboard/Currencies/Coins"));
-			Assert.NotNull(Find("Dashboard/CancelCountUpButton"));
-			Assert.True(TheGame.Until(() => Text("Dashboard/Currencies/Coins") == "223,456"));
-			Assert.Null(Find("Dashboard/CancelCountUpButton"));
+			Assert.True(TheGame.Until(() => TheGame.Text("Dashboard/Currencies/Coins") != "123,456"));
+			Assert.NotEqual("223,456", TheGame.Text("Dashboard/Currencies/Coins"));
+			Assert.NotNull(TheGame.Find("Dashboard/CancelCountUpButton"));
+			Assert.True(TheGame.Until(() => TheGame.Text("Dashboard/Currencies/Coins") == "223,456"));
+			Assert.Null(TheGame.Find("Dashboard/CancelCountUpButton"));
 
 			Assert.Equal(10f, CameraX);
 			Assert.Equal(20f, Scroll("RightButton"));
@@ -161,7 +128,7 @@ namespace Tests
 		[Fact]
 		public void ScrollingMovesBetweenTheMachinesAndStopsAtTheEnds()
 		{
-			LobbyPlayer();
+			TheGame.RestartAsPlainPlayer();
 
 			Assert.Equal(10f, Scroll("LeftButton"));
 			Assert.Equal(new[] { 20f, 40f, 80f, 80f }, new[] { Scroll("RightButton"), Scroll("RightButton"), Scroll("RightButton"), Scroll("RightButton") });
@@ -171,31 +138,31 @@ namespace Tests
 		[Fact]
 		public void TokensStandOnTheTilesOfTheirLevelsAndAFriendOnThePlayersTileIsLeftOut()
 		{
-			LobbyPlayer(p =>
+			TheGame.RestartAsPlainPlayer(p =>
 			{
 				p.Level = 2;
 				// linked to a Facebook user of its own (not the stand-in's test user, whom the Facebook tests link)
 				p.FacebookId = "100000000000077";
 			});
 
-			Assert.NotNull(Find("Board/Tile02/Friend/PlayerToken(Clone)"));
-			Assert.NotNull(Find("Board/Tile03/Friend/Bob Example"));
-			Assert.Null(Find("Board/Tile02/Friend/Alice Example"));
-			Assert.NotNull(Find("Board/Tile06/Friend/TycoonMode_Indicator(Clone)"));
+			Assert.NotNull(TheGame.Find("Board/Tile02/Friend/PlayerToken(Clone)"));
+			Assert.NotNull(TheGame.Find("Board/Tile03/Friend/Bob Example"));
+			Assert.Null(TheGame.Find("Board/Tile02/Friend/Alice Example"));
+			Assert.NotNull(TheGame.Find("Board/Tile06/Friend/TycoonMode_Indicator(Clone)"));
 		}
 
 		[Fact]
 		public void TheIncomeButtonShowsTheTimeToTheNextCollectWhenNothingIsCollectable()
 		{
-			LobbyPlayer(p =>
+			TheGame.RestartAsPlainPlayer(p =>
 			{
-				p.Inbox.Single(g => g.Id == "income_boardwalk").AvailableAt = (long)Now + 9030;
-				p.Inbox.Single(g => g.Id == "income_parkplace").AvailableAt = (long)Now + 20000;
+				p.Inbox.Single(g => g.Id == "income_boardwalk").AvailableAt = Frames.Now + 9030;
+				p.Inbox.Single(g => g.Id == "income_parkplace").AvailableAt = Frames.Now + 20000;
 			});
 
 			Assert.True(Animator("Dashboard/CollectButton").GetBool("bTimer"));
 			Assert.False(Animator("Dashboard/CollectButton").GetBool("bAlert"));
-			Assert.Equal("2h 30m", Text("Dashboard/CollectButton/Timer"));
+			Assert.Equal("2h 30m", TheGame.Text("Dashboard/CollectButton/Timer"));
 		}
 
 		[Theory]
@@ -206,10 +173,10 @@ namespace Tests
 		[InlineData("active", 5, "tLocked", false, false, "tLocked", null)]
 		public void ThePreviewButtonAndMachineFollowThePreviewStateAndLevel(string state, int minPreviewLevel, string buttonTrigger, bool interactable, bool timer, string machineTrigger, string popup)
 		{
-			LobbyPlayer(p =>
+			TheGame.RestartAsPlainPlayer(p =>
 			{
 				p.MinPreviewLevel = minPreviewLevel;
-				double now = Now;
+				double now = Frames.Now;
 				switch (state)
 				{
 					case "comingSoon": p.SlotPreviews[3] = new[] { now - DAY, now + DAY, now + 10 * DAY }; break;
@@ -220,9 +187,9 @@ namespace Tests
 
 			Animator button = Animator("Dashboard/ComingSoonButton");
 			Assert.True(button.GetBool(buttonTrigger));
-			Assert.Equal(interactable, Find("Dashboard/ComingSoonButton").GetComponent<UnityEngine.UI.Button>().interactable);
+			Assert.Equal(interactable, TheGame.Find("Dashboard/ComingSoonButton").GetComponent<UnityEngine.UI.Button>().interactable);
 			Assert.Equal(timer, button.GetBool("bTimer"));
-			Assert.Equal(timer, Text("Dashboard/ComingSoonButton/Timer").EndsWith("s"));
+			Assert.Equal(timer, TheGame.Text("Dashboard/ComingSoonButton/Timer").EndsWith("s"));
 			CYNOVIA.UI.Lobby.SlotMachineView machine = EngineLoop.AllObjects.Select(go => go.GetComponent<CYNOVIA.UI.Lobby.SlotMachineView>()).Single(m => m != null && m.SlotId == 3);
 			Assert.True(machine.GetComponent<Animator>().GetBool(machineTrigger));
 			if (popup != null)
@@ -236,7 +203,7 @@ namespace Tests
 		[InlineData(true)]
 		public void TheWidgetsThatTheServerListsAndOffersSpawnOutsideTheFtue(bool ftue)
 		{
-			LobbyPlayer(p =>
+			TheGame.RestartAsPlainPlayer(p =>
 			{
 				p.FtueEnabled = ftue;
 				p.Level = 5;
@@ -245,8 +212,8 @@ namespace Tests
 
 			bool spawned = TheGame.Until(() => Object.FindObjectOfType<TycoonTrophyWidgetView>() != null, 3);
 			Assert.Equal(!ftue, spawned);
-			Assert.Equal(!ftue, Find("Dashboard/Widgets/Widget1") != null);
-			Assert.Null(Find("Dashboard/Widgets/Widget2"));
+			Assert.Equal(!ftue, TheGame.Find("Dashboard/Widgets/Widget1") != null);
+			Assert.Null(TheGame.Find("Dashboard/Widgets/Widget2"));
 			Assert.Null(Object.FindObjectOfType<CYNOVIA.UI.Widget.StarterPackWidgetView>());
 		}
 
@@ -256,10 +223,10 @@ namespace Tests
 		[InlineData(true, true, false)]
 		public void TheLobbyAsksForTheDailyBonusPopupWhenTheBonusIsAvailableOutsideTheFtue(bool available, bool ftue, bool asked)
 		{
-			List<(string name, object[] args)> popups = PopupsAskedFor(() => LobbyPlayer(p =>
+			List<(string name, object[] args)> popups = PopupsAskedFor(() => TheGame.RestartAsPlainPlayer(p =>
 			{
 				p.FtueEnabled = ftue;
-				p.BonusNextTime = available ? 0 : Now + DAY;
+				p.BonusNextTime = available ? 0 : Frames.Now + DAY;
 			}));
 
 			Assert.Equal(asked, popups.Any(p => p.name == "DailyBonusPopupData"));

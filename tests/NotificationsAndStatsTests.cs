@@ -63,11 +63,6 @@ namespace Tests
 	{
 		private const long HOUR = 3600, DAY = 86400;
 
-		private static long Now
-		{
-			get { return (long)(DateTime.UtcNow - DateTime.UnixEpoch).TotalSeconds; }
-		}
-
 		/// <summary>A gift id of its own (the client remembers collected gift ids across resets).</summary>
 		private static string Unique(string id)
 		{
@@ -76,7 +71,7 @@ namespace Tests
 
 		private static GameServer.Gift Income(string id, long availableAt, string creativeId)
 		{
-			return new GameServer.Gift { Id = Unique(id), Type = "income", SubType = "periodic", Name = id, Message = id + " is ready!", Amount = 2500, Interval = (int)(4 * HOUR), AvailableAt = availableAt, ExpiresAt = Now + 365 * DAY, CreativeId = creativeId };
+			return new GameServer.Gift { Id = Unique(id), Type = "income", SubType = "periodic", Name = id, Message = id + " is ready!", Amount = 2500, Interval = (int)(4 * HOUR), AvailableAt = availableAt, ExpiresAt = Frames.Now + 365 * DAY, CreativeId = creativeId };
 		}
 
 		/// <summary>Pauses the game as the OS does (the host's <c>pause</c>), runs a frame, and gives the notifications it scheduled.</summary>
@@ -116,9 +111,9 @@ namespace Tests
 			GameServer.PlayerState player = TheGame.RestartAsNewPlayer(p =>
 			{
 				p.Inbox.Clear();
-				p.Inbox.Add(Income("income_boardwalk", Now + HOUR, "income_ready"));
-				p.Inbox.Add(Income("income_parkplace", Now, "income_ready"));
-				p.Inbox.Add(new GameServer.Gift { Id = Unique("gift_welcome"), Name = "Welcome Gift", Message = "Welcome!", Amount = 10000, AvailableAt = Now, ExpiresAt = Now + 7 * DAY });
+				p.Inbox.Add(Income("income_boardwalk", Frames.Now + HOUR, "income_ready"));
+				p.Inbox.Add(Income("income_parkplace", Frames.Now, "income_ready"));
+				p.Inbox.Add(new GameServer.Gift { Id = Unique("gift_welcome"), Name = "Welcome Gift", Message = "Welcome!", Amount = 10000, AvailableAt = Frames.Now, ExpiresAt = Frames.Now + 7 * DAY });
 			});
 			Assert.Equal("000000000000000", Teak.AppId);
 			Assert.Equal(player.Id.ToString(), Teak.Instance.UserId);
@@ -147,10 +142,10 @@ namespace Tests
 			TheGame.RestartAsNewPlayer(p =>
 			{
 				p.Inbox.Clear();
-				p.Inbox.Add(Income("income_soon", Now + 30, "income_ready"));
-				p.Inbox.Add(Income("income_plain", Now + 2 * HOUR, null));
-				p.Inbox.Add(new GameServer.Gift { Id = Unique("gift_npc"), SubType = "npc", Name = "Rich Uncle", Message = "A gift!", Amount = 1000, AvailableAt = Now + 2 * HOUR, ExpiresAt = Now + 7 * DAY, CreativeId = "npc_gift" });
-				p.Inbox.Add(new GameServer.Gift { Id = Unique("gift_crm"), Name = "News", Message = "News!", Amount = 1000, AvailableAt = Now + 2 * HOUR, ExpiresAt = Now + 7 * DAY, CreativeId = "crm_gift" });
+				p.Inbox.Add(Income("income_soon", Frames.Now + 30, "income_ready"));
+				p.Inbox.Add(Income("income_plain", Frames.Now + 2 * HOUR, null));
+				p.Inbox.Add(new GameServer.Gift { Id = Unique("gift_npc"), SubType = "npc", Name = "Rich Uncle", Message = "A gift!", Amount = 1000, AvailableAt = Frames.Now + 2 * HOUR, ExpiresAt = Frames.Now + 7 * DAY, CreativeId = "npc_gift" });
+				p.Inbox.Add(new GameServer.Gift { Id = Unique("gift_crm"), Name = "News", Message = "News!", Amount = 1000, AvailableAt = Frames.Now + 2 * HOUR, ExpiresAt = Frames.Now + 7 * DAY, CreativeId = "crm_gift" });
 			});
 
 			TeakNotification[] scheduled = Pause();

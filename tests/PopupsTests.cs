@@ -21,64 +21,21 @@ namespace Tests
 	{
 		private const int DAY = 86400;
 
-		private static double Now
-		{
-			get { return Math.Floor((DateTime.UtcNow - DateTime.UnixEpoch).TotalSeconds); }
-		}
-
-		/// <summary>A new player in a quiet lobby (out of the FTUE, with a token, no daily bonus due), set up further by the server.</summary>
-		private static GameServer.PlayerState QuietPlayer(Action<GameServer.PlayerState> setup = null)
-		{
-			return TheGame.RestartAsNewPlayer(p =>
-			{
-				p.FtueEnabled = false;
-				p.ActiveTokenId = 1;
-				p.BonusNextTime = Now + DAY;
-				setup?.Invoke(p);
-			});
-		}
-
-		/// <summary>Waits until a popup of the type is open and has started its show animation (when a player can tap it).</summary>
-		private static T Shown<T>() where T : Component
-		{
-			T popup = null;
-			Assert.True(TheGame.Until(() => (popup = Object.FindObjectOfType<T>()) != null), typeof(T).Name + " did not show");
-			Animator animator = popup.GetComponent<Animator>();
-			Assert.True(TheGame.Until(() => animator == null || animator.GetBool("bShow")), typeof(T).Name + " did not play its show animation");
-			return popup;
-		}
-
-		/// <summary>A player's tap on a button of the popup (the handler that the prefab wires).</summary>
-		private static void Click(Component popup, string path)
-		{
-			popup.transform.Find(path).GetComponent<Button>().OnPointerClick(null);
-		}
-
-		private static void Closed(Component popup)
-		{
-			Assert.True(TheGame.Until(() => popup == null), popup.name + " did not close");
-		}
-
 		/// <summary>Picks the year in the age gate's list (the dropdown's wired value change) and taps Play.</summary>
 		private static void PlayWithYear(AgeGatePopup gate, int yearsAgo)
 		{
 			TMP_Dropdown years = gate.transform.Find("Panel/Year").GetComponent<TMP_Dropdown>();
 			years.value = years.options.FindIndex(o => o.text == (ServerTimeUtil.GetServerDateTime().Year - yearsAgo).ToString());
-			Click(gate, "Panel/Play");
-		}
-
-		private static GameServer.ReceivedRequest[] Sent(string name, GameServer.PlayerState player)
-		{
-			return Frames.Server.Requests.Where(r => r.Name == name && r.Fields["playerId"] == player.Id.ToString()).ToArray();
+			TheGame.PointerClick(gate, "Panel/Play");
 		}
 
 		[Fact]
 		public void TwoPopupsQueuedBehindAModalShowByPriorityAndAUniqueOneAddedTwiceShowsOnce()
 		{
-			GameServer.PlayerState player = QuietPlayer();
+			GameServer.PlayerState player = TheGame.RestartAsPlainPlayer();
 
 			PopupManager.AddPopup("NewQuestPopupData", 0, 1, "The Bank");
-			NewQuestPopup first = Shown<NewQuestPopup>();
+			NewQuestPopup first = TheGame.ShownWithItsAnimation<NewQuestPopup>();
 			PopupManager.AddPopup("RateUsPopupData");
 			PopupManager.AddPopup("AgeGatePopupData");
 			PopupManager.AddPopup("RateUsPopupData");
@@ -90,18 +47,18 @@ namespace Tests
 			Assert.Null(Object.FindObjectOfType<RateUsPopup>());
 			Assert.Null(Object.FindObjectOfType<AgeGatePopup>());
 
-			Click(first, "Panel/Close");
-			Closed(first);
-			AgeGatePopup second = Shown<AgeGatePopup>();
+			TheGame.PointerClick(first, "Panel/Close");
+			TheGame.Closed(first);
+			AgeGatePopup second = TheGame.ShownWithItsAnimation<AgeGatePopup>();
 			Assert.Null(Object.FindObjectOfType<RateUsPopup>());
 			PlayWithYear(second, 30);
-			Closed(second);
-			RateUsPopup third = Shown<RateUsPopup>();
-			Click(third, "Panel/Close");
-			Closed(third);
+			TheGame.Closed(second);
+			RateUsPopup third = TheGame.ShownWithItsAnimation<RateUsPopup>();
+			TheGame.PointerClick(third, "Panel/Close");
+			TheGame.Closed(third);
 			TheGame.Until(() => false, 0.5);
 
-			Assert.Equal("0", Sent("gaveFeedback", player).Single().Fields["stars"]);
+			Assert.Equal("0", TheGame.Requests("gaveFeedback", player).Single().Fields["stars"]);
 			Assert.Null(Object.FindObjectOfType<RateUsPopup>());
 			Assert.Equal(0, PopupManager.GetPopupCount());
 			Assert.False(PopupManager.IsModalShown());
@@ -111,20 +68,20 @@ namespace Tests
 		[Fact]
 		public void TheEnterGamePromoTheServerListsShowsAndSendsViewPopup()
 		{
-			GameServer.PlayerState player = QuietPlayer(p =>
+			GameServer.PlayerState player = TheGame.RestartAsPlainPlayer(p =>
 			{
 				p.NewQuests.Add(JObject.FromObject(new { worldId = 1, newQuestAsset = "NewQuestPopupData", blockDisplayName = "The Bank" }));
 				p.Popups.Add(JObject.FromObject(new { id = "promo_1", type = "newQuest", category = "newQuestsAvailable", availableTime = 0, triggers = new[] { new { type = "enter_game", priority = 1 } } }));
 			});
 
-			NewQuestPopup popup = Shown<NewQuestPopup>();
+			NewQuestPopup popup = TheGame.ShownWithItsAnimation<NewQuestPopup>();
 
-			GameServer.ReceivedRequest view = Sent("viewPopup", player).Single();
+			GameServer.ReceivedRequest view = TheGame.Requests("viewPopup", player).Single();
 			Assert.Equal("newQuest", view.Fields["type"]);
 			Assert.Equal("promo_1", view.Fields["id"]);
-			Assert.Equal("The Bank is ready to build!", popup.transform.Find("Panel/Flavor").GetComponent<TextMeshProUGUI>().text);
-			Click(popup, "Panel/Close");
-			Closed(popup);
+			Assert.Equal("The Bank is ready to build!", TheGame.Text(popup, "Panel/Flavor"));
+			TheGame.PointerClick(popup, "Panel/Close");
+			TheGame.Closed(popup);
 		}
 
 		[Fact]
@@ -134,10 +91,10 @@ namespace Tests
 			{
 				id = id, type = type, category = "newQuestsAvailable", availableTime = availableTime, triggers = new[] { new { type = trigger, priority = priority } },
 			});
-			GameServer.PlayerState player = QuietPlayer(p =>
+			GameServer.PlayerState player = TheGame.RestartAsPlainPlayer(p =>
 			{
 				p.NewQuests.Add(JObject.FromObject(new { worldId = 1, newQuestAsset = "NewQuestPopupData", blockDisplayName = "The Bank" }));
-				p.Popups.Add(promo("later", "q1", (long)Now + DAY, "enter_game", 0));
+				p.Popups.Add(promo("later", "q1", Frames.Now + DAY, "enter_game", 0));
 				p.Popups.Add(promo("lobbyOnly", "q2", 0, "returnToLobby", 0));
 				p.Popups.Add(promo("second", "q3", 0, "enter_game", 5));
 				p.Popups.Add(promo("sameType", "q3", 0, "enter_game", 0));
@@ -147,14 +104,14 @@ namespace Tests
 
 			for (int shown = 1; shown <= 2; shown++)
 			{
-				NewQuestPopup popup = Shown<NewQuestPopup>();
-				Assert.Equal(shown, Sent("viewPopup", player).Length);
-				Click(popup, "Panel/Close");
-				Closed(popup);
+				NewQuestPopup popup = TheGame.ShownWithItsAnimation<NewQuestPopup>();
+				Assert.Equal(shown, TheGame.Requests("viewPopup", player).Length);
+				TheGame.PointerClick(popup, "Panel/Close");
+				TheGame.Closed(popup);
 			}
 			TheGame.Until(() => false, 1);
 
-			Assert.Equal(new[] { "first", "second" }, Sent("viewPopup", player).Select(r => r.Fields["id"]));
+			Assert.Equal(new[] { "first", "second" }, TheGame.Requests("viewPopup", player).Select(r => r.Fields["id"]));
 			Assert.Null(Object.FindObjectOfType<NewQuestPopup>());
 		}
 
@@ -166,7 +123,7 @@ namespace Tests
 			try
 			{
 				EngineLoop.Broadcast("OnApplicationFocus", true);
-				Toaster toaster = Shown<Toaster>();
+				Toaster toaster = TheGame.ShownWithItsAnimation<Toaster>();
 				Application.RaiseLowMemory();
 				TheGame.Until(() => false, 1);
 
@@ -176,10 +133,10 @@ namespace Tests
 				Assert.True(ToasterManager.ContainsToaster("LowMemoryToasterData"));
 
 				Application.internetReachability = NetworkReachability.ReachableViaLocalAreaNetwork;
-				Closed(toaster);
-				Toaster next = Shown<Toaster>();
+				TheGame.Closed(toaster);
+				Toaster next = TheGame.ShownWithItsAnimation<Toaster>();
 				Assert.Equal("Your device is low on memory.", next.GetComponentInChildren<TextMeshProUGUI>().text);
-				Closed(next);
+				TheGame.Closed(next);
 				Assert.False(ToasterManager.ContainsToaster("NoInternetToasterData"));
 			}
 			finally
@@ -191,7 +148,7 @@ namespace Tests
 		[Fact]
 		public void AnErrorLogShowsTheErrorPopupSayingWhetherTheInternetIsDown()
 		{
-			QuietPlayer();
+			TheGame.RestartAsPlainPlayer();
 
 			string[] bodies = new[] { NetworkReachability.ReachableViaLocalAreaNetwork, NetworkReachability.NotReachable }.Select(reachability =>
 			{
@@ -204,11 +161,11 @@ namespace Tests
 				{
 					Application.internetReachability = NetworkReachability.ReachableViaLocalAreaNetwork;
 				}
-				GenericPopup popup = Shown<GenericPopup>();
-				string body = popup.transform.Find("Panel/Title").GetComponent<TextMeshProUGUI>().text + ": " + popup.transform.Find("Panel/Body").GetComponent<TextMeshProUGUI>().text;
+				GenericPopup popup = TheGame.ShownWithItsAnimation<GenericPopup>();
+				string body = TheGame.Text(popup, "Panel/Title") + ": " + TheGame.Text(popup, "Panel/Body");
 				// The error popup has no button (the player restarts the app): the test takes it away.
 				Object.Destroy(popup.gameObject);
-				Closed(popup);
+				TheGame.Closed(popup);
 				return body;
 			}).ToArray();
 
@@ -223,19 +180,19 @@ namespace Tests
 		[Fact]
 		public void ARatingAnswerWithShowFeedbackOpensRateUsAndAStarSendsGaveFeedback()
 		{
-			GameServer.PlayerState player = QuietPlayer(p => p.Spins = 50);
+			GameServer.PlayerState player = TheGame.RestartAsPlainPlayer(p => p.Spins = 50);
 			long credits = PlayerModel.Instance.credits;
 
 			ServerRefreshUtil.SendRefreshRequest("rating");
-			RateUsPopup popup = Shown<RateUsPopup>();
+			RateUsPopup popup = TheGame.ShownWithItsAnimation<RateUsPopup>();
 			Assert.True(TheGame.Until(() => RateUsPopup.IsShowing));
-			Assert.Equal("5,000 ", popup.transform.Find("Panel/Amount").GetComponent<TextMeshProUGUI>().text);
-			Click(popup, "Panel/Star4");
+			Assert.Equal("5,000 ", TheGame.Text(popup, "Panel/Amount"));
+			TheGame.PointerClick(popup, "Panel/Star4");
 			Assert.True(TheGame.Until(() => PlayerModel.Instance.credits == credits + 5000));
-			Click(popup, "Panel/Ok");
-			Closed(popup);
+			TheGame.PointerClick(popup, "Panel/Ok");
+			TheGame.Closed(popup);
 
-			Assert.Equal("4", Sent("gaveFeedback", player).Single().Fields["stars"]);
+			Assert.Equal("4", TheGame.Requests("gaveFeedback", player).Single().Fields["stars"]);
 			Assert.False(RatingModel.Instance.rateUsPopupUp);
 			Assert.False(RateUsPopup.IsShowing);
 		}
@@ -243,7 +200,7 @@ namespace Tests
 		[Fact]
 		public void WhenTheServerCallsForTheOSRatingRateUsNowAndTheLaterAnswerOpenTheStorePage()
 		{
-			GameServer.PlayerState player = QuietPlayer(p =>
+			GameServer.PlayerState player = TheGame.RestartAsPlainPlayer(p =>
 			{
 				p.Spins = 50;
 				p.OfferOSRate = true;
@@ -251,21 +208,21 @@ namespace Tests
 			int opened = Application.OpenedUrls.Count;
 
 			ServerRefreshUtil.SendRefreshRequest("rating");
-			RateUsPopup popup = Shown<RateUsPopup>();
-			Click(popup, "Panel/Star5");
+			RateUsPopup popup = TheGame.ShownWithItsAnimation<RateUsPopup>();
+			TheGame.PointerClick(popup, "Panel/Star5");
 			TheGame.Until(() => false, 0.5);
-			Click(popup, "Panel/RateNow");
-			Closed(popup);
+			TheGame.PointerClick(popup, "Panel/RateNow");
+			TheGame.Closed(popup);
 			Assert.Single(Application.OpenedUrls.Skip(opened));
-			Assert.Empty(Sent("apiOffered", player));
+			Assert.Empty(TheGame.Requests("apiOffered", player));
 
 			ServerRefreshUtil.SendRefreshRequest("rating");
-			Assert.True(TheGame.Until(() => Sent("apiOffered", player).Length == 1));
+			Assert.True(TheGame.Until(() => TheGame.Requests("apiOffered", player).Length == 1));
 			Assert.Equal(new[] { "market://details?id=com.nordavo.monopolyslots", "market://details?id=com.nordavo.monopolyslots" }, Application.OpenedUrls.Skip(opened));
 
 			ServerRefreshUtil.SendRefreshRequest("rating");
 			TheGame.Until(() => false, 1);
-			Assert.Single(Sent("apiOffered", player));
+			Assert.Single(TheGame.Requests("apiOffered", player));
 			Assert.Null(Object.FindObjectOfType<RateUsPopup>());
 		}
 
@@ -278,7 +235,7 @@ namespace Tests
 			try
 			{
 				TheGame.RaiseReset();
-				AgeGatePopup gate = Shown<AgeGatePopup>();
+				AgeGatePopup gate = TheGame.ShownWithItsAnimation<AgeGatePopup>();
 				TextMeshProUGUI message = gate.transform.Find("Panel/Error").GetComponent<TextMeshProUGUI>();
 				PlayWithYear(gate, 12);
 				Assert.True(gate.GetComponent<Animator>().GetBool("bShowText"));
@@ -295,8 +252,8 @@ namespace Tests
 
 				Settings.DeleteKey("ageGateLocked");
 				TheGame.RaiseReset();
-				Closed(gate);
-				gate = Shown<AgeGatePopup>();
+				TheGame.Closed(gate);
+				gate = TheGame.ShownWithItsAnimation<AgeGatePopup>();
 				PlayWithYear(gate, 13);
 				TheGame.StartedInLobby();
 				Assert.True(gate == null);

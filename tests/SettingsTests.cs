@@ -8,7 +8,6 @@ using CYNOVIA.UI;
 using CYNOVIA.Utils;
 using Facebook.Unity;
 using SyneMex.Events;
-using SyneMex.Utils;
 using TMPro;
 using UnityEngine;
 using UnityEngine.UI;
@@ -20,40 +19,17 @@ namespace Tests
 	/// <summary>Jobs 11, 12 and 19: the settings popup (music and sound, the Facebook button), the sound bank, customer support and the log console.</summary>
 	public class SettingsTests
 	{
-		private const int DAY = 86400;
-
-		/// <summary>A new player in a quiet lobby (out of the FTUE, with a token, no daily bonus due), set up further by the server.</summary>
-		private static GameServer.PlayerState QuietPlayer(Action<GameServer.PlayerState> setup = null)
-		{
-			return TheGame.RestartAsNewPlayer(p =>
-			{
-				p.FtueEnabled = false;
-				p.ActiveTokenId = 1;
-				p.BonusNextTime = Math.Floor((DateTime.UtcNow - DateTime.UnixEpoch).TotalSeconds) + DAY;
-				setup?.Invoke(p);
-			});
-		}
-
 		/// <summary>Waits until a popup of the type is open, has started its show animation and has drawn a frame (when a player can tap it).</summary>
 		private static T Shown<T>() where T : Component
 		{
-			T popup = null;
-			Assert.True(TheGame.Until(() => (popup = Object.FindObjectOfType<T>()) != null), typeof(T).Name + " did not show");
-			Animator animator = popup.GetComponent<Animator>();
-			Assert.True(TheGame.Until(() => animator.GetBool("bShow")), typeof(T).Name + " did not play its show animation");
+			T popup = TheGame.ShownWithItsAnimation<T>();
 			EngineLoop.RunFrame();
 			return popup;
 		}
 
-		/// <summary>A player's tap on a button of the popup (the handler that the prefab wires).</summary>
-		private static void Click(Component popup, string path)
-		{
-			popup.transform.Find(path).GetComponent<Button>().OnPointerClick(null);
-		}
-
 		private static void Closed(Component popup)
 		{
-			Assert.True(TheGame.Until(() => popup == null), popup.name + " did not close");
+			TheGame.Closed(popup);
 			Assert.True(TheGame.Until(() => PopupManager.GetPopupCount() == 0 && !PopupManager.IsModalShown(), 2));
 		}
 
@@ -71,15 +47,10 @@ namespace Tests
 				.Select(go => go.GetComponent<AudioSource>()).Any(s => s.isPlaying && s.clip != null && (clip == null || s.clip.name == clip));
 		}
 
-		private static int LoginMethod
-		{
-			get { return Settings.GetInt(LoginMethodUtil.LOGIN_METHOD_PREF, 0); }
-		}
-
 		/// <summary>Opens the support form from the settings' support button.</summary>
 		private static CustomerSupportHelpRequest OpenSupportForm()
 		{
-			Click(OpenSettings(), "Panel/Support");
+			TheGame.PointerClick(OpenSettings(), "Panel/Support");
 			return Shown<CustomerSupportHelpRequest>();
 		}
 
@@ -92,18 +63,18 @@ namespace Tests
 		[Fact]
 		public void TurningMusicOffPersistsAcrossARestartAndPlayMusicPlaysNothingUntilItIsOnAgain()
 		{
-			QuietPlayer();
+			TheGame.RestartAsPlainPlayer();
 			SoundManager.PlayMusic();
 			Assert.True(TheGame.Until(() => Plays("Music"), 1));
 			SettingsPopup settings = OpenSettings();
 			try
 			{
-				Click(settings, "Panel/Music");
+				TheGame.PointerClick(settings, "Panel/Music");
 
 				Assert.True(SoundManager.MusicMuted);
 				Assert.Equal(0, settings.transform.Find("Panel/Music").GetComponent<Slider>().value);
 				Assert.False(Plays("Music"));
-				Click(settings, "Panel/Close");
+				TheGame.PointerClick(settings, "Panel/Close");
 				Closed(settings);
 
 				TheGame.Restart();
@@ -115,7 +86,7 @@ namespace Tests
 
 				settings = OpenSettings();
 				Assert.Equal(0, settings.transform.Find("Panel/Music").GetComponent<Slider>().value);
-				Click(settings, "Panel/Music");
+				TheGame.PointerClick(settings, "Panel/Music");
 
 				Assert.False(SoundManager.MusicMuted);
 				Assert.True(TheGame.Until(() => Plays("Music"), 1));
@@ -125,7 +96,7 @@ namespace Tests
 				SoundManager.MusicMuted = false;
 				if (settings != null)
 				{
-					Click(settings, "Panel/Close");
+					TheGame.PointerClick(settings, "Panel/Close");
 					Closed(settings);
 				}
 			}
@@ -134,7 +105,7 @@ namespace Tests
 		[Fact]
 		public void ABankSoundPlaysByNameAndTheSoundToggleSilencesSoundsUntilItIsOnAgain()
 		{
-			QuietPlayer();
+			TheGame.RestartAsPlainPlayer();
 			int soundOff = 0;
 			Action counted = () => soundOff++;
 			EventManager.StartListening(SoundManager.EVENT_SOUND_OFF, counted);
@@ -145,14 +116,14 @@ namespace Tests
 				Assert.True(Plays("Sound", "buttonclick"));
 				EngineLoop.RunFrame();
 
-				Click(settings, "Panel/Sound");
+				TheGame.PointerClick(settings, "Panel/Sound");
 
 				Assert.True(SoundManager.SoundMuted);
 				Assert.Equal(1, soundOff);
 				SoundManager.PlayFromSoundBank("buttonclick");
 				Assert.False(Plays("Sound", "buttonclick"));
 
-				Click(settings, "Panel/Sound");
+				TheGame.PointerClick(settings, "Panel/Sound");
 
 				Assert.False(SoundManager.SoundMuted);
 				Assert.True(Plays("Sound", "buttonclick"));
@@ -161,7 +132,7 @@ namespace Tests
 			{
 				EventManager.StopListening(SoundManager.EVENT_SOUND_OFF, counted);
 				SoundManager.SoundMuted = false;
-				Click(settings, "Panel/Close");
+				TheGame.PointerClick(settings, "Panel/Close");
 				Closed(settings);
 			}
 		}
@@ -169,25 +140,25 @@ namespace Tests
 		[Fact]
 		public void TheFacebookButtonConnectsAndLogsOutThroughAResetAndTheLogoutKeepsTheDeviceId()
 		{
-			GameServer.PlayerState guest = QuietPlayer();
+			GameServer.PlayerState guest = TheGame.RestartAsPlainPlayer();
 			try
 			{
 				SettingsPopup settings = OpenSettings();
-				Assert.Equal("Login", settings.transform.Find("Panel/Facebook/Label").GetComponent<TextMeshProUGUI>().text);
-				Click(settings, "Panel/Facebook");
+				Assert.Equal("Login", TheGame.Text(settings, "Panel/Facebook/Label"));
+				TheGame.PointerClick(settings, "Panel/Facebook");
 
-				Assert.Equal((int)LoginMethodUtil.LoginMethod.Facebook, LoginMethod);
+				Assert.Equal((int)LoginMethodUtil.LoginMethod.Facebook, TheGame.LoginMethod);
 				Assert.True(TheGame.Until(() => Object.FindObjectOfType<PreloaderController>() != null));
 				TheGame.StartedInLobby();
 				Assert.True(FB.IsLoggedIn);
 
 				settings = OpenSettings();
-				Assert.Equal("Logout", settings.transform.Find("Panel/Facebook/Label").GetComponent<TextMeshProUGUI>().text);
+				Assert.Equal("Logout", TheGame.Text(settings, "Panel/Facebook/Label"));
 				int before = Frames.Server.Requests.Length;
-				Click(settings, "Panel/Facebook");
+				TheGame.PointerClick(settings, "Panel/Facebook");
 
 				Assert.False(FB.IsLoggedIn);
-				Assert.Equal((int)LoginMethodUtil.LoginMethod.Guest, LoginMethod);
+				Assert.Equal((int)LoginMethodUtil.LoginMethod.Guest, TheGame.LoginMethod);
 				Assert.True(TheGame.Until(() => Object.FindObjectOfType<PreloaderController>() != null));
 				TheGame.StartedInLobby();
 				GameServer.ReceivedRequest login = Frames.Server.Requests.Skip(before).Single(r => r.Name == "login" || r.Name == "facebookLogin");
@@ -195,16 +166,15 @@ namespace Tests
 			}
 			finally
 			{
-				FB.LogOut();
-				Settings.SetInt(LoginMethodUtil.LOGIN_METHOD_PREF, (int)LoginMethodUtil.LoginMethod.Guest);
-				QuietPlayer();
+				TheGame.LogOutOfFacebook();
+				TheGame.RestartAsPlainPlayer();
 			}
 		}
 
 		[Fact]
 		public void AFilledSupportFormCreatesATicketWhoseIdTheResponseShowsAndSendsTheNameAndEMailToTheServer()
 		{
-			GameServer.PlayerState player = QuietPlayer(p => p.FirstName = "Rich");
+			GameServer.PlayerState player = TheGame.RestartAsPlainPlayer(p => p.FirstName = "Rich");
 			CustomerSupportHelpRequest form = OpenSupportForm();
 			Button send = form.transform.Find("Panel/Send").GetComponent<Button>();
 			Assert.Equal("Rich", form.transform.Find("Panel/Name").GetComponent<TMP_InputField>().text);
@@ -213,25 +183,25 @@ namespace Tests
 			Type(form, "Email", "rich@example.com");
 			Type(form, "Comment", "My \"coins\" vanished!");
 			Assert.True(send.interactable);
-			Click(form, "Panel/Send");
+			TheGame.PointerClick(form, "Panel/Send");
 
 			CustomerSupportResponse response = Shown<CustomerSupportResponse>();
 			GameServer.ZendeskTicket ticket = Frames.Server.Tickets.Last();
 			Assert.Equal(new[] { "Rich", "rich@example.com", "My 'coins' vanished " }, new[] { ticket.Name, ticket.Email, ticket.Body });
-			Assert.Equal("Your support ticket has been submitted!\nTicket # " + ticket.Id, response.transform.Find("Panel/Body").GetComponent<TextMeshProUGUI>().text);
+			Assert.Equal("Your support ticket has been submitted!\nTicket # " + ticket.Id, TheGame.Text(response, "Panel/Body"));
 			Assert.True(TheGame.Until(() => form == null));
 			Assert.True(TheGame.Until(() => player.Email == "rich@example.com"));
 			GameServer.ReceivedRequest userSetData = Frames.Server.Requests.Last(r => r.Name == "userSetData");
 			Assert.Equal(new[] { player.Id.ToString(), "Rich", "rich@example.com" }, new[] { userSetData.Fields["playerId"], userSetData.Fields["fullName"], userSetData.Fields["email"] });
 
-			Click(response, "Panel/Ok");
+			TheGame.PointerClick(response, "Panel/Ok");
 			Closed(response);
 		}
 
 		[Fact]
 		public void ABadEMailOrAnEmptyFieldSendsNothing()
 		{
-			QuietPlayer();
+			TheGame.RestartAsPlainPlayer();
 			CustomerSupportHelpRequest form = OpenSupportForm();
 			Button send = form.transform.Find("Panel/Send").GetComponent<Button>();
 			int tickets = Frames.Server.Tickets.Length;
@@ -239,30 +209,30 @@ namespace Tests
 
 			Type(form, "Email", "guest@example");
 			Type(form, "Comment", "Help");
-			Click(form, "Panel/Send");
+			TheGame.PointerClick(form, "Panel/Send");
 
 			Assert.True(Plays("Sound", "negativedonk"));
 			Type(form, "Email", "guest@example.com");
 			Type(form, "Comment", string.Empty);
 			Assert.False(send.interactable);
-			Click(form, "Panel/Send");
+			TheGame.PointerClick(form, "Panel/Send");
 			TheGame.Until(() => false, 0.5);
 
 			Assert.NotNull(form);
 			Assert.Null(Object.FindObjectOfType<CustomerSupportResponse>());
 			Assert.Equal(tickets, Frames.Server.Tickets.Length);
 			Assert.Equal(requests, Frames.Server.Requests.Count(r => r.Name == "userSetData"));
-			Click(form, "Panel/Close");
+			TheGame.PointerClick(form, "Panel/Close");
 			Closed(form);
 		}
 
 		[Fact]
 		public void AHelpDeskForSpendersSendsANonSpenderToTheSupportPage()
 		{
-			QuietPlayer(p => p.HelpDesk = "spenders");
+			TheGame.RestartAsPlainPlayer(p => p.HelpDesk = "spenders");
 			SettingsPopup settings = OpenSettings();
 
-			Click(settings, "Panel/Support");
+			TheGame.PointerClick(settings, "Panel/Support");
 
 			Assert.Equal("https://support.example.com/", Application.OpenedUrls.Last());
 			Closed(settings);
@@ -272,43 +242,43 @@ namespace Tests
 		[Fact]
 		public void FiveTapsOnTheLegalTextShowAndCopyTheBuildInfo()
 		{
-			QuietPlayer();
+			TheGame.RestartAsPlainPlayer();
 			SettingsPopup settings = OpenSettings();
 
 			for (int i = 0; i < 5; i++)
 			{
-				Click(settings, "Panel/Legal");
+				TheGame.PointerClick(settings, "Panel/Legal");
 			}
 
 			string info = "Branch: main\nCommit: local\nUser: developer\nBuilt:  (0)\nEnv: PRODUCTION";
-			Assert.Equal(info, settings.transform.Find("Panel/Legal").GetComponent<TextMeshProUGUI>().text);
+			Assert.Equal(info, TheGame.Text(settings, "Panel/Legal"));
 			Assert.Equal(info, GUIUtility.systemCopyBuffer);
-			Click(settings, "Panel/Close");
+			TheGame.PointerClick(settings, "Panel/Close");
 			Closed(settings);
 		}
 
 		[Fact]
 		public void TenTapsOnTheHeaderOpenTheConsoleWithTheRunsLog()
 		{
-			QuietPlayer();
+			TheGame.RestartAsPlainPlayer();
 			string marker = "Settings test marker " + Guid.NewGuid().ToString("N");
 			Debug.Log(marker);
 			SettingsPopup settings = OpenSettings();
 
 			for (int i = 0; i < 9; i++)
 			{
-				Click(settings, "Panel/Header");
+				TheGame.PointerClick(settings, "Panel/Header");
 			}
 			TheGame.Until(() => false, 0.3);
 			Assert.Null(Object.FindObjectOfType<DevConsolePopup>());
-			Click(settings, "Panel/Header");
+			TheGame.PointerClick(settings, "Panel/Header");
 
 			DevConsolePopup console = Shown<DevConsolePopup>();
 			Assert.True(TheGame.Until(() => settings == null));
-			string text = console.transform.Find("Panel/Console").GetComponent<TextMeshProUGUI>().text;
+			string text = TheGame.Text(console, "Panel/Console");
 			Assert.Matches("<color=\"white\">[0-9:]+( [AP]M)? : " + marker + "\n", text);
 			Assert.Equal(text, GUIUtility.systemCopyBuffer);
-			Click(console, "Panel/Close");
+			TheGame.PointerClick(console, "Panel/Close");
 			Closed(console);
 		}
 	}

@@ -1,4 +1,3 @@
-using System;
 using System.Linq;
 using System.Text.RegularExpressions;
 using CYNOVIA.DataModels;
@@ -23,38 +22,10 @@ namespace Tests
 	{
 		private const int DAY = 86400;
 
-		private static double Now
-		{
-			get { return Math.Floor((DateTime.UtcNow - DateTime.UnixEpoch).TotalSeconds); }
-		}
-
-		/// <summary>A new player out of the FTUE, with a token and no daily bonus due, set up further by the server.</summary>
-		private static GameServer.PlayerState StorePlayer(Action<GameServer.PlayerState> setup = null)
-		{
-			return TheGame.RestartAsNewPlayer(p =>
-			{
-				p.FtueEnabled = false;
-				p.ActiveTokenId = 1;
-				p.BonusNextTime = Now + DAY;
-				setup?.Invoke(p);
-			});
-		}
-
-		private static T Shown<T>(double seconds = 5) where T : Component
-		{
-			T popup = null;
-			Assert.True(TheGame.Until(() => (popup = Object.FindObjectOfType<T>()) != null, seconds), typeof(T).Name + " did not show");
-			return popup;
-		}
-
+		/// <summary>Calls the handlers of the button of the name under the root.</summary>
 		private static void Click(Component root, string name)
 		{
 			root.GetComponentsInChildren<Button>().Single(b => b.name == name).onClick.Invoke();
-		}
-
-		private static string Text(Component root, string path)
-		{
-			return root.transform.Find(path).GetComponent<TextMeshProUGUI>().text;
 		}
 
 		private static string[] Texts(Component root)
@@ -79,7 +50,7 @@ namespace Tests
 		private static SixItemPopup CoinStore()
 		{
 			Assert.True(Host.GameHost.Click("BuyCoinsButton"));
-			SixItemPopup store = Shown<SixItemPopup>();
+			SixItemPopup store = TheGame.Shown<SixItemPopup>(5);
 			Assert.True(TheGame.Until(() => store.GetComponentsInChildren<StoreItem>().Select(i => i.transform.Find("Icon").GetComponent<Image>().sprite)
 				.Count(s => s != null && s.name.StartsWith("coins_")) == 6));
 			return store;
@@ -89,26 +60,26 @@ namespace Tests
 		private static void BuyFromTheCoinStore()
 		{
 			Click(CoinStore().GetComponentsInChildren<StoreItem>()[1], "BuyItemButton");
-			Shown<PurchaseProcessingPopup>();
+			TheGame.Shown<PurchaseProcessingPopup>(5);
 		}
 
 		private static GenericPopup PurchaseFailedPopup()
 		{
-			GenericPopup failed = Shown<GenericPopup>();
-			Assert.Equal("Purchase Failed", Text(failed, "Panel/Title"));
+			GenericPopup failed = TheGame.Shown<GenericPopup>(5);
+			Assert.Equal("Purchase Failed", TheGame.Text(failed, "Panel/Title"));
 			return failed;
 		}
 
 		[Fact]
 		public void APurchaseThatTheTestPaysIsVerifiedOnceAndShowsTheServersRewards()
 		{
-			GameServer.PlayerState player = StorePlayer();
+			GameServer.PlayerState player = TheGame.RestartAsPlainPlayer();
 			int verified = VerifyPayments;
 
 			GoogleIAB.SetNextPurchaseSucceeds();
 			BuyFromTheCoinStore();
 
-			PurchaseSuccessfulPopup success = Shown<PurchaseSuccessfulPopup>();
+			PurchaseSuccessfulPopup success = TheGame.Shown<PurchaseSuccessfulPopup>(5);
 			Assert.Null(Object.FindObjectOfType<SixItemPopup>());
 			Assert.Null(Object.FindObjectOfType<PurchaseProcessingPopup>());
 			GameServer.ReceivedRequest verify = Frames.Server.Requests.Last(r => r.Name == "verifyPayment");
@@ -117,14 +88,14 @@ namespace Tests
 			Assert.Equal("store_buy_coins_offer_1", verify.Fields["offerId"]);
 			Assert.Equal(player.Id.ToString(), verify.Fields["playerId"]);
 			Assert.True(TheGame.Until(() => success.transform.Find("Panel/Coins").gameObject.activeSelf));
-			Assert.Equal("110,000", Text(success, "Panel/Coins"));
+			Assert.Equal("110,000", TheGame.Text(success, "Panel/Coins"));
 			Assert.Equal(2, PurchaseRewardModel.Instance.status);
 			Assert.Equal(210000, PlayerModel.Instance.credits);
 
 			Click(success, "CollectButton");
 			AssertLobbyFree();
 			// the collected coins fly to the dashboard, which counts up to the server's credits
-			Assert.True(TheGame.Until(() => Text(Object.FindObjectOfType<CYNOVIA.UI.Dashboard.LobbyDashboardView>(), "Currencies/Coins") == "210,000"));
+			Assert.True(TheGame.Until(() => TheGame.DashboardCoins == "210,000"));
 			Assert.Equal(210000, player.Credits);
 			Assert.Equal(1, player.Purchases);
 			// consumed: the next start has no purchase left to verify
@@ -135,21 +106,21 @@ namespace Tests
 		[Fact]
 		public void APaidStarterPackShowsEachOfTheServersRewards()
 		{
-			GameServer.PlayerState player = StorePlayer(p =>
+			GameServer.PlayerState player = TheGame.RestartAsPlainPlayer(p =>
 			{
-				p.StarterPackEnd = Now + DAY;
+				p.StarterPackEnd = Frames.Now + DAY;
 				p.Widgets.Add("starterPack");
 			});
 
 			Assert.True(TheGame.Until(() => Host.GameHost.Click("starterPackWidget(Clone)")));
-			StarterPackPopup store = Shown<StarterPackPopup>();
-			Assert.True(TheGame.Until(() => Text(store, "Panel/Price") == "4.99 USD"));
+			StarterPackPopup store = TheGame.Shown<StarterPackPopup>(5);
+			Assert.True(TheGame.Until(() => TheGame.Text(store, "Panel/Price") == "4.99 USD"));
 			GoogleIAB.SetNextPurchaseSucceeds();
 			Click(store, "OfferClaimButton");
 
-			PurchaseSuccessfulPopup success = Shown<PurchaseSuccessfulPopup>();
+			PurchaseSuccessfulPopup success = TheGame.Shown<PurchaseSuccessfulPopup>(5);
 			Assert.True(TheGame.Until(() => success.transform.Find("Panel/Item2").gameObject.activeSelf));
-			Assert.Equal(new[] { "500,000 ", "25 " }, new[] { "Panel/Item1/Text", "Panel/Item2/Text" }.Select(path => Text(success, path)));
+			Assert.Equal(new[] { "500,000 ", "25 " }, new[] { "Panel/Item1/Text", "Panel/Item2/Text" }.Select(path => TheGame.Text(success, path)));
 			Assert.False(success.transform.Find("Panel/Coins").gameObject.activeSelf);
 			Click(success, "CollectItemsButton");
 			AssertLobbyFree();
@@ -160,13 +131,13 @@ namespace Tests
 		[Fact]
 		public void APurchaseFromARunEndsUnpaidWithThePurchaseFailedPopup()
 		{
-			GameServer.PlayerState player = StorePlayer();
+			GameServer.PlayerState player = TheGame.RestartAsPlainPlayer();
 			int verified = VerifyPayments;
 
 			BuyFromTheCoinStore();
 
 			GenericPopup failed = PurchaseFailedPopup();
-			Assert.Contains("Billing Unavailable", Text(failed, "Panel/Body"));
+			Assert.Contains("Billing Unavailable", TheGame.Text(failed, "Panel/Body"));
 			Assert.Null(Object.FindObjectOfType<PurchaseProcessingPopup>());
 			Click(failed, "Yes");
 			AssertLobbyFree();
@@ -178,7 +149,7 @@ namespace Tests
 		[Fact]
 		public void TheProcessingPopupsTimeoutEndsAPurchaseThatNeverAnswers()
 		{
-			StorePlayer();
+			TheGame.RestartAsPlainPlayer();
 			int verified = VerifyPayments;
 
 			GoogleIAB.SetNextPurchaseUnanswered();
@@ -199,7 +170,7 @@ namespace Tests
 			}
 
 			GenericPopup failed = PurchaseFailedPopup();
-			Assert.Equal("The purchase timed out.", Text(failed, "Panel/Body"));
+			Assert.Equal("The purchase timed out.", TheGame.Text(failed, "Panel/Body"));
 			Click(failed, "Yes");
 			AssertLobbyFree();
 			Assert.Equal(verified, VerifyPayments);
@@ -212,9 +183,9 @@ namespace Tests
 		[InlineData("hot_offer", 1)]
 		public void EachStoreTypeListsTheServersItemsAndPrices(string type, int count)
 		{
-			StorePlayer(p =>
+			TheGame.RestartAsPlainPlayer(p =>
 			{
-				p.StarterPackEnd = p.HotOfferEnd = Now + DAY;
+				p.StarterPackEnd = p.HotOfferEnd = Frames.Now + DAY;
 				p.Widgets.AddRange(new[] { "starterPack", "hotOffer" });
 				if (type == "out_of_coins")
 				{
@@ -231,17 +202,17 @@ namespace Tests
 					close = "StoreCloseButton";
 					break;
 				case "out_of_coins":
-					store = Shown<ThreeItemPopup>();
+					store = TheGame.Shown<ThreeItemPopup>(5);
 					close = "StoreCloseButton";
 					break;
 				case "starter_pack":
 					Assert.True(TheGame.Until(() => Host.GameHost.Click("starterPackWidget(Clone)")));
-					store = Shown<StarterPackPopup>();
+					store = TheGame.Shown<StarterPackPopup>(5);
 					close = "OfferCloseButton";
 					break;
 				default:
 					Assert.True(TheGame.Until(() => Host.GameHost.Click("hotOfferWidget(Clone)")));
-					store = Shown<OneItemPopup>();
+					store = TheGame.Shown<OneItemPopup>(5);
 					close = "OfferDismissButton";
 					break;
 			}
@@ -267,33 +238,33 @@ namespace Tests
 		[InlineData("hotOffer")]
 		public void TheOfferWidgetsAndPopupsCountDownToTheirExpiredState(string widget)
 		{
-			StorePlayer(p =>
+			TheGame.RestartAsPlainPlayer(p =>
 			{
-				p.StarterPackEnd = p.HotOfferEnd = Now + 6;
+				p.StarterPackEnd = p.HotOfferEnd = Frames.Now + 6;
 				p.Widgets.Add(widget);
 			});
 
 			GameObject view = null;
 			Assert.True(TheGame.Until(() => (view = EngineLoop.AllObjects.LastOrDefault(go => go.activeInHierarchy && go.name == widget + "Widget(Clone)")) != null));
-			Assert.True(TheGame.Until(() => Regex.IsMatch(Text(view.transform, "Timer"), "^0[1-6]s$")));
+			Assert.True(TheGame.Until(() => Regex.IsMatch(TheGame.Text(view.transform, "Timer"), "^0[1-6]s$")));
 			Assert.True(Host.GameHost.Click(widget + "Widget(Clone)"));
 
 			if (widget == "starterPack")
 			{
-				StarterPackPopup popup = Shown<StarterPackPopup>();
-				Assert.True(TheGame.Until(() => Regex.IsMatch(Text(popup, "Panel/Timer/Text"), "^0[1-6]s$")));
-				Assert.True(TheGame.Until(() => Text(popup, "Panel/Timer/Text") == "EXPIRED", 10));
+				StarterPackPopup popup = TheGame.Shown<StarterPackPopup>(5);
+				Assert.True(TheGame.Until(() => Regex.IsMatch(TheGame.Text(popup, "Panel/Timer/Text"), "^0[1-6]s$")));
+				Assert.True(TheGame.Until(() => TheGame.Text(popup, "Panel/Timer/Text") == "EXPIRED", 10));
 				Assert.True(popup.transform.Find("Panel/Pack2/Card1/Expired").gameObject.activeSelf);
 				Assert.False(popup.transform.Find("Panel/OfferClaimButton").gameObject.activeSelf);
 				Click(popup, "OfferOkButton");
 			}
 			else
 			{
-				OneItemPopup popup = Shown<OneItemPopup>();
-				Assert.True(TheGame.Until(() => Regex.IsMatch(Text(popup, "Panel/Timer/Expiration"), "^Ends in 0[1-6]s$")));
-				Assert.True(TheGame.Until(() => Text(popup, "Panel/Timer/Expiration") == "Expired", 10));
-				Assert.Equal("OK", Text(popup, "Panel/OfferClaimButton/Text"));
-				Assert.Equal("Offer Ended.", Text(popup, "Panel/Cost"));
+				OneItemPopup popup = TheGame.Shown<OneItemPopup>(5);
+				Assert.True(TheGame.Until(() => Regex.IsMatch(TheGame.Text(popup, "Panel/Timer/Expiration"), "^Ends in 0[1-6]s$")));
+				Assert.True(TheGame.Until(() => TheGame.Text(popup, "Panel/Timer/Expiration") == "Expired", 10));
+				Assert.Equal("OK", TheGame.Text(popup, "Panel/OfferClaimButton/Text"));
+				Assert.Equal("Offer Ended.", TheGame.Text(popup, "Panel/Cost"));
 				Click(popup, "OfferDismissButton");
 			}
 

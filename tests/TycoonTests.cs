@@ -6,7 +6,6 @@ using CYNOVIA.PopupManagement;
 using CYNOVIA.UI;
 using CYNOVIA.UI.TycoonMode;
 using Newtonsoft.Json.Linq;
-using TMPro;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
@@ -23,44 +22,20 @@ namespace Tests
 		/// <summary>A new player out of the FTUE with a token, at the unlock level unless set otherwise, the server's tycoon widget listed.</summary>
 		private static GameServer.PlayerState TycoonPlayer(Action<GameServer.PlayerState> setup = null)
 		{
-			return TheGame.RestartAsNewPlayer(p =>
+			return TheGame.RestartAsPlainPlayer(p =>
 			{
-				p.FtueEnabled = false;
-				p.ActiveTokenId = 1;
 				p.Level = 5;
 				p.Widgets.Add("tycoon");
 				setup?.Invoke(p);
 			});
 		}
 
-		private static T Shown<T>(double seconds = 20) where T : Object
-		{
-			T shown = null;
-			Assert.True(TheGame.Until(() => (shown = Object.FindObjectOfType<T>()) != null, seconds), typeof(T).Name + " did not show");
-			return shown;
-		}
-
-		private static string Text(Component root, string path)
-		{
-			return root.transform.Find(path).GetComponent<TextMeshProUGUI>().text;
-		}
-
-		private static void Click(Component root, string path)
-		{
-			root.transform.Find(path).GetComponent<Button>().onClick.Invoke();
-		}
-
 		/// <summary>Clicks the popup's button once it has shown (its animator's bShow), then runs frames until it has closed.</summary>
 		private static void CloseWith(Component popup, string path)
 		{
-			Assert.True(TheGame.Until(() => popup.GetComponent<Animator>().GetBool("bShow")), popup.GetType().Name + " did not show");
-			Click(popup, path);
-			Assert.True(TheGame.Until(() => popup == null), popup.GetType().Name + " did not close");
-		}
-
-		private static int Sent(GameServer.PlayerState player, string request)
-		{
-			return Frames.Server.Requests.Count(r => r.Name == request && r.Fields.ContainsKey("playerId") && r.Fields["playerId"] == player.Id.ToString());
+			TheGame.ShowAnimationStarted(popup);
+			TheGame.Click(popup, path);
+			TheGame.Closed(popup);
 		}
 
 		private static GameObject Indicator()
@@ -73,14 +48,6 @@ namespace Tests
 			return root.transform.Find(path).gameObject.activeInHierarchy;
 		}
 
-		/// <summary>The hub once it has shown its tab (after its resources and the server's leaderboard).</summary>
-		private static TycoonHubPopup ShownHub()
-		{
-			TycoonHubPopup hub = Shown<TycoonHubPopup>();
-			Assert.True(TheGame.Until(() => hub.GetComponent<Animator>().GetBool("bShow")), "the hub did not show");
-			return hub;
-		}
-
 		private static void CloseHub(TycoonHubPopup hub)
 		{
 			CloseWith(hub, "Panel/Close");
@@ -91,13 +58,19 @@ namespace Tests
 		private static string[] Rows(Component root)
 		{
 			return root.GetComponentsInChildren<LeaderboardItemView>().Where(i => i.transform.Find("Contents").gameObject.activeSelf)
-				.OrderBy(i => -i.transform.localPosition.y).Select(i => Text(i, "Contents/Rank") + " " + Text(i, "Contents/Name") + " " + Text(i, "Contents/Trophies")).ToArray();
+				.OrderBy(i => -i.transform.localPosition.y).Select(Row).ToArray();
 		}
 
 		private static string Docked(TycoonHubPopup hub, string which)
 		{
 			Component item = hub.transform.Find("Panel/Leaderboard/Docked" + which);
-			return item.gameObject.activeInHierarchy ? Text(item, "Contents/Rank") + " " + Text(item, "Contents/Name") + " " + Text(item, "Contents/Trophies") : null;
+			return item.gameObject.activeInHierarchy ? Row(item) : null;
+		}
+
+		/// <summary>A leaderboard row's rank, name and trophies.</summary>
+		private static string Row(Component item)
+		{
+			return TheGame.Text(item, "Contents/Rank") + " " + TheGame.Text(item, "Contents/Name") + " " + TheGame.Text(item, "Contents/Trophies");
 		}
 
 		[Fact]
@@ -106,26 +79,26 @@ namespace Tests
 			GameServer.PlayerState player = TycoonPlayer(p => p.Trophies = 40);
 
 			Assert.Equal("Tile06", Indicator().transform.parent.parent.name);
-			TycoonTrophyWidgetView widget = Shown<TycoonTrophyWidgetView>();
-			Assert.Equal("40", Text(widget, "Trophies"));
+			TycoonTrophyWidgetView widget = TheGame.Shown<TycoonTrophyWidgetView>();
+			Assert.Equal("40", TheGame.Text(widget, "Trophies"));
 
 			Assert.True(Host.GameHost.Click("tycoonWidget(Clone)"));
-			TycoonHubPopup hub = ShownHub();
-			Assert.Equal("Rewards", Text(hub, "Panel/Title"));
-			Assert.Equal(new[] { "3", "10", "25" }, new[] { 1, 2, 3 }.Select(t => Text(hub, "Panel/Rewards/Tiers/Tier" + t + "/Trophies")));
+			TycoonHubPopup hub = TheGame.ShownWithItsAnimation<TycoonHubPopup>();
+			Assert.Equal("Rewards", TheGame.Text(hub, "Panel/Title"));
+			Assert.Equal(new[] { "3", "10", "25" }, new[] { 1, 2, 3 }.Select(t => TheGame.Text(hub, "Panel/Rewards/Tiers/Tier" + t + "/Trophies")));
 			Assert.True(Active(hub, "Panel/Rewards/Tiers/Tier3/Arrow"));
-			Assert.Equal("10", Text(hub, "Panel/Rewards/TierRewards/Reward1/Amount"));
+			Assert.Equal("10", TheGame.Text(hub, "Panel/Rewards/TierRewards/Reward1/Amount"));
 			Assert.False(Active(hub, "Panel/Rewards/Locked"));
 
-			Click(hub, "Panel/Tabs/Leaderboard");
+			TheGame.Click(hub, "Panel/Tabs/Leaderboard");
 			TycoonModeTopPlayerDataModel[] top = TycoonModeLeaderboardModel.Instance.topPlayers;
 			Assert.Contains(top, t => t.playerId == player.Id);
 			string[] expected = top.Take(4).Select((t, i) => (i + 1) + " " + (t.playerId == player.Id ? "Guest (me)" : t.playerName) + " " + t.trophyCount).ToArray();
 			Transform list = hub.transform.Find("Panel/Leaderboard/List/Rows");
 			Assert.True(TheGame.Until(() => Rows(list).Take(4).SequenceEqual(expected)), string.Join(", ", Rows(list)));
 			Assert.True(list.GetComponentsInChildren<LeaderboardItemView>().Single(i => i.Player != null && i.Player.playerId == player.Id).GetComponent<Animator>().GetBool("bSelected"));
-			Assert.Equal("Top Tycoons", Text(hub, "Panel/Title"));
-			Assert.Equal("500,000", Text(hub, "Panel/Leaderboard/Prizes/First/Amount"));
+			Assert.Equal("Top Tycoons", TheGame.Text(hub, "Panel/Title"));
+			Assert.Equal("500,000", TheGame.Text(hub, "Panel/Leaderboard/Prizes/First/Amount"));
 			CloseHub(hub);
 		}
 
@@ -136,8 +109,8 @@ namespace Tests
 			Assert.True(Indicator().transform.Find("Icon").gameObject.activeSelf);
 
 			Assert.True(Host.GameHost.Click("TycoonMode_Indicator(Clone)"));
-			GenericTutorialPopup tutorial = Shown<GenericTutorialPopup>();
-			Assert.True(TheGame.Until(() => Text(tutorial, "Panel/Text") == "Tycoon Mode unlocks at level 5."));
+			GenericTutorialPopup tutorial = TheGame.Shown<GenericTutorialPopup>();
+			Assert.True(TheGame.Until(() => TheGame.Text(tutorial, "Panel/Text") == "Tycoon Mode unlocks at level 5."));
 			Assert.Null(Object.FindObjectOfType<TycoonTrophyWidgetView>());
 			Assert.Null(Object.FindObjectOfType<TycoonIntroPopup>());
 			Assert.True(TheGame.Until(() =>
@@ -155,31 +128,30 @@ namespace Tests
 			Assert.False(Indicator().transform.Find("Icon").gameObject.activeSelf);
 
 			Assert.True(Host.GameHost.Click("TycoonMode_Indicator(Clone)"));
-			TycoonIntroPopup intro = Shown<TycoonIntroPopup>();
-			Assert.True(TheGame.Until(() => intro.GetComponent<Animator>().GetBool("bShow")));
+			TycoonIntroPopup intro = TheGame.ShownWithItsAnimation<TycoonIntroPopup>();
 			Assert.False(Active(intro, "Panel/Left"));
 			for (int i = 0; i < 4; i++)
 			{
-				Click(intro, "Panel/Right");
+				TheGame.Click(intro, "Panel/Right");
 			}
 			Assert.Equal(3, intro.GetComponent<Animator>().GetInteger("nPage"));
 			Assert.Equal(new[] { false, false, false, true }, new[] { 1, 2, 3, 4 }.Select(d => intro.transform.Find("Panel/Dots/Dot" + d).GetComponent<Animator>().GetBool("bPageDot")));
 			Assert.False(Active(intro, "Panel/Right") || Active(intro, "Panel/Skip"));
-			Click(intro, "Panel/Left");
+			TheGame.Click(intro, "Panel/Left");
 			Assert.Equal(2, intro.GetComponent<Animator>().GetInteger("nPage"));
 			Assert.True(Active(intro, "Panel/Right") && Active(intro, "Panel/Skip") && Active(intro, "Panel/Left"));
 
-			Click(intro, "Panel/PrizePayouts");
+			TheGame.Click(intro, "Panel/PrizePayouts");
 			Assert.True(TheGame.Until(() => intro == null));
-			TycoonHubPopup hub = ShownHub();
+			TycoonHubPopup hub = TheGame.ShownWithItsAnimation<TycoonHubPopup>();
 			Assert.True(Active(hub, "Panel/Rewards"));
 			Assert.True(Active(hub, "Panel/Rewards/TierRewards/BaseTierText"));
 			Assert.True(new[] { 1, 2, 3 }.All(t => Active(hub, "Panel/Rewards/Tiers/Tier" + t + "/Arrow")));
 			Assert.False(Active(hub, "Panel/Rewards/TierRewards/Reward1"));
 			Assert.Equal(0f, hub.transform.Find("Panel/Rewards/Progress").GetComponent<Slider>().value);
 
-			Click(hub, "Panel/Rewards/Tiers/Tier3");
-			Assert.Equal("10", Text(hub, "Panel/Rewards/TierRewards/Reward1/Amount"));
+			TheGame.Click(hub, "Panel/Rewards/Tiers/Tier3");
+			Assert.Equal("10", TheGame.Text(hub, "Panel/Rewards/TierRewards/Reward1/Amount"));
 			Assert.Equal(new[] { false, false, true }, new[] { 1, 2, 3 }.Select(t => Active(hub, "Panel/Rewards/Tiers/Tier" + t + "/Arrow")));
 			CloseHub(hub);
 		}
@@ -196,14 +168,14 @@ namespace Tests
 				p.Popups.Add(JObject.FromObject(new { id = "promo_intro", type = "tycoonSeasonIntro", category = "tycoonSeasonIntro", availableTime = 0, triggers = new[] { new { type = "enter_game", priority = 1 } } }));
 			});
 
-			Assert.True(TheGame.Until(() => Sent(player, "viewPopup") == 1));
+			Assert.True(TheGame.Until(() => TheGame.Sent(player, "viewPopup") == 1));
 			if (seen)
 			{
 				Assert.False(TheGame.Until(() => Object.FindObjectOfType<TycoonIntroPopup>() != null, 1));
 				return;
 			}
-			TycoonIntroPopup intro = Shown<TycoonIntroPopup>();
-			Assert.True(TheGame.Until(() => Sent(player, "tycoonLeaderboard") == 1));
+			TycoonIntroPopup intro = TheGame.Shown<TycoonIntroPopup>();
+			Assert.True(TheGame.Until(() => TheGame.Sent(player, "tycoonLeaderboard") == 1));
 			Assert.True(player.TycoonIntroSeen);
 			CloseWith(intro, "Panel/Close");
 		}
@@ -215,8 +187,8 @@ namespace Tests
 		{
 			GameServer.PlayerState player = TycoonPlayer(p => p.Trophies = trophies);
 			Assert.True(TheGame.Until(() => Host.GameHost.Click("tycoonWidget(Clone)")));
-			TycoonHubPopup hub = ShownHub();
-			Click(hub, "Panel/Tabs/Leaderboard");
+			TycoonHubPopup hub = TheGame.ShownWithItsAnimation<TycoonHubPopup>();
+			TheGame.Click(hub, "Panel/Tabs/Leaderboard");
 
 			int rank = Array.FindIndex(TycoonModeLeaderboardModel.Instance.topPlayers, t => t.playerId == player.Id) + 1;
 			string expected = trophies == 0 ? "--- Guest " + player.Id + " 0" : rank + " Guest (me) 1";
@@ -235,27 +207,25 @@ namespace Tests
 				Frames.Server.EndSeason(8);
 			});
 			long credits = player.Credits;
-			Shown<TycoonTrophyWidgetView>();
+			TheGame.Shown<TycoonTrophyWidgetView>();
 
 			// the widget's season timer runs out: the server's refresh pays the season, its model opens the finished popup
-			TycoonSeasonFinishedPopup finished = Shown<TycoonSeasonFinishedPopup>(15);
-			Assert.True(TheGame.Until(() => finished.GetComponent<Animator>().GetBool("bShow")));
-			Assert.Equal("You finished the season in Silver with 10 trophies!", Text(finished, "Panel/Subtitle"));
-			Assert.Equal("100,000", Text(finished, "Panel/Rewards/Reward1/Amount"));
+			TycoonSeasonFinishedPopup finished = TheGame.ShownWithItsAnimation<TycoonSeasonFinishedPopup>(15);
+			Assert.Equal("You finished the season in Silver with 10 trophies!", TheGame.Text(finished, "Panel/Subtitle"));
+			Assert.Equal("100,000", TheGame.Text(finished, "Panel/Rewards/Reward1/Amount"));
 			Assert.False(Active(finished, "Panel/Rewards/Reward2"));
 			Assert.Equal(credits + 100000 + 250000, player.Credits);
 			CloseWith(finished, "Panel/Claim");
 
-			TycoonTopFinishersPopup top = Shown<TycoonTopFinishersPopup>();
+			TycoonTopFinishersPopup top = TheGame.Shown<TycoonTopFinishersPopup>();
 			Assert.True(TheGame.Until(() => Rows(top).SequenceEqual(new[] { "1 Rich Uncle 12", "2 Guest (me) 10", "3 Banker Bob 8" })), string.Join(", ", Rows(top)));
-			Assert.Equal("250,000", Text(top, "Panel/Rewards/Reward1/Amount"));
+			Assert.Equal("250,000", TheGame.Text(top, "Panel/Rewards/Reward1/Amount"));
 			Assert.False(Active(top, "Panel/Player"));
 			CloseWith(top, "Panel/Continue");
 
-			TycoonTopFinisherPrizePopup prize = Shown<TycoonTopFinisherPrizePopup>();
-			Assert.True(TheGame.Until(() => prize.GetComponent<Animator>().GetBool("bShow")));
-			Assert.Equal("2nd Place!", Text(prize, "Panel/Place"));
-			Assert.Equal("250,000", Text(prize, "Panel/Reward/Amount"));
+			TycoonTopFinisherPrizePopup prize = TheGame.ShownWithItsAnimation<TycoonTopFinisherPrizePopup>();
+			Assert.Equal("2nd Place!", TheGame.Text(prize, "Panel/Place"));
+			Assert.Equal("250,000", TheGame.Text(prize, "Panel/Reward/Amount"));
 			CloseWith(prize, "Panel/Collect");
 			Assert.True(TheGame.Until(() => PopupManager.GetPopupCount() == 0));
 			Assert.True(TycoonModeModel.Instance.SeasonActive);
@@ -270,14 +240,13 @@ namespace Tests
 				p.Trophies = 3;
 			});
 
-			TycoonSeasonFinishedPopup finished = Shown<TycoonSeasonFinishedPopup>();
-			Assert.True(TheGame.Until(() => finished.GetComponent<Animator>().GetBool("bShow")));
-			Assert.Equal("You finished the season in Bronze with 3 trophies!", Text(finished, "Panel/Subtitle"));
-			Assert.Equal("25,000", Text(finished, "Panel/Rewards/Reward1/Amount"));
+			TycoonSeasonFinishedPopup finished = TheGame.ShownWithItsAnimation<TycoonSeasonFinishedPopup>();
+			Assert.Equal("You finished the season in Bronze with 3 trophies!", TheGame.Text(finished, "Panel/Subtitle"));
+			Assert.Equal("25,000", TheGame.Text(finished, "Panel/Rewards/Reward1/Amount"));
 			Assert.Equal(0, player.Trophies);
 			CloseWith(finished, "Panel/Claim");
 
-			TycoonTopFinishersPopup top = Shown<TycoonTopFinishersPopup>();
+			TycoonTopFinishersPopup top = TheGame.Shown<TycoonTopFinishersPopup>();
 			Component zone = top.transform.Find("Panel/Player");
 			Assert.True(TheGame.Until(() => Rows(zone).SequenceEqual(new[] { "4 Guest (me) 3" })), string.Join(", ", Rows(zone)));
 			Assert.Equal(new[] { "1 Rich Uncle 12", "2 Banker Bob 8", "3 Lucky Lou 3" }, Rows(top.transform.Find("Panel/Top")));
@@ -293,7 +262,7 @@ namespace Tests
 		{
 			GameServer.PlayerState player = TycoonPlayer(p => Frames.Server.EndSeason(8));
 			string season = TycoonModeModel.Instance.season.id;
-			Shown<TycoonTrophyWidgetView>();
+			TheGame.Shown<TycoonTrophyWidgetView>();
 
 			Assert.True(TheGame.Until(() => TycoonModeModel.Instance.season.id != season, 15), "the season did not end");
 			Assert.Equal(3, TycoonModeSeasonRewardModel.Instance.topPlayers.Length);
@@ -309,13 +278,12 @@ namespace Tests
 		{
 			TycoonPlayer(p => p.Trophies = 10);
 			PopupManager.AddPopup(TierChangedPopup.TIER_CHANGED_POPUP, "Bronze");
-			TierChangedPopup changed = Shown<TierChangedPopup>();
-			Assert.True(TheGame.Until(() => changed.GetComponent<Animator>().GetBool("bShow")));
-			Assert.Equal("10", Text(changed, "Panel/Trophies"));
-			Assert.StartsWith("Season ends in ", Text(changed, "Panel/SeasonTime"));
+			TierChangedPopup changed = TheGame.ShownWithItsAnimation<TierChangedPopup>();
+			Assert.Equal("10", TheGame.Text(changed, "Panel/Trophies"));
+			Assert.StartsWith("Season ends in ", TheGame.Text(changed, "Panel/SeasonTime"));
 
 			CloseWith(changed, "Panel/Leaderboard");
-			TycoonHubPopup hub = ShownHub();
+			TycoonHubPopup hub = TheGame.ShownWithItsAnimation<TycoonHubPopup>();
 			Assert.True(Active(hub, "Panel/Rewards"));
 			CloseHub(hub);
 		}
