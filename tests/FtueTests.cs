@@ -83,6 +83,27 @@ namespace Tests
 		}
 
 		[Fact]
+		public void InTheFirstSlotTheFirstSpinLineContinuesWithASpinAndSetsItsFlag()
+		{
+			GameServer.PlayerState player = TheGame.RestartAsNewPlayer(p =>
+			{
+				p.ActiveTokenId = 1;
+				p.Flags.UnionWith(new[] { "FTUE_Intro", "FTUE_TokenSelect", "FTUE_EnterSlot" });
+			});
+			TheGame.TapPlay(1);
+
+			FTUEDialoguePopup line = TheGame.Shown<FTUEDialoguePopup>();
+			Assert.True(FTUEManager.IsCurrentStage(FTUEFlag.FTUE_FirstSpin));
+			Assert.Equal(0, TheGame.Sent(player, "spin"));
+			ClickUntilClosed(line, "DialogueContinue");
+
+			Assert.True(TheGame.Until(() => TheGame.Sent(player, "spin") == 1));
+			Assert.Equal(new[] { "FTUE_FirstSpin" }, FtueFlagsSent(player));
+			TheGame.HomeToTheLobby();
+			FinishFtue(player);
+		}
+
+		[Fact]
 		public void APlayerWhoFinishedTheFtueOrIsOutOfItSkipsTheFtueBundle()
 		{
 			GameServer.PlayerState finished = TheGame.RestartAsNewPlayer(p =>

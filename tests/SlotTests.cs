@@ -23,16 +23,9 @@ namespace Tests
 	/// <summary>Job 3: entering a slot machine from the lobby, spinning through the server, its popups, and the way back.</summary>
 	public class SlotTests
 	{
-		/// <summary>Taps the play button of the lobby's machine for the slot.</summary>
-		private static void TapPlay(int slotId)
-		{
-			SlotMachineView machine = Object.FindObjectsOfType(typeof(SlotMachineView)).Cast<SlotMachineView>().Single(m => m.SlotId == slotId);
-			TheGame.Click(machine, "PlayButton");
-		}
-
 		private static void EnterSlot(int slotId)
 		{
-			TapPlay(slotId);
+			TheGame.TapPlay(slotId);
 			TheGame.SlotLoaded();
 		}
 
@@ -48,7 +41,7 @@ namespace Tests
 		{
 			GameServer.PlayerState player = TheGame.RestartAsPlainPlayer();
 
-			TapPlay(1);
+			TheGame.TapPlay(1);
 			Assert.True(TheGame.Until(() => Object.FindObjectOfType<LoadingController>() is LoadingController screen
 				&& TheGame.Text(screen, "SlotIcon/FeatureText") == "Free Spins" && screen.transform.Find("SlotIcon").gameObject.activeSelf));
 			TheGame.SlotLoaded();
@@ -147,7 +140,7 @@ namespace Tests
 			Frames.Server.ErrorAnswers["gameLoad"] = "slot closed";
 			try
 			{
-				TapPlay(1);
+				TheGame.TapPlay(1);
 				Assert.True(TheGame.Until(() => Object.FindObjectOfType<GenericPopup>() != null));
 				Assert.Contains(LogUtil.Log, line => line.Contains("slot closed"));
 				Assert.False(LoadingManager.GetTracker(SlotGameState.SLOT_GAME_STATE_LOADER_ID).isDone);
@@ -170,7 +163,7 @@ namespace Tests
 				p.SlotPreviews[2] = new[] { now - 200, now - 100, now + 3 * 86400 };
 			});
 
-			TapPlay(3);
+			TheGame.TapPlay(3);
 			Assert.Contains(EngineLoop.AllObjects.SelectMany(go => go.GetComponents<AudioSource>()), s => s.isPlaying && s.clip.name == "locked");
 			GenericTutorialPopup popup = TheGame.ShownWithItsAnimation<GenericTutorialPopup>();
 			Assert.True(TheGame.Until(() => TheGame.Text(popup, "Panel/Text") == "This slot unlocks at level 4."));

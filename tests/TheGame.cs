@@ -8,6 +8,7 @@ using CYNOVIA.PopupManagement;
 using CYNOVIA.StateMachine;
 using CYNOVIA.StateMachine.State;
 using CYNOVIA.UI.Dashboard;
+using CYNOVIA.UI.Lobby;
 using CYNOVIA.Utils;
 using Facebook.Unity;
 using SyneMex.Events;
@@ -257,6 +258,13 @@ namespace Tests
 		public static string DashboardCoins
 		{
 			get { return Text(Object.FindObjectOfType<LobbyDashboardView>(), "Currencies/Coins"); }
+		}
+
+		/// <summary>Taps the play button of the lobby's machine for the slot.</summary>
+		public static void TapPlay(int slotId)
+		{
+			SlotMachineView machine = Object.FindObjectsOfType(typeof(SlotMachineView)).Cast<SlotMachineView>().Single(m => m.SlotId == slotId);
+			TheGame.Click(machine, "PlayButton");
 		}
 
 		/// <summary>Runs frames until the slot's loading tracker, caught while it loads, is done and the loading screen gone.</summary>

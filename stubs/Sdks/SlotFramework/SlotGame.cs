@@ -39,6 +39,8 @@ namespace RENNOTIA.Foundation.Slot
 
 			App.Call(EVENT_MANAGER, "StartListening", "requestCashOut", (Action)CashOut);
 			App.TriggerEvent("slotGameInitialized", _machine);
+			// the tutorial's first-spin stage, when it is the player's next: its line, then a spin
+			App.TriggerEvent("FTUE_FirstSpin", (Action)Spin);
 
 			// the slot is ready: the deferred entry that the app's loading tracker keeps for it completes
 			string trackerId = App.Get("CYNOVIA.StateMachine.State.SlotGameState", "SLOT_GAME_STATE_LOADER_ID");
