@@ -32,11 +32,6 @@ namespace Tests
 			EngineLoop.Broadcast("OnApplicationPause", false);
 		}
 
-		private static int Count(string request)
-		{
-			return Frames.Server.Requests.Count(r => r.Name == request);
-		}
-
 		private static int Sent(string stat)
 		{
 			return Upsight.Events.Count(e => e.Name == stat);
@@ -75,14 +70,14 @@ namespace Tests
 				Frames.Server.ClientBackgroundTimeout = 600;
 			}
 			Assert.Equal(1, ConfigModel.Instance.clientBackgroundTimeout);
-			int configs = Count("config");
+			int configs = TheGame.Count("config");
 			int inactivity = Sent("errors_inactivity");
 
 			PauseFor(0);
 
 			Assert.False(TheGame.Until(() => !Game.Instance.Initialized, 0.5));
 			Assert.True(TheGame.InLobby);
-			Assert.Equal(configs, Count("config"));
+			Assert.Equal(configs, TheGame.Count("config"));
 			Assert.Equal(inactivity, Sent("errors_inactivity"));
 
 			PauseFor(1.1);
@@ -92,7 +87,7 @@ namespace Tests
 			Assert.StartsWith("Inactivity Timeout - Configured: 01s - Reached: ", (string)sent.Properties["message"]);
 			Assert.True(TheGame.Until(() => Object.FindObjectOfType<PreloaderController>() != null));
 			TheGame.StartedInLobby();
-			Assert.Equal(configs + 1, Count("config"));
+			Assert.Equal(configs + 1, TheGame.Count("config"));
 			Assert.Equal(600, ConfigModel.Instance.clientBackgroundTimeout);
 		}
 

@@ -205,7 +205,7 @@ namespace Tests
 			CustomerSupportHelpRequest form = OpenSupportForm();
 			Button send = form.transform.Find("Panel/Send").GetComponent<Button>();
 			int tickets = Frames.Server.Tickets.Length;
-			int requests = Frames.Server.Requests.Count(r => r.Name == "userSetData");
+			int requests = TheGame.Count("userSetData");
 
 			Type(form, "Email", "guest@example");
 			Type(form, "Comment", "Help");
@@ -221,7 +221,7 @@ namespace Tests
 			Assert.NotNull(form);
 			Assert.Null(Object.FindObjectOfType<CustomerSupportResponse>());
 			Assert.Equal(tickets, Frames.Server.Tickets.Length);
-			Assert.Equal(requests, Frames.Server.Requests.Count(r => r.Name == "userSetData"));
+			Assert.Equal(requests, TheGame.Count("userSetData"));
 			TheGame.PointerClick(form, "Panel/Close");
 			Closed(form);
 		}

@@ -105,7 +105,7 @@ namespace Tests
 			Assert.True(popup.GetComponent<Animator>().GetBool("bNewSlot"));
 			Assert.Equal("RichUncle_icon", popup.transform.Find("Panel/NewSlot").GetComponent<Image>().sprite.name);
 			TheGame.Click(popup, "Panel/PlayNow");
-			Assert.True(TheGame.Until(() => Frames.Server.Requests.Any(r => r.Name == "gameLoad" && r.Fields["playerId"] == player.Id.ToString() && r.Fields["slotId"] == "2")));
+			Assert.True(TheGame.Until(() => TheGame.Requests("gameLoad", player).Any(r => r.Fields["slotId"] == "2")));
 			Assert.True(TheGame.Until(() => SceneStateMachine.GetCurrentState() == States.SlotGameState && LoadingManager.GetTracker(SlotGameState.SLOT_GAME_STATE_LOADER_ID) == null
 				&& Object.FindObjectOfType<SGSlotGameInterface>()?.name == "RichUncle(Clone)"));
 
@@ -169,7 +169,7 @@ namespace Tests
 			Assert.True(TheGame.Until(() => TheGame.Text(popup, "Panel/Text") == "This slot unlocks at level 4."));
 			Assert.True(TheGame.Until(() => Object.FindObjectOfType<GenericTutorialPopup>() == null, 10));
 			Assert.Equal(States.LobbyState, SceneStateMachine.GetCurrentState());
-			Assert.DoesNotContain(Frames.Server.Requests, r => r.Name == "gameLoad" && r.Fields["playerId"] == player.Id.ToString());
+			Assert.Equal(0, TheGame.Sent(player, "gameLoad"));
 
 			EnterSlot(2);
 			Assert.Equal("2", TheGame.Requests("gameLoad", player).Last().Fields["slotId"]);

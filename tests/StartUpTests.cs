@@ -30,14 +30,14 @@ namespace Tests
 		public void AnErrorAnswerToConfigReachesTheErrorDialog()
 		{
 			TheGame.StartedInLobby();
-			int configs = Frames.Server.Requests.Count(r => r.Name == "config");
+			int configs = TheGame.Count("config");
 			Frames.Server.ErrorAnswers["config"] = "down for maintenance";
 			try
 			{
 				TheGame.RaiseReset();
 
 				Assert.True(TheGame.Until(() => Object.FindObjectOfType<ErrorHandlerView>() != null));
-				Assert.Equal(configs + 4, Frames.Server.Requests.Count(r => r.Name == "config"));
+				Assert.Equal(configs + 4, TheGame.Count("config"));
 				Assert.Contains(CYNOVIA.Utils.LogUtil.Log, line => line.Contains("down for maintenance"));
 				Assert.Equal(States.PreloaderState, SceneStateMachine.GetCurrentState());
 			}

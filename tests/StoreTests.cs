@@ -33,11 +33,6 @@ namespace Tests
 			return root.GetComponentsInChildren<TextMeshProUGUI>().Select(t => t.text).ToArray();
 		}
 
-		private static int VerifyPayments
-		{
-			get { return Frames.Server.Requests.Count(r => r.Name == "verifyPayment"); }
-		}
-
 		/// <summary>Nothing left open or blocked: no popup, the queue running, no dashboard input blocker.</summary>
 		private static void AssertLobbyFree()
 		{
@@ -74,7 +69,7 @@ namespace Tests
 		public void APurchaseThatTheTestPaysIsVerifiedOnceAndShowsTheServersRewards()
 		{
 			GameServer.PlayerState player = TheGame.RestartAsPlainPlayer();
-			int verified = VerifyPayments;
+			int verified = TheGame.Count("verifyPayment");
 
 			GoogleIAB.SetNextPurchaseSucceeds();
 			BuyFromTheCoinStore();
@@ -83,7 +78,7 @@ namespace Tests
 			Assert.Null(Object.FindObjectOfType<SixItemPopup>());
 			Assert.Null(Object.FindObjectOfType<PurchaseProcessingPopup>());
 			GameServer.ReceivedRequest verify = Frames.Server.Requests.Last(r => r.Name == "verifyPayment");
-			Assert.Equal(verified + 1, VerifyPayments);
+			Assert.Equal(verified + 1, TheGame.Count("verifyPayment"));
 			Assert.Equal("com.nordavo.monopolyslots.coins_499", verify.Fields["productId"]);
 			Assert.Equal("store_buy_coins_offer_1", verify.Fields["offerId"]);
 			Assert.Equal(player.Id.ToString(), verify.Fields["playerId"]);
@@ -100,7 +95,7 @@ namespace Tests
 			Assert.Equal(1, player.Purchases);
 			// consumed: the next start has no purchase left to verify
 			TheGame.Restart();
-			Assert.Equal(verified + 1, VerifyPayments);
+			Assert.Equal(verified + 1, TheGame.Count("verifyPayment"));
 		}
 
 		[Fact]
@@ -132,7 +127,7 @@ namespace Tests
 		public void APurchaseFromARunEndsUnpaidWithThePurchaseFailedPopup()
 		{
 			GameServer.PlayerState player = TheGame.RestartAsPlainPlayer();
-			int verified = VerifyPayments;
+			int verified = TheGame.Count("verifyPayment");
 
 			BuyFromTheCoinStore();
 
@@ -141,7 +136,7 @@ namespace Tests
 			Assert.Null(Object.FindObjectOfType<PurchaseProcessingPopup>());
 			Click(failed, "Yes");
 			AssertLobbyFree();
-			Assert.Equal(verified, VerifyPayments);
+			Assert.Equal(verified, TheGame.Count("verifyPayment"));
 			Assert.Equal(100000, player.Credits);
 			Assert.Equal(100000, PlayerModel.Instance.credits);
 		}
@@ -150,7 +145,7 @@ namespace Tests
 		public void TheProcessingPopupsTimeoutEndsAPurchaseThatNeverAnswers()
 		{
 			TheGame.RestartAsPlainPlayer();
-			int verified = VerifyPayments;
+			int verified = TheGame.Count("verifyPayment");
 
 			GoogleIAB.SetNextPurchaseUnanswered();
 			BuyFromTheCoinStore();
@@ -173,7 +168,7 @@ namespace Tests
 			Assert.Equal("The purchase timed out.", TheGame.Text(failed, "Panel/Body"));
 			Click(failed, "Yes");
 			AssertLobbyFree();
-			Assert.Equal(verified, VerifyPayments);
+			Assert.Equal(verified, TheGame.Count("verifyPayment"));
 		}
 
 		[Theory]

@@ -167,6 +167,12 @@ namespace Tests
 			return Frames.Server.Requests.Where(r => r.Name == name && r.Fields.ContainsKey("playerId") && r.Fields["playerId"] == player.Id.ToString()).ToArray();
 		}
 
+		/// <summary>How many requests of the name the server stand-in has received, from any player.</summary>
+		public static int Count(string request)
+		{
+			return Frames.Server.Requests.Count(r => r.Name == request);
+		}
+
 		/// <summary>How many requests of the name the server stand-in has received for the player.</summary>
 		public static int Sent(GameServer.PlayerState player, string request)
 		{
