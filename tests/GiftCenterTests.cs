@@ -50,10 +50,7 @@ namespace Tests
 		private static GameServer.PlayerState FacebookPlayer(params GameServer.Gift[] gifts)
 		{
 			TheGame.StartedInLobby();
-			foreach (GameServer.PlayerState linked in Frames.Server.Players.Where(p => p.FacebookId == FB.TestUserId))
-			{
-				Frames.Server.Change(linked.Id, p => p.FacebookId = null);
-			}
+			TheGame.UnlinkTheFacebookTestUser();
 			Settings.SetInt(LoginMethodUtil.LOGIN_METHOD_PREF, (int)LoginMethodUtil.LoginMethod.Facebook);
 			GameServer.PlayerState player = Player(gifts);
 			Assert.True(FB.IsLoggedIn);

@@ -141,6 +141,7 @@ namespace Tests
 		public void TheFacebookButtonConnectsAndLogsOutThroughAResetAndTheLogoutKeepsTheDeviceId()
 		{
 			GameServer.PlayerState guest = TheGame.RestartAsPlainPlayer();
+			TheGame.UnlinkTheFacebookTestUser();
 			try
 			{
 				SettingsPopup settings = OpenSettings();

@@ -154,6 +154,15 @@ namespace Tests
 			get { return Settings.GetInt(LoginMethodUtil.LOGIN_METHOD_PREF, 0); }
 		}
 
+		/// <summary>Unlinks the Facebook stand-in's test user from the players linked to it before, so that its next login links the player in the game now.</summary>
+		public static void UnlinkTheFacebookTestUser()
+		{
+			foreach (GameServer.PlayerState linked in Frames.Server.Players.Where(p => p.FacebookId == FB.TestUserId))
+			{
+				Frames.Server.Change(linked.Id, p => p.FacebookId = null);
+			}
+		}
+
 		/// <summary>Logs out of Facebook as the settings' logout does: the Facebook stand-in's logout and the guest login method.</summary>
 		public static void LogOutOfFacebook()
 		{
