@@ -11,8 +11,8 @@ namespace UnityEngine
 {
 	/// <summary>
 	/// One entry of an animator's controller: when <see cref="parameter"/> is set (a trigger; or a bool, int or float changed to
-	/// <see cref="value"/>, written "true", "false" or the number; an empty value matches any change), the GameObject's
-	/// <see cref="methods"/> are called on a later frame.
+	/// <see cref="value"/>, written "true", "false" or the number; an empty value matches any change and the first set to
+	/// the starting value), the GameObject's <see cref="methods"/> are called on a later frame.
 	/// </summary>
 	[Serializable]
 	public class AnimatorEventEntry
@@ -93,13 +93,10 @@ namespace UnityEngine
 				return;
 			}
 			AnimatorEventEntry initial = old == null ? _defaults.Find(d => d.parameter == name) : null;
-			if (old == null && (initial != null ? string.Equals(initial.value, text, StringComparison.OrdinalIgnoreCase) : Equals(value, false) || Equals(value, 0) || Equals(value, 0f)))
-			{
-				_parameters[name] = value;
-				return;
-			}
+			bool starting = old == null && (initial != null ? string.Equals(initial.value, text, StringComparison.OrdinalIgnoreCase) : Equals(value, false) || Equals(value, 0) || Equals(value, 0f));
 			_parameters[name] = value;
-			Raise(name, text);
+			// a first set to the starting value changes nothing, but Unity plays the state it selects, the first time too: the entries for any value (that state's clip) are raised
+			Raise(name, starting ? null : text);
 		}
 
 		private void Raise(string name, string text)
