@@ -92,6 +92,35 @@ namespace Tests
 		}
 
 		[Fact]
+		public void AQuestCompletedFromASlotsLogReturnsToTheLobbyForTheSequenceAndItsRewardAndSlotsStillOpen()
+		{
+			GameServer.PlayerState player = TheGame.RestartAsPlainPlayer();
+			TheGame.TapPlay(1);
+			TheGame.SlotLoaded();
+			QuestLogPopup log = OpenLog();
+			TheGame.Click(log, "Panel/Tabs/Quests");
+			TheGame.Click(ViewedQuest(log), "Complete");
+
+			DialogPopup dialog = TheGame.Shown<DialogPopup>();
+			Assert.Equal(States.LobbyState, SceneStateMachine.GetCurrentState());
+			Assert.True(TheGame.Until(() => TheGame.Text(dialog, "Panel/Text") == "Great work! The Hotel is open for business."));
+			TheGame.TapUntilClosed(dialog, "Panel/Next");
+			QuestRewardPopup reward = TheGame.Shown<QuestRewardPopup>();
+			Assert.Equal("The Hotel", TheGame.Text(reward, "Panel/QuestName"));
+			TheGame.TapUntilClosed(reward, "Panel/Collect");
+			Assert.True(TheGame.Until(() => TheGame.DashboardCoins == "120,000"));
+
+			log = TheGame.Shown<QuestLogPopup>();
+			Assert.Equal("The Bank", TheGame.Text(ViewedQuest(log), "Title"));
+			Assert.False(DialogManager.DialogSequenceActive);
+			CloseLog(log);
+			TheGame.TapPlay(1);
+			TheGame.SlotLoaded();
+			Assert.Equal(2, TheGame.Sent(player, "gameLoad"));
+			TheGame.HomeToTheLobby();
+		}
+
+		[Fact]
 		public void ASelectedTaskIsSentAsChallengeSelectWhenTheLogCloses()
 		{
 			GameServer.PlayerState player = TheGame.RestartAsPlainPlayer();
