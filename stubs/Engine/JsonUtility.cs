@@ -1,6 +1,6 @@
 // Stand-in for Unity's UnityEngine.JsonUtility and ISerializationCallbackReceiver (engine stand-in; Unity cannot run here).
 // Unity's rules: public or [SerializeField] fields only, no properties, no dictionaries, custom classes only when
-// [Serializable], arrays and List<>; UnityEngine.Object references are not read. Newtonsoft.Json does the parsing.
+// [Serializable] (and then never left null), arrays and List<>; UnityEngine.Object references are not read. Newtonsoft.Json does the parsing.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -180,6 +180,15 @@ namespace UnityEngine
 					}
 				}
 			}
+			// Unity's serializer leaves no field of a serializable class null: it creates the nested objects that the JSON does not name.
+			foreach (FieldInfo nested in fields.Where(f => IsComposite(f.FieldType) && f.GetValue(target) == null))
+			{
+				object value;
+				if (TryRead(new JObject(), nested.FieldType, null, references, depth, out value))
+				{
+					nested.SetValue(target, value);
+				}
+			}
 			if (references != null && target is ISerializationCallbackReceiver)
 			{
 				// Content is read as Unity's serializer does: arrays and lists are never null when the callback runs.
@@ -243,10 +252,7 @@ namespace UnityEngine
 				}
 			}
 			object composite = existing ?? Cloner.CreateOfType(type);
-			if (token is JObject data)
-			{
-				Fill(composite, data, references, depth + 1);
-			}
+			Fill(composite, token as JObject ?? new JObject(), references, depth + 1);
 			value = composite;
 			return true;
 		}
