@@ -5,6 +5,7 @@ using CYNOVIA.DataModels;
 using CYNOVIA.Facebook;
 using CYNOVIA.Mail;
 using CYNOVIA.Models;
+using CYNOVIA.UI;
 using CYNOVIA.UI.Dashboard;
 using CYNOVIA.UI.Lobby;
 using CYNOVIA.Utils;
@@ -128,27 +129,50 @@ namespace Tests
 		}
 
 		[Fact]
-		public void ABigWinShareLogsAGuestInToFacebookAndPostsToTheStandInsFeed()
+		public void AGuestsBigWinShareLogsInToFacebookPostsToTheStandInsFeedAndComesBackToTheLobbyWithoutAnError()
 		{
-			TheGame.StartedInLobby();
-			FB.LogOut();
-			string message = string.Format("I just won {0} in MONOPOLY Slots!", StringFormatter.CoinFormat(1250000));
-			string url = ConfigModel.Instance.feedPostIconsUri + "BigWin.png";
+			TheGame.LogOutOfFacebook();
+			TheGame.RestartAsPlainPlayer(p =>
+			{
+				p.NextWins.Enqueue(2000);
+				p.NextWins.Enqueue(2000);
+			});
+			var errors = new List<string>();
+			UnityEngine.Application.LogCallback keep = (message, stack, type) =>
+			{
+				if (type == UnityEngine.LogType.Error || type == UnityEngine.LogType.Exception)
+				{
+					errors.Add(message + stack);
+				}
+			};
+			UnityEngine.Application.logMessageReceived += keep;
 			try
 			{
-				// BigWinPopup.OnShareButtonClicked: a guest logs in first, and the login's callback shares (FeedPost)
-				FacebookLogin.Login((token, userId) => FacebookManager.FeedPost(message, url));
+				TheGame.TapPlay(1);
+				TheGame.SlotLoaded();
+				string message = string.Format("I just won {0} in MONOPOLY Slots!", StringFormatter.CoinFormat(2000));
 
-				Assert.Equal(message, FB.FeedPosts.Last());
-				Assert.True(FacebookManager.HasPermission(FacebookManager.PERMISSION_PUBLISH));
+				// a guest's share logs in to Facebook first, and the login's callback posts; logged in, the next share posts at once
+				foreach (int posts in new[] { FB.FeedPosts.Count + 1, FB.FeedPosts.Count + 2 })
+				{
+					Assert.True(Host.GameHost.Click("Spin"));
+					BigWinPopup bigWin = TheGame.ShownWithItsAnimation<BigWinPopup>();
+					TheGame.Click(bigWin, "Panel/Share");
+					Assert.Equal(posts, FB.FeedPosts.Count);
+					Assert.Equal(message, FB.FeedPosts.Last());
+					TheGame.Closed(bigWin);
+				}
+				Assert.True(FacebookManager.IsLoggedIn());
 
-				// logged in: the share posts at once
-				FacebookManager.FeedPost("Second " + message, url);
-				Assert.Equal("Second " + message, FB.FeedPosts.Last());
+				// back in the lobby the player's token reads the Facebook user's picture (none for a guest)
+				TheGame.HomeToTheLobby();
+				TheGame.Until(() => errors.Count > 0, 1);
+				Assert.True(errors.Count == 0, string.Join("\n", errors));
 			}
 			finally
 			{
-				TheGame.LogOutOfFacebook();
+				UnityEngine.Application.logMessageReceived -= keep;
+				BackToGuest();
 			}
 		}
 	}

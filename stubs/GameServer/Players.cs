@@ -235,6 +235,8 @@ namespace GameServer
 				Model("AgeGateModel", new { minAge = AgeGateMinAge, countryCodes = AgeGateCountries }), StatsAttributesModel(p), Model("PeriodicCoinBonusModel", new { active = false }) };
 			if (p.FacebookId != null)
 				models.AddRange(FacebookModels());
+			else
+				models.Add(Model("UserFacebookModel", new { name = string.Empty })); // a guest's: no Facebook user, read by the lobby once the SDK logs in (a big-win share)
 			if (seasonEnd != null)
 				models.Add(seasonEnd);
 			return models;
