@@ -28,8 +28,8 @@ namespace Facebook.Unity
 		public const string TestUserToken = "EAAStandInTestUserToken";
 		private const string APP_ID = "100000000000000";
 		private const string APP_NAME = "Monopoly Slots";
-		// Pictures come from the game server stand-in (InitialConfig's baseServerURL), which serves content/facebook_picture.png under any folder: no run calls the internet.
-		private const string PICTURE_URL = "http://127.0.0.1:8471/content/{0}/facebook_picture.png";
+		// Pictures come from the game server stand-in, which serves content/facebook_picture.png under any folder: no run calls the internet.
+		private const string PICTURE_PATH = "content/{0}/facebook_picture.png";
 
 		// Friends who play the game, and friends who may be invited (Graph gives those a token instead of an id).
 		private static readonly string[][] _appFriends = { new[] { "100000000000002", "Alice Example" }, new[] { "100000000000003", "Bob Example" } };
@@ -178,6 +178,14 @@ namespace Facebook.Unity
 			return new Result(raw) { AccessToken = token };
 		}
 
+		/// <summary>The friend's picture on the game server stand-in, at the runtime config's baseServerURL as the game reads it (its INIParser).</summary>
+		private static string PictureUrl(string id)
+		{
+			object[] setting = { "Configuration/InitialConfig", "Startup", "baseServerURL", string.Empty };
+			string baseUrl = (string)Type.GetType("SyneMex.Utils.INIParser, Assembly-CSharp", true).GetMethod("ReadValueFromResources").Invoke(null, setting);
+			return baseUrl + string.Format(PICTURE_PATH, id);
+		}
+
 		private static Result Graph(string query, HttpMethod method)
 		{
 			if (!IsLoggedIn)
@@ -190,7 +198,7 @@ namespace Facebook.Unity
 				return Page(new[] { new { id = TestUserId, app = new { category = "Games", link = "https://apps.facebook.com/example-app/", name = APP_NAME, id = APP_ID } } });
 
 			if (method == HttpMethod.GET && path == "me/invitable_friends")
-				return Page(_invitableFriends.Select(f => new { id = f[0], name = f[1], picture = new { data = new { is_silhouette = false, url = string.Format(PICTURE_URL, f[0]) } } }));
+				return Page(_invitableFriends.Select(f => new { id = f[0], name = f[1], picture = new { data = new { is_silhouette = false, url = PictureUrl(f[0]) } } }));
 
 			if (method == HttpMethod.GET && path == "me/apprequests")
 				return Page(_requests);
