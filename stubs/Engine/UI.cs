@@ -109,7 +109,7 @@ namespace UnityEngine.UI
 			set { _interactable = value; }
 		}
 
-		internal bool IsInteractable()
+		public bool IsInteractable()
 		{
 			return _interactable && isActiveAndEnabled;
 		}
