@@ -5,11 +5,9 @@ using System.Linq;
 using System.Threading;
 using CYNOVIA;
 using CYNOVIA.AssetBundles;
-using CYNOVIA.BackgroundLoaderManagement;
 using CYNOVIA.Controllers;
 using CYNOVIA.Models;
 using CYNOVIA.Utils;
-using SyneMex.BackgroundLoaderManagement;
 using SyneMex.Tools.IPCountryMapper;
 using UnityEngine;
 using UnityEngine.UI;
@@ -139,12 +137,11 @@ namespace Tests
 		}
 
 		[Fact]
-		public void TheBackgroundListsRunAfterTheLobbyLoads()
+		public void AfterTheLobbyLoadsTheBackgroundListsDownloadEachOfTheirBundlesToTheEnd()
 		{
 			TheGame.StartedInLobby();
 
-			Assert.False(Resources.Load<BackgroundLoadList>("BackgroundLoad/UIList").HasNext());
-			Assert.False(Resources.Load<WorldBackgroundLoadList>("BackgroundLoad/World01List").HasNext());
+			Assert.True(TheGame.Until(() => TheGame.BackgroundListsDownloaded), "the background lists stopped before their end");
 		}
 
 		[Fact]

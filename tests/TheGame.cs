@@ -3,6 +3,8 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using CYNOVIA;
+using CYNOVIA.AssetBundles;
+using CYNOVIA.BackgroundLoaderManagement;
 using CYNOVIA.Controllers;
 using CYNOVIA.PopupManagement;
 using CYNOVIA.StateMachine;
@@ -11,6 +13,7 @@ using CYNOVIA.UI.Dashboard;
 using CYNOVIA.UI.Lobby;
 using CYNOVIA.Utils;
 using Facebook.Unity;
+using SyneMex.BackgroundLoaderManagement;
 using SyneMex.Events;
 using SyneMex.LoadingManagement;
 using SyneMex.Utils;
@@ -53,12 +56,26 @@ namespace Tests
 			}
 		}
 
+		/// <summary>Every bundle of the background lists (<c>Resources/BackgroundLoad</c>) is in the client cache and the lists are at their end.</summary>
+		public static bool BackgroundListsDownloaded
+		{
+			get
+			{
+				BackgroundLoadList ui = Resources.Load<BackgroundLoadList>("BackgroundLoad/UIList");
+				WorldBackgroundLoadList world = Resources.Load<WorldBackgroundLoadList>("BackgroundLoad/World01List");
+				return !ui.HasNext() && !world.HasNext() && ui.list.Concat(world.blocks.SelectMany(b => b.list))
+					.All(bundle => Directory.GetFiles(AssetBundleManager.ClientBaseFilePath, bundle + "~*").Length == 1);
+			}
+		}
+
 		/// <summary>
 		/// Starts the game the first time it is asked for (a fresh data folder, <see cref="Frames.Server"/>, the host's main scene),
-		/// then runs frames until it is in the lobby. Throws when it does not get there in time.
+		/// then runs frames until it is in the lobby. Throws when it does not get there in time. The first time, it then lets the
+		/// background lists download (for the seconds at most): a reset aborts a download under way, and they would stop there.
 		/// </summary>
 		public static void StartedInLobby(double seconds = 30)
 		{
+			bool first = !_started;
 			if (!_started)
 			{
 				_started = true;
@@ -75,6 +92,10 @@ namespace Tests
 			if (!inLobby)
 			{
 				throw new TimeoutException("The game did not reach the lobby; state " + SceneStateMachine.CurrentState);
+			}
+			if (first)
+			{
+				Until(() => BackgroundListsDownloaded, seconds);
 			}
 		}
 

@@ -409,7 +409,7 @@ namespace SyneMex.AssetBundles
 					}
 					else if (bundle.isDone)
 					{
-						if (bundle.refCount > 0)
+						if (bundle.refCount > 0 || (bundle is Bundle && ((Bundle)bundle).GetMode() == Bundle.Mode.Download))
 						{
 							if (bundle is Bundle)
 							{
