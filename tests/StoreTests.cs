@@ -171,6 +171,29 @@ namespace Tests
 			Assert.Equal(verified, TheGame.Count("verifyPayment"));
 		}
 
+		[Fact]
+		public void ATapOnARowOfTheOutOfCoinsStoreBuysTheItemThatTheRowShows()
+		{
+			GameServer.PlayerState player = TheGame.RestartAsPlainPlayer(p => p.Popups.Add(JObject.FromObject(new
+			{
+				id = "promo_ooc", type = "out_of_coins", category = "store", availableTime = 0, triggers = new[] { new { type = "enter_game", priority = 1 } }
+			})));
+			ThreeItemPopup store = TheGame.ShownWithItsAnimation<ThreeItemPopup>(5);
+			Transform row = null;
+			Assert.True(TheGame.Until(() => (row = store.transform.Find("Panel").Cast<Transform>().FirstOrDefault(r => r.Find("Cost") != null && TheGame.Text(r, "Cost") == "$4.99")) != null));
+			Assert.Equal("110,000", TheGame.Text(row, "Coins"));
+
+			GoogleIAB.SetNextPurchaseSucceeds();
+			row.GetComponentInChildren<Button>().onClick.Invoke();
+
+			PurchaseSuccessfulPopup success = TheGame.Shown<PurchaseSuccessfulPopup>(5);
+			Assert.Equal("com.nordavo.monopolyslots.coins_499", TheGame.Requests("verifyPayment", player).Single().Fields["productId"]);
+			Assert.True(TheGame.Until(() => success.transform.Find("Panel/Coins").gameObject.activeSelf));
+			Assert.Equal("110,000", TheGame.Text(success, "Panel/Coins"));
+			Click(success, "CollectButton");
+			AssertLobbyFree();
+		}
+
 		[Theory]
 		[InlineData("buy_coins", 6)]
 		[InlineData("out_of_coins", 3)]
