@@ -104,6 +104,43 @@ namespace Tests
 		}
 
 		[Fact]
+		public void FromTheFirstSpinsLevelTwoTheTaskStagesRunInTheSlotThroughTheFirstTaskToTheQuestStage()
+		{
+			GameServer.PlayerState player = TheGame.RestartAsNewPlayer(p =>
+			{
+				p.ActiveTokenId = 1;
+				p.Xp = 900;
+				p.Flags.UnionWith(new[] { "FTUE_Intro", "FTUE_TokenSelect", "FTUE_EnterSlot" });
+			});
+			TheGame.TapPlay(1);
+			ClickUntilClosed(TheGame.Shown<FTUEDialoguePopup>(), "DialogueContinue");
+
+			LevelUpPopup levelUp = TheGame.ShownWithItsAnimation<LevelUpPopup>();
+			Assert.Equal(2, PlayerModel.Instance.level);
+			TheGame.Click(levelUp, "Panel/Collect");
+			TheGame.Click(levelUp, "Panel/Ok");
+			TheGame.Closed(levelUp);
+			FTUEDialoguePopup line = TheGame.Shown<FTUEDialoguePopup>();
+			Assert.True(FTUEManager.IsCurrentStage(FTUEFlag.FTUE_ReachLevelTwo));
+			ClickUntilClosed(line, "DialogueContinue");
+
+			QuestLogPopup log = TheGame.Shown<QuestLogPopup>();
+			Assert.True(TheGame.Until(() => FTUEManager.IsCurrentStage(FTUEFlag.FTUE_SelectFirstTask) && log.GetComponentsInChildren<ChallengeView>().Length == 3));
+			TheGame.Click(log.GetComponentsInChildren<ChallengeView>().Single(t => t.TaskID == "task_spin_10"), "Go");
+			TheGame.Closed(log);
+			Frames.Server.Change(player.Id, p => p.Challenges.Single(c => c.Active).Progress = 9);
+			Click("Spin");
+
+			line = TheGame.Shown<FTUEDialoguePopup>();
+			Assert.True(FTUEManager.IsCurrentStage(FTUEFlag.FTUE_CompleteFirstTask));
+			ClickUntilClosed(line, "DialogueContinue");
+			Assert.True(TheGame.Until(() => FTUEManager.IsCurrentStage(FTUEFlag.FTUE_GoToQuest_One) && Object.FindObjectOfType<FTUEDialoguePopup>() != null));
+			Assert.Equal(new[] { "task_spin_10" }, Sent(player, "challengeClaim", "challengeId"));
+			Assert.Equal(new[] { "FTUE_FirstSpin", "FTUE_ReachLevelTwo", "FTUE_SelectFirstTask", "FTUE_CompleteFirstTask" }, FtueFlagsSent(player));
+			FinishFtue(player);
+		}
+
+		[Fact]
 		public void APlayerWhoFinishedTheFtueOrIsOutOfItSkipsTheFtueBundle()
 		{
 			GameServer.PlayerState finished = TheGame.RestartAsNewPlayer(p =>

@@ -12,7 +12,8 @@ namespace RENNOTIA.Foundation.Slot
 	/// The framework's slot game: loads the slot that the scene was loaded for (the scene payload's slot id) from its bundle
 	/// in the slot cache, tells the app (<c>slotGameInitialized</c> with its <see cref="SGSlotGameInterface"/>, the loading
 	/// tracker's deferred <c>slotLoad</c>), spins through the game server's <c>spin</c> request and shows the app's
-	/// popups for the answer, and on a cash-out (<c>requestCashOut</c>, or its lobby button) goes back to the lobby.
+	/// popups for the answer, raises the tutorial's stages that are played in a slot, and on a cash-out
+	/// (<c>requestCashOut</c>, or its lobby button) goes back to the lobby.
 	/// </summary>
 	public class SGSlotGame : MonoBehaviour
 	{
@@ -38,6 +39,7 @@ namespace RENNOTIA.Foundation.Slot
 			_machine = Instantiate((SGSlotGameInterface)_bundle.LoadAllAssets(typeof(SGSlotGameInterface))[0], transform);
 
 			App.Call(EVENT_MANAGER, "StartListening", "requestCashOut", (Action)CashOut);
+			App.Call(EVENT_MANAGER, "StartListening", "levelUpDisplayComplete", (Action)OnLevelUpDisplayComplete);
 			App.TriggerEvent("slotGameInitialized", _machine);
 			// the tutorial's first-spin stage, when it is the player's next: its line, then a spin
 			App.TriggerEvent("FTUE_FirstSpin", (Action)Spin);
@@ -50,6 +52,7 @@ namespace RENNOTIA.Foundation.Slot
 		private void OnDestroy()
 		{
 			App.Call(EVENT_MANAGER, "StopListening", "requestCashOut", (Action)CashOut);
+			App.Call(EVENT_MANAGER, "StopListening", "levelUpDisplayComplete", (Action)OnLevelUpDisplayComplete);
 			if (_bundle != null)
 			{
 				_bundle.Unload(true);
@@ -105,6 +108,21 @@ namespace RENNOTIA.Foundation.Slot
 			{
 				App.TriggerEvent("updatecoins");
 			}
+			// the tutorial's stage for a finished first task, when it is the player's next
+			RaiseTaskManagerStage("FTUE_CompleteFirstTask");
+		}
+
+		/// <summary>The level-up popup has closed: the tutorial's level-two stage, when it is the player's next.</summary>
+		private void OnLevelUpDisplayComplete()
+		{
+			RaiseTaskManagerStage("FTUE_ReachLevelTwo");
+		}
+
+		/// <summary>Raises a tutorial stage whose line, when tapped, opens the task manager (the app's <c>FTUEManager.ActivateQuestManager</c> on its first tab).</summary>
+		private static void RaiseTaskManagerStage(string flag)
+		{
+			Action<object[]> openTaskManager = App.Type("CYNOVIA.FTUE.FTUEManager").GetMethod("ActivateQuestManager").CreateDelegate<Action<object[]>>();
+			App.TriggerEvent(flag, openTaskManager, 0);
 		}
 
 		private void OnSpinError(string error)
