@@ -159,7 +159,7 @@ namespace Tests
 		}
 
 		[Fact]
-		public void AStartUpsStatsReachTheFirehoseAndUpsightWithTheFieldsTheirStatsDataMaps()
+		public void AStartUpsAndANewPlayersFirstSlotAndSpinsStatsReachTheFirehoseAndUpsightWithTheFieldsTheirStatsDataMaps()
 		{
 			TheGame.StartedInLobby();
 			long firehose = FirehoseLength;
@@ -200,6 +200,31 @@ namespace Tests
 			Assert.Equal(ConfigModel.Instance.adjustToken, Adjust.Config.appToken);
 			Assert.Equal(AdjustEnvironment.Sandbox, Adjust.Config.environment);
 			Assert.Contains(Upsight.Events, e => e.Name == "adjust_attribution" && (string)e.Properties["tracker_name"] == "Organic");
+
+			GameServer.PlayerState player = TheGame.RestartAsPlainPlayer(p => p.NextWins.Enqueue(200));
+			firehose = FirehoseLength;
+			events = Upsight.Events.Count;
+			int tracked = Adjust.TrackedEvents.Count;
+			TheGame.TapPlay(1);
+			TheGame.SlotLoaded();
+			Assert.True(Host.GameHost.Click("Spin"));
+			Assert.True(TheGame.Until(() => FirehoseRecords(firehose).Any(r => (string)r["event_data"]["event_name"] == "spin_completed")));
+
+			Assert.Equal(new[] { "CORE_FUNNEL_COMPLETED_TOKEN", "FIRST_SPIN_TOKEN" }, Adjust.TrackedEvents.Skip(tracked).Select(e => e.eventToken));
+			records = FirehoseRecords(firehose);
+			string[] slotStats = { "slot_loaded", "spin_started", "spin_completed" };
+			Func<string, JObject[]> sent = callType => records.Where(r => (string)r["call_type"] == callType && slotStats.Contains((string)r["event_data"]["event_name"])).ToArray();
+			Assert.Equal(slotStats, sent("slots").Select(r => (string)r["event_data"]["event_name"]));
+			Assert.Equal(slotStats, sent("new_player_first_events").Select(r => (string)r["event_data"]["event_name"]));
+			Assert.True((double)sent("slots")[0]["event_data"]["time_to_load_slot"] > 0);
+			Assert.Equal(100, (long)sent("slots")[1]["event_data"]["bet_amount"]);
+			Assert.True((bool)sent("slots")[1]["event_data"]["min_bet"]);
+			Assert.False((bool)sent("slots")[1]["event_data"]["max_bet"]);
+			Assert.Equal(200, (long)sent("slots")[2]["event_data"]["win_amount"]);
+			Assert.Contains(Upsight.Events.Skip(events), e => e.Name == "slots_spin_completed" && Convert.ToInt64(e.Properties["win_amount"]) == 200);
+			Assert.Contains(Upsight.Events.Skip(events), e => e.Name == "new_player_first_events_spin_started");
+			Assert.Equal(1, player.Spins);
+			TheGame.HomeToTheLobby();
 		}
 
 		[Fact]

@@ -272,20 +272,41 @@ namespace Tests
 			Assert.NotNull(Indicator());
 		}
 
-		/// <summary>The slot game raises the tier-changed popup (the slot framework's call, by name, with the old tier).</summary>
+		/// <summary>
+		/// In a slot the dashboard's trophy widget comes with a spin's answer (its store list); a spin that earns a trophy shows
+		/// it on the widget, and one that moves the player into a new tier opens the tier-changed popup, whose leaderboard
+		/// button opens the hub.
+		/// </summary>
 		[Fact]
-		public void TheTierChangedPopupShowsTheSeasonsTrophiesAndItsLeaderboardButtonOpensTheHub()
+		public void ASlotSpinThatEarnsATrophyIntoANewTierShowsItOnTheWidgetAndTheTierChangedPopupOpensTheHub()
 		{
-			TycoonPlayer(p => p.Trophies = 10);
-			PopupManager.AddPopup(TierChangedPopup.TIER_CHANGED_POPUP, "Bronze");
+			GameServer.PlayerState player = TycoonPlayer(p =>
+			{
+				p.Trophies = 2;
+				p.TycoonXp = 10000;
+			});
+			TheGame.TapPlay(1);
+			TheGame.SlotLoaded();
+			Assert.True(Host.GameHost.Click("Spin"));
+			TycoonTrophyWidgetView widget = TheGame.Shown<TycoonTrophyWidgetView>();
+			Assert.NotNull(TheGame.Find("Dashboard/Widgets/Widget1/tycoonWidget(Clone)"));
+			Assert.Equal("2", TheGame.Text(widget, "Trophies"));
+			Assert.Null(Object.FindObjectOfType<TierChangedPopup>());
+
+			Frames.Server.Change(player.Id, p => p.TycoonXp = 20000 - 100);
+			Assert.True(Host.GameHost.Click("Spin"));
 			TierChangedPopup changed = TheGame.ShownWithItsAnimation<TierChangedPopup>();
-			Assert.Equal("10", TheGame.Text(changed, "Panel/Trophies"));
+			Assert.Equal("1,000", TheGame.Text(widget, "Reward"));
+			Assert.True(TheGame.Until(() => TheGame.Text(widget, "Trophies") == "3"));
+			Assert.Equal("Bronze", TycoonModeModel.Instance.currentTier.name);
+			Assert.Equal("3", TheGame.Text(changed, "Panel/Trophies"));
 			Assert.StartsWith("Season ends in ", TheGame.Text(changed, "Panel/SeasonTime"));
 
 			CloseWith(changed, "Panel/Leaderboard");
 			TycoonHubPopup hub = TheGame.ShownWithItsAnimation<TycoonHubPopup>();
 			Assert.True(Active(hub, "Panel/Rewards"));
 			CloseHub(hub);
+			TheGame.HomeToTheLobby();
 		}
 	}
 }

@@ -585,7 +585,8 @@ namespace GameServer
 			return new List<JObject> { PlayerModel(p), Model("GameLoadModel", new { referenceId = ++_gameLoads, betsPerLine = bets, defaultBet = bets[0], scriptedSpins = new object[0] }) };
 		}
 
-		/// <summary>The server decides the win; the answer ends with the spin's own entry for the slot stand-in.</summary>
+		/// <summary>The server decides the win; the answer, with the player's store list (whose update spawns the slot dashboard's
+		/// widgets), ends with the spin's own entry for the slot stand-in.</summary>
 		private List<JObject> Spin(PlayerState p, int slotId, long bet)
 		{
 			if (slotId != p.LastSlotId)
@@ -605,7 +606,7 @@ namespace GameServer
 				c.Bet += (int)bet;
 				c.Progress = Math.Min(d.goal, c.Progress + (d.type == "spins" ? 1 : d.type == "wins" ? (win > 0 ? 1 : 0) : d.type == "coins_won" ? (int)win : (int)bet));
 			}
-			var models = new List<JObject> { PlayerModel(p) };
+			var models = new List<JObject> { PlayerModel(p), StoreListModel(p) };
 			int earned = 0;
 			if (p.Level >= TYCOON_UNLOCK)
 			{

@@ -12,13 +12,15 @@ namespace RENNOTIA.Foundation.Slot
 	/// The framework's slot game: loads the slot that the scene was loaded for (the scene payload's slot id) from its bundle
 	/// in the slot cache, tells the app (<c>slotGameInitialized</c> with its <see cref="SGSlotGameInterface"/>, the loading
 	/// tracker's deferred <c>slotLoad</c>), spins through the game server's <c>spin</c> request and shows the app's
-	/// popups for the answer, raises the tutorial's stages that are played in a slot, and on a cash-out
+	/// popups for the answer, the Tycoon trophy widget's events and the tier change, sends the slot and spin stats,
+	/// raises the tutorial's stages that are played in a slot, and on a cash-out
 	/// (<c>requestCashOut</c>, or its lobby button) goes back to the lobby.
 	/// </summary>
 	public class SGSlotGame : MonoBehaviour
 	{
 		private const string POPUP_MANAGER = "CYNOVIA.PopupManagement.PopupManager";
 		private const string EVENT_MANAGER = "SyneMex.Events.EventManager";
+		private const string STAT = "CYNOVIA.Stats.Stat";
 
 		private int _slotId;
 		private AssetBundle _bundle;
@@ -26,6 +28,9 @@ namespace RENNOTIA.Foundation.Slot
 		private bool _spinning;
 		private bool _cashedOut;
 		private int _levelBeforeSpin;
+		private int _trophiesBeforeSpin;
+		private string _tierBeforeSpin;
+		private float _spinSentAt;
 
 		private IEnumerator Start()
 		{
@@ -44,7 +49,8 @@ namespace RENNOTIA.Foundation.Slot
 			// the tutorial's first-spin stage, when it is the player's next: its line, then a spin
 			App.TriggerEvent("FTUE_FirstSpin", (Action)Spin);
 
-			// the slot is ready: the deferred entry that the app's loading tracker keeps for it completes
+			// the slot is ready: its stat, and the deferred entry that the app's loading tracker keeps for it completes
+			App.Call(STAT, "SlotLoaded");
 			string trackerId = App.Get("CYNOVIA.StateMachine.State.SlotGameState", "SLOT_GAME_STATE_LOADER_ID");
 			App.Call("SyneMex.LoadingManagement.LoadingManager", "GetTracker", trackerId).CancelDeferredTrackable("slotLoad");
 		}
@@ -70,7 +76,15 @@ namespace RENNOTIA.Foundation.Slot
 			SlotSpinModel.Register();
 			dynamic player = App.Get("CYNOVIA.Models.PlayerModel", "Instance");
 			_levelBeforeSpin = player.level;
-			long bet = App.Get("CYNOVIA.Models.GameLoadModel", "Instance").defaultBet;
+			dynamic tycoon = App.Get("CYNOVIA.Models.TycoonModeModel", "Instance");
+			_trophiesBeforeSpin = tycoon.trophyCount;
+			_tierBeforeSpin = tycoon.currentTier.name;
+			dynamic gameLoad = App.Get("CYNOVIA.Models.GameLoadModel", "Instance");
+			long bet = gameLoad.defaultBet;
+			long[] bets = gameLoad.betsPerLine;
+			// one line: the bet is the total bet and the bet per line; no auto spin, bonus game or bonus coins
+			App.Call(STAT, "SpinStarted", bet, bet == bets[0], bet == bets[bets.Length - 1], false, false, 0L, bet);
+			_spinSentAt = Time.time;
 			Dictionary<string, string> fields = new Dictionary<string, string>
 			{
 				{ "playerId", player.id.ToString() },
@@ -86,6 +100,9 @@ namespace RENNOTIA.Foundation.Slot
 			_spinning = false;
 			SlotSpinModel spin = SlotSpinModel.Instance;
 			Debug.LogFormat("Slot {0}: bet {1}, win {2}, credits {3}", _slotId, spin.bet, spin.win, spin.credits);
+			// no reels: the spin lasts as long as its answer took
+			double latency = Time.time - _spinSentAt;
+			App.Call(STAT, "SpinComplete", 0, 0L, spin.win, latency, latency);
 			dynamic slotData = App.Get("CYNOVIA.Models.GameListModel", "Instance").GetSlotById(_slotId);
 			int multiplier = spin.bet > 0 ? (int)(spin.win / spin.bet) : 0;
 			int[] thresholds = slotData.BigWinThreshold;
@@ -107,6 +124,18 @@ namespace RENNOTIA.Foundation.Slot
 			else
 			{
 				App.TriggerEvent("updatecoins");
+			}
+			// the Tycoon trophy widget: the bar for the spin's Tycoon XP; the trophies of the spin's TycoonModeTrophiesEarnedModel,
+			// and the tier-changed popup (with the old tier) when they move the player into a new tier
+			App.TriggerEvent("refreshTycoonTrophyData");
+			dynamic tycoon = App.Get("CYNOVIA.Models.TycoonModeModel", "Instance");
+			if (tycoon.trophyCount > _trophiesBeforeSpin)
+			{
+				App.TriggerEvent("trophiesEarned");
+				if (tycoon.currentTier.name != _tierBeforeSpin)
+				{
+					App.Call(POPUP_MANAGER, "AddPopup", "TierChangedPopupData", new object[] { _tierBeforeSpin });
+				}
 			}
 			// the tutorial's stage for a finished first task, when it is the player's next
 			RaiseTaskManagerStage("FTUE_CompleteFirstTask");
