@@ -30,6 +30,7 @@ namespace Host
 			catch (SocketException)
 			{
 				GameServer.Server server = new GameServer.Server();
+				server.SetUp(null);
 				server.Start(port);
 				Debug.LogFormat("Started the game server stand-in on {0}", server.BaseUrl);
 				return server;

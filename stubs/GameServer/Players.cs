@@ -111,6 +111,10 @@ namespace GameServer
 		/// <summary>The config answer's <c>ipAddress</c>: the address the server sees the client at.</summary>
 		public string ClientIpAddress { get; set; } = "127.0.0.1";
 
+		/// <summary>The config answer's <c>minAppVersion</c> and <c>recommendedAppVersion</c>, which the client's version check compares with its own.</summary>
+		public string MinAppVersion { get; set; } = "0.0.0";
+		public string RecommendedAppVersion { get; set; } = "0.0.0";
+
 		/// <summary>The <c>AgeGateModel</c> of the config and login answers: the countries whose players the age gate asks, and the age it asks for.</summary>
 		public string[] AgeGateCountries { get; set; } = new string[0];
 		public int AgeGateMinAge { get; set; } = 13;
@@ -214,6 +218,8 @@ namespace GameServer
 				OfferChallenge(p);
 			p.NewChallengeIds.Clear();
 			_players.Add(p);
+			if (Player != null)
+				Json.Populate(Player.CreateReader(), p);
 			if (OnNewPlayer != null)
 				OnNewPlayer(p);
 			return p;
@@ -303,7 +309,7 @@ namespace GameServer
 		{
 			return Model("ConfigModel", new
 			{
-				minAppVersion = "0.0.0", recommendedAppVersion = "0.0.0",
+				minAppVersion = MinAppVersion, recommendedAppVersion = RecommendedAppVersion,
 				clientAssetsUri = BaseUrl + "content/client/", clientManifest = ManifestName(CLIENT_MANIFEST),
 				slotsAssetsUri = BaseUrl + "content/slots/", slotsManifest = ManifestName(SLOTS_MANIFEST),
 				slotsStreamingAssetServer = BaseUrl + "content/streaming/", feedPostIconsUri = BaseUrl + "content/feed/",

@@ -3,6 +3,7 @@ using System;
 using System.Collections.Generic;
 using System.Collections.Specialized;
 using System.IO;
+using System.Linq;
 using System.Net;
 using System.Security.Cryptography;
 using System.Text;
@@ -56,6 +57,7 @@ namespace GameServer
 	{
 		public const int DEFAULT_PORT = 8471;
 		public const string PORT_VARIABLE = "CYNOVIA_SERVER_PORT";
+		public const string SETUP_VARIABLE = "CYNOVIA_SERVER_SETUP";
 		public const string CLIENT_MANIFEST = "client_manifest";
 		public const string SLOTS_MANIFEST = "slots_manifest";
 
@@ -78,6 +80,9 @@ namespace GameServer
 		/// <summary>Called on each new player before the login answer (tests tweak new players here).</summary>
 		public Action<PlayerState> OnNewPlayer { get; set; }
 
+		/// <summary>The <see cref="PlayerState"/> fields, by their names, that each new player gets before <see cref="OnNewPlayer"/> (a set-up file's <c>Player</c>).</summary>
+		public JObject Player { get; set; }
+
 		/// <summary>
 		/// The <c>host:port</c> that <c>PlayerModel.syslogServer</c> names (a UDP listener there reads the client's log lines,
 		/// e.g. <c>nc -klu 127.0.0.1 5514</c>); empty turns the client's syslog off.
@@ -93,6 +98,19 @@ namespace GameServer
 			if (int.TryParse(Environment.GetEnvironmentVariable(PORT_VARIABLE), out port))
 				return port;
 			return DEFAULT_PORT;
+		}
+
+		/// <summary>
+		/// Reads the set-up file that the first argument other than a port names, else the environment variable, when there is
+		/// one: its members set this server's settings by their names (<c>Player</c> the fields of each new player).
+		/// </summary>
+		public void SetUp(string[] args)
+		{
+			string file = args?.FirstOrDefault(a => !int.TryParse(a, out _)) ?? Environment.GetEnvironmentVariable(SETUP_VARIABLE);
+			if (string.IsNullOrEmpty(file))
+				return;
+			lock (_lock)
+				JsonConvert.PopulateObject(File.ReadAllText(file), this);
 		}
 
 		public void Start(int port = DEFAULT_PORT)
@@ -434,6 +452,7 @@ namespace GameServer
 		public static void Main(string[] args)
 		{
 			var server = new Server();
+			server.SetUp(args);
 			server.Start(Server.PortFrom(args));
 			Console.WriteLine("Game server stand-in on {0} serving {1}", server.BaseUrl, server.ContentRoot ?? "(no content folder)");
 			System.Threading.Thread.Sleep(System.Threading.Timeout.Infinite);
