@@ -178,6 +178,31 @@ namespace Tests
 		}
 
 		[Fact]
+		public void OrdinarySpinsReachAWinPastTheFirstBigWinTierAndItShowsBigWin()
+		{
+			TheGame.RestartAsPlainPlayer(p => p.Level = 99);
+			EnterSlot(1);
+
+			int spins = 0;
+			do
+			{
+				Assert.True(Host.GameHost.Click("Spin"));
+				spins++;
+				Assert.True(TheGame.Until(() => PlayerModel.Instance.totalLifetimeSpins == spins));
+			}
+			while (SlotSpinModel.Instance.win < 10 * SlotSpinModel.Instance.bet && spins < 300);
+			long win = SlotSpinModel.Instance.win;
+			Assert.True(win >= 10 * SlotSpinModel.Instance.bet, "no big win in 300 spins");
+			BigWinPopup bigWin = TheGame.ShownWithItsAnimation<BigWinPopup>();
+			TheGame.Click(bigWin, "Panel/Amount");
+			Assert.Equal(win.ToString("#,#0"), TheGame.Text(bigWin, "Panel/Amount"));
+			TheGame.Click(bigWin, "Panel/Ok");
+			TheGame.Closed(bigWin);
+
+			TheGame.HomeToTheLobby();
+		}
+
+		[Fact]
 		public void AWinOverTheSlotsThresholdShowsBigWinAndTheLastLevelShowsMaxLevelAfterTheLevelUp()
 		{
 			TheGame.RestartAsPlainPlayer(p =>

@@ -598,8 +598,9 @@ namespace GameServer
 				throw new BadRequestException("slot " + slotId + " is not loaded");
 			if (bet <= 0 || bet > p.Credits)
 				throw new BadRequestException("not enough credits for bet " + bet);
-			int roll = _random.Next(10);
-			long win = p.NextWins.Count > 0 ? p.NextWins.Dequeue() : roll < 6 ? 0 : roll < 8 ? bet : roll < 9 ? bet * 2 : bet * 5;
+			// one spin in fifty is a big win, 10 to 30 times the bet (the slots' big-win tiers start at 10 times)
+			int roll = _random.Next(50);
+			long win = p.NextWins.Count > 0 ? p.NextWins.Dequeue() : roll < 30 ? 0 : roll < 40 ? bet : roll < 45 ? bet * 2 : roll < 49 ? bet * 5 : bet * _random.Next(10, 31);
 			p.Credits += win - bet;
 			p.Spins++;
 			foreach (ChallengeState c in p.Challenges.Where(c => c.Active))
