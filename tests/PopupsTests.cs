@@ -2,6 +2,7 @@ using System;
 using System.Linq;
 using CYNOVIA.Models;
 using CYNOVIA.PopupManagement;
+using CYNOVIA.StateMachine;
 using CYNOVIA.ToasterManagement;
 using CYNOVIA.UI;
 using CYNOVIA.Utils;
@@ -195,6 +196,29 @@ namespace Tests
 			Assert.Equal("4", TheGame.Requests("gaveFeedback", player).Single().Fields["stars"]);
 			Assert.False(RatingModel.Instance.rateUsPopupUp);
 			Assert.False(RateUsPopup.IsShowing);
+		}
+
+		[Fact]
+		public void TheSpinThatMakesTheRatingDueOpensRateUsInTheSlotAndAStarSendsGaveFeedback()
+		{
+			GameServer.PlayerState player = TheGame.RestartAsPlainPlayer(p =>
+			{
+				p.Spins = 49;
+				p.NextWins.Enqueue(0);
+			});
+			TheGame.TapPlay(1);
+			TheGame.SlotLoaded();
+
+			Assert.True(Host.GameHost.Click("Spin"));
+			RateUsPopup popup = TheGame.ShownWithItsAnimation<RateUsPopup>();
+			Assert.Equal(States.SlotGameState, SceneStateMachine.GetCurrentState());
+			TheGame.PointerClick(popup, "Panel/Star4");
+			Assert.True(TheGame.Until(() => TheGame.Sent(player, "gaveFeedback") == 1));
+			Assert.Equal("4", TheGame.Requests("gaveFeedback", player).Single().Fields["stars"]);
+			TheGame.PointerClick(popup, "Panel/Ok");
+			TheGame.Closed(popup);
+
+			TheGame.HomeToTheLobby();
 		}
 
 		[Fact]

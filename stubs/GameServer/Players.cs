@@ -294,7 +294,7 @@ namespace GameServer
 					case "shop": models.Add(StoreListModel(p)); models.Add(ProductListModel()); break;
 					case "task": models.Add(TaskListModel(p)); models.Add(ChallengeInfoModel(p)); models.Add(ChallengeModel(p)); break;
 					case "tycoon_mode": models.AddRange(TycoonRefresh(p)); break;
-					case "rating": models.Add(Model("RatingModel", new { rateUsPopupUp = false, showFeedback = p.Spins >= 50 && !p.RatingGiven, callOSRate = p.OfferOSRate, possibleReward = new[] { Possible("CHIPS", 5000) } })); break;
+					case "rating": models.Add(RatingModel(p)); break;
 					default: throw new BadRequestException("unknown refresh kind " + kind);
 				}
 			}
@@ -503,6 +503,12 @@ namespace GameServer
 			return Ranking(only).Select(r => new { playerId = r.id, playerName = r.name, playerTokenId = r.token, playerTierData = TierIndex(r.trophies) + 1, trophyCount = r.trophies, tycoonXP = r.xp }).ToList();
 		}
 
+		/// <summary>The rating: feedback asked after the 50th spin until given, the store's review page while the server offers it.</summary>
+		private static JObject RatingModel(PlayerState p)
+		{
+			return Model("RatingModel", new { rateUsPopupUp = false, showFeedback = p.Spins >= 50 && !p.RatingGiven, callOSRate = p.OfferOSRate, possibleReward = new[] { Possible("CHIPS", 5000) } });
+		}
+
 		private static JObject StatsAttributesModel(PlayerState p)
 		{
 			return Model("StatsAttributesModel", new { uuid = p.Uuid, platformInstallDate = p.InstallDate, consecutiveDaysPlayed = 1, createDate = p.InstallDate, purchases = p.Purchases, level = p.Level, levelTrack = p.Level, sessionSpins = p.Spins });
@@ -591,7 +597,7 @@ namespace GameServer
 			return new List<JObject> { PlayerModel(p), Model("GameLoadModel", new { referenceId = ++_gameLoads, betsPerLine = bets, defaultBet = bets[0], scriptedSpins = new object[0] }) };
 		}
 
-		/// <summary>The server decides the win; the answer ends with the spin's own entry for the slot stand-in.</summary>
+		/// <summary>The server decides the win; the answer carries the rating when it is due, and ends with the spin's own entry for the slot stand-in.</summary>
 		private List<JObject> Spin(PlayerState p, int slotId, long bet)
 		{
 			if (slotId != p.LastSlotId)
@@ -642,6 +648,9 @@ namespace GameServer
 				int tier = TierIndex(p.Trophies);
 				models.Add(Model("TycoonModeTrophiesEarnedModel", new { trophiesEarned = earned, currentTier = tier >= 0 ? Tier(Tiers[tier]) : null, nextTier = Tier(Tiers[Math.Min(tier + 1, Tiers.Length - 1)]), endDate = Date(_seasonEnd), rewards = new[] { Reward("CHIPS", 1000 * earned) } }));
 			}
+			JObject rating = RatingModel(p);
+			if ((bool)rating["showFeedback"] || (bool)rating["callOSRate"])
+				models.Add(rating);
 			models.Add(Model("RENNOTIA.Foundation.Slot.SlotSpinModel, Sdks", new { slotId = slotId, bet = bet, win = win, credits = p.Credits }));
 			return models;
 		}
