@@ -111,6 +111,10 @@ namespace GameServer
 		/// <summary>The config answer's <c>ipAddress</c>: the address the server sees the client at.</summary>
 		public string ClientIpAddress { get; set; } = "127.0.0.1";
 
+		/// <summary>The config answer's <c>minAppVersion</c> and <c>recommendedAppVersion</c>, which the client's version check compares with its own.</summary>
+		public string MinAppVersion { get; set; } = "0.0.0";
+		public string RecommendedAppVersion { get; set; } = "0.0.0";
+
 		/// <summary>The <c>AgeGateModel</c> of the config and login answers: the countries whose players the age gate asks, and the age it asks for.</summary>
 		public string[] AgeGateCountries { get; set; } = new string[0];
 		public int AgeGateMinAge { get; set; } = 13;
@@ -214,6 +218,8 @@ namespace GameServer
 				OfferChallenge(p);
 			p.NewChallengeIds.Clear();
 			_players.Add(p);
+			if (Player != null)
+				Json.Populate(Player.CreateReader(), p);
 			if (OnNewPlayer != null)
 				OnNewPlayer(p);
 			return p;
@@ -290,7 +296,7 @@ namespace GameServer
 					case "shop": models.Add(StoreListModel(p)); models.Add(ProductListModel()); break;
 					case "task": models.Add(TaskListModel(p)); models.Add(ChallengeInfoModel(p)); models.Add(ChallengeModel(p)); break;
 					case "tycoon_mode": models.AddRange(TycoonRefresh(p)); break;
-					case "rating": models.Add(Model("RatingModel", new { rateUsPopupUp = false, showFeedback = p.Spins >= 50 && !p.RatingGiven, callOSRate = p.OfferOSRate, possibleReward = new[] { Possible("CHIPS", 5000) } })); break;
+					case "rating": models.Add(RatingModel(p)); break;
 					default: throw new BadRequestException("unknown refresh kind " + kind);
 				}
 			}
@@ -305,7 +311,7 @@ namespace GameServer
 		{
 			return Model("ConfigModel", new
 			{
-				minAppVersion = "0.0.0", recommendedAppVersion = "0.0.0",
+				minAppVersion = MinAppVersion, recommendedAppVersion = RecommendedAppVersion,
 				clientAssetsUri = BaseUrl + "content/client/", clientManifest = ManifestName(CLIENT_MANIFEST),
 				slotsAssetsUri = BaseUrl + "content/slots/", slotsManifest = ManifestName(SLOTS_MANIFEST),
 				slotsStreamingAssetServer = BaseUrl + "content/streaming/", feedPostIconsUri = BaseUrl + "content/feed/",
@@ -499,6 +505,12 @@ namespace GameServer
 			return Ranking(only).Select(r => new { playerId = r.id, playerName = r.name, playerTokenId = r.token, playerTierData = TierIndex(r.trophies) + 1, trophyCount = r.trophies, tycoonXP = r.xp }).ToList();
 		}
 
+		/// <summary>The rating: feedback asked after the 50th spin until given, the store's review page while the server offers it.</summary>
+		private static JObject RatingModel(PlayerState p)
+		{
+			return Model("RatingModel", new { rateUsPopupUp = false, showFeedback = p.Spins >= 50 && !p.RatingGiven, callOSRate = p.OfferOSRate, possibleReward = new[] { Possible("CHIPS", 5000) } });
+		}
+
 		private static JObject StatsAttributesModel(PlayerState p)
 		{
 			return Model("StatsAttributesModel", new { uuid = p.Uuid, platformInstallDate = p.InstallDate, consecutiveDaysPlayed = 1, createDate = p.InstallDate, purchases = p.Purchases, level = p.Level, levelTrack = p.Level, sessionSpins = p.Spins });
@@ -588,15 +600,16 @@ namespace GameServer
 		}
 
 		/// <summary>The server decides the win; the answer, with the player's store list (whose update spawns the slot dashboard's
-		/// widgets), ends with the spin's own entry for the slot stand-in.</summary>
+		/// widgets) and the rating when it is due, ends with the spin's own entry for the slot stand-in.</summary>
 		private List<JObject> Spin(PlayerState p, int slotId, long bet)
 		{
 			if (slotId != p.LastSlotId)
 				throw new BadRequestException("slot " + slotId + " is not loaded");
 			if (bet <= 0 || bet > p.Credits)
 				throw new BadRequestException("not enough credits for bet " + bet);
-			int roll = _random.Next(10);
-			long win = p.NextWins.Count > 0 ? p.NextWins.Dequeue() : roll < 6 ? 0 : roll < 8 ? bet : roll < 9 ? bet * 2 : bet * 5;
+			// one spin in fifty is a big win, 10 to 30 times the bet (the slots' big-win tiers start at 10 times)
+			int roll = _random.Next(50);
+			long win = p.NextWins.Count > 0 ? p.NextWins.Dequeue() : roll < 30 ? 0 : roll < 40 ? bet : roll < 45 ? bet * 2 : roll < 49 ? bet * 5 : bet * _random.Next(10, 31);
 			p.Credits += win - bet;
 			p.Spins++;
 			foreach (ChallengeState c in p.Challenges.Where(c => c.Active))
@@ -638,6 +651,9 @@ namespace GameServer
 				int tier = TierIndex(p.Trophies);
 				models.Add(Model("TycoonModeTrophiesEarnedModel", new { trophiesEarned = earned, currentTier = tier >= 0 ? Tier(Tiers[tier]) : null, nextTier = Tier(Tiers[Math.Min(tier + 1, Tiers.Length - 1)]), endDate = Date(_seasonEnd), rewards = new[] { Reward("CHIPS", 1000 * earned) } }));
 			}
+			JObject rating = RatingModel(p);
+			if ((bool)rating["showFeedback"] || (bool)rating["callOSRate"])
+				models.Add(rating);
 			models.Add(Model("RENNOTIA.Foundation.Slot.SlotSpinModel, Sdks", new { slotId = slotId, bet = bet, win = win, credits = p.Credits }));
 			return models;
 		}
