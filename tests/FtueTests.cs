@@ -89,6 +89,7 @@ namespace Tests
 			{
 				p.ActiveTokenId = 1;
 				p.Flags.UnionWith(new[] { "FTUE_Intro", "FTUE_TokenSelect", "FTUE_EnterSlot" });
+				p.NextWins.Enqueue(0);
 			});
 			TheGame.TapPlay(1);
 
@@ -111,6 +112,8 @@ namespace Tests
 				p.ActiveTokenId = 1;
 				p.Xp = 900;
 				p.Flags.UnionWith(new[] { "FTUE_Intro", "FTUE_TokenSelect", "FTUE_EnterSlot" });
+				p.NextWins.Enqueue(0);
+				p.NextWins.Enqueue(0);
 			});
 			TheGame.TapPlay(1);
 			ClickUntilClosed(TheGame.Shown<FTUEDialoguePopup>(), "DialogueContinue");

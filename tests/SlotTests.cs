@@ -97,7 +97,11 @@ namespace Tests
 		[Fact]
 		public void PlayNowOnALevelUpThatUnlockedASlotEntersThatSlot()
 		{
-			GameServer.PlayerState player = TheGame.RestartAsPlainPlayer(p => p.Xp = 950);
+			GameServer.PlayerState player = TheGame.RestartAsPlainPlayer(p =>
+			{
+				p.Xp = 950;
+				p.NextWins.Enqueue(0);
+			});
 			EnterSlot(1);
 
 			Assert.True(Host.GameHost.Click("Spin"));

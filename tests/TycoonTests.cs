@@ -284,6 +284,8 @@ namespace Tests
 			{
 				p.Trophies = 2;
 				p.TycoonXp = 10000;
+				p.NextWins.Enqueue(0);
+				p.NextWins.Enqueue(0);
 			});
 			TheGame.TapPlay(1);
 			TheGame.SlotLoaded();
