@@ -106,9 +106,10 @@ namespace Host
 				string shown = Shown(go);
 				if (shown != null)
 				{
-					IEnumerable<GameObject> sharing = byPath[PathOf(go.transform)];
+					string path = PathOf(go.transform);
+					IEnumerable<GameObject> sharing = byPath[path];
 					string place = sharing.Count() > 1 ? "#" + (sharing.TakeWhile(o => o != go).Count() + 1) : string.Empty;
-					yield return PathOf(go.transform) + place + ": " + shown;
+					yield return path + place + ": " + shown;
 				}
 			}
 		}
@@ -154,13 +155,14 @@ namespace Host
 			}
 			string path = name.Substring(0, hash);
 			List<GameObject> named = EngineLoop.AllObjects
-				.Where(go => go.activeInHierarchy && (PathOf(go.transform) == path || PathOf(go.transform).EndsWith("/" + path)))
+				.Where(go => go.activeInHierarchy && ("/" + PathOf(go.transform)).EndsWith("/" + path))
 				.ToList();
 			GameObject found = place > 0 ? named.ElementAtOrDefault(place - 1) : named.LastOrDefault(go => go.GetComponents<T>().Length > 0);
 			return found != null && found.GetComponents<T>().Length > 0 ? found : null;
 		}
 
-		private static string PathOf(Transform transform)
+		/// <summary>The object's path from its root object, as "Dashboard/Currencies/Coins".</summary>
+		public static string PathOf(Transform transform)
 		{
 			return transform.parent == null ? transform.name : PathOf(transform.parent) + "/" + transform.name;
 		}

@@ -282,12 +282,7 @@ namespace Tests
 		/// <summary>The last active object at the full path from its root object, or null.</summary>
 		public static GameObject Find(string path)
 		{
-			return EngineLoop.AllObjects.LastOrDefault(go => go.activeInHierarchy && PathOf(go.transform) == path);
-		}
-
-		private static string PathOf(Transform transform)
-		{
-			return transform.parent == null ? transform.name : PathOf(transform.parent) + "/" + transform.name;
+			return EngineLoop.AllObjects.LastOrDefault(go => go.activeInHierarchy && Host.GameHost.PathOf(go.transform) == path);
 		}
 
 		/// <summary>The coins that the lobby's dashboard shows.</summary>
