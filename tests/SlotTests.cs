@@ -11,6 +11,7 @@ using CYNOVIA.UI;
 using CYNOVIA.UI.Lobby;
 using RENNOTIA.Foundation.Slot;
 using CYNOVIA.Utils;
+using Prime31;
 using SyneMex.Events;
 using SyneMex.LoadingManagement;
 using UnityEngine;
@@ -61,6 +62,32 @@ namespace Tests
 			Assert.True(Host.GameHost.Click("Spin"));
 			Assert.True(TheGame.Until(() => TheGame.Text("Dashboard/Currencies/Coins") == "100,400"));
 			Assert.Equal("100", Frames.Server.Requests.Last(r => r.Name == "spin").Fields["bet"]);
+
+			TheGame.HomeToTheLobby();
+		}
+
+		[Fact]
+		public void TheOutOfCoinsSpinOpensThatStoreAndSendsNoSpin()
+		{
+			GameServer.PlayerState player = TheGame.RestartAsPlainPlayer(p => p.Credits = 50);
+			EnterSlot(1);
+
+			Assert.True(Host.GameHost.Click("Spin"));
+			ThreeItemPopup store = TheGame.ShownWithItsAnimation<ThreeItemPopup>(5);
+			Assert.Equal("Out of Coins", TheGame.Text(store, "Panel/Title"));
+			Assert.Equal(new[] { "550,000", "110,000", "250,000" }, new[] { 1, 2, 3 }.Select(i => TheGame.Text(store, "Panel/Item" + i + "/Coins")));
+			Assert.Equal(0, TheGame.Sent(player, "spin"));
+
+			// a paid row gives the coins, and the next spin goes through
+			GoogleIAB.SetNextPurchaseSucceeds();
+			TheGame.Click(store, "Panel/Item2/BuyBigButton");
+			PurchaseSuccessfulPopup success = TheGame.Shown<PurchaseSuccessfulPopup>(5);
+			Assert.True(TheGame.Until(() => success.transform.Find("Panel/Coins").gameObject.activeSelf));
+			TheGame.Click(success, "Panel/CollectButton");
+			Assert.True(TheGame.Until(() => PopupManager.GetPopupCount() == 0 && !PopupManager.IsModalShown()));
+			Frames.Server.Change(player.Id, p => p.NextWins.Enqueue(0));
+			Assert.True(Host.GameHost.Click("Spin"));
+			Assert.True(TheGame.Until(() => TheGame.Sent(player, "spin") == 1));
 
 			TheGame.HomeToTheLobby();
 		}

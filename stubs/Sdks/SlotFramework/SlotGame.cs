@@ -65,22 +65,32 @@ namespace RENNOTIA.Foundation.Slot
 			}
 		}
 
-		/// <summary>The spin button: bets the game load's default bet through the game server's <c>spin</c> request.</summary>
+		/// <summary>
+		/// The spin button: bets the game load's default bet through the game server's <c>spin</c> request; a player whose
+		/// coins are under it gets the out-of-coins store instead.
+		/// </summary>
 		public void Spin()
 		{
 			if (_machine == null || _spinning || _cashedOut)
 			{
 				return;
 			}
+			dynamic player = App.Get("CYNOVIA.Models.PlayerModel", "Instance");
+			dynamic gameLoad = App.Get("CYNOVIA.Models.GameLoadModel", "Instance");
+			long bet = gameLoad.defaultBet;
+			// coins under the bet: no spin; the out-of-coins stat and the app's out-of-coins store
+			if (player.credits < bet)
+			{
+				App.Call(STAT, "OutOfCoins", bet);
+				App.Call("CYNOVIA.Stores.StoresManager", "DisplayStoreByType", App.Get("CYNOVIA.Stores.StoreTypes", "OUT_OF_COINS"));
+				return;
+			}
 			_spinning = true;
 			SlotSpinModel.Register();
-			dynamic player = App.Get("CYNOVIA.Models.PlayerModel", "Instance");
 			_levelBeforeSpin = player.level;
 			dynamic tycoon = App.Get("CYNOVIA.Models.TycoonModeModel", "Instance");
 			_trophiesBeforeSpin = tycoon.trophyCount;
 			_tierBeforeSpin = tycoon.currentTier.name;
-			dynamic gameLoad = App.Get("CYNOVIA.Models.GameLoadModel", "Instance");
-			long bet = gameLoad.defaultBet;
 			long[] bets = gameLoad.betsPerLine;
 			// one line: the bet is the total bet and the bet per line; no auto spin, bonus game or bonus coins
 			App.Call(STAT, "SpinStarted", bet, bet == bets[0], bet == bets[bets.Length - 1], false, false, 0L, bet);
