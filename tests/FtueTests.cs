@@ -144,6 +144,40 @@ namespace Tests
 		}
 
 		[Fact]
+		public void AtTheIncomeStageTheLinesTapClaimsAnIncomeThatTheGiftCenterShows()
+		{
+			GameServer.PlayerState player = TheGame.RestartAsNewPlayer(p =>
+			{
+				p.ActiveTokenId = 1;
+				p.Flags.UnionWith(new[] { "FTUE_Intro", "FTUE_TokenSelect", "FTUE_EnterSlot", "FTUE_FirstSpin", "FTUE_ReachLevelTwo", "FTUE_SelectFirstTask", "FTUE_CompleteFirstTask", "FTUE_GoToQuest_One", "FTUE_CompleteFirstQuest" });
+			});
+			ClickUntilClosed(TheGame.Shown<FTUEDialoguePopup>(), "DialogueContinue");
+
+			TheGame.Shown<GiftCenterPopup>();
+			Assert.True(TheGame.Until(() => FTUEManager.IsCurrentStage(FTUEFlag.FTUE_CollectIncome) && Object.FindObjectOfType<FTUEDialoguePopup>() != null));
+			ClickUntilClosed(Object.FindObjectOfType<FTUEDialoguePopup>(), "DialogueContinue");
+
+			Assert.True(TheGame.Until(() => Sent(player, "mailboxClaim", "claimIds").Length == 1));
+			Assert.Contains(Sent(player, "mailboxClaim", "claimIds")[0], new[] { "income_boardwalk", "income_parkplace" });
+			FinishFtue(player);
+		}
+
+		[Fact]
+		public void AfterItsLastStageTheFtueIsOff()
+		{
+			GameServer.PlayerState player = TheGame.RestartAsNewPlayer(p =>
+			{
+				p.ActiveTokenId = 1;
+				p.Flags.UnionWith(new[] { "FTUE_Intro", "FTUE_TokenSelect", "FTUE_EnterSlot", "FTUE_FirstSpin", "FTUE_ReachLevelTwo", "FTUE_SelectFirstTask", "FTUE_CompleteFirstTask", "FTUE_GoToQuest_One", "FTUE_CompleteFirstQuest", "FTUE_GoToIncome", "FTUE_CollectIncome", "FTUE_GoToTaskManager" });
+			});
+			Assert.True(TheGame.Until(() => FTUEManager.IsCurrentStage(FTUEFlag.FTUE_EndFTUE) && Object.FindObjectOfType<FTUEDialoguePopup>() != null));
+			ClickUntilClosed(Object.FindObjectOfType<FTUEDialoguePopup>(), "DialogueContinue");
+
+			Assert.True(TheGame.Until(() => !FTUEManager.IsActive));
+			Assert.Equal(new[] { "FTUE_EndFTUE" }, FtueFlagsSent(player));
+		}
+
+		[Fact]
 		public void APlayerWhoFinishedTheFtueOrIsOutOfItSkipsTheFtueBundle()
 		{
 			GameServer.PlayerState finished = TheGame.RestartAsNewPlayer(p =>

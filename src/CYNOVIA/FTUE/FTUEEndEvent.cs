@@ -54,6 +54,7 @@ namespace CYNOVIA.FTUE
             public override void OnEventFinished()
             {
                 EventManager.TriggerEvent("ftueLoadSlot");
+                EventManager.TriggerEvent(FTUEManager.FTUE_KILL);
             }
 
             private void OnDelayedTriggerQuestLogEvent()

@@ -8,8 +8,9 @@ namespace CYNOVIA.UI
 	/// The content of a scroll view that shows a long list with a small pool of elements.
 	/// Elements are laid out in lines along the scroll direction (rows that scroll left/right, or columns that scroll up/down);
 	/// as the content moves, the pool is re-placed on the visible lines and each element is handed its data index
-	/// through <see cref="UpdateElementAtIndex"/>. Indices past the end of the data are handed over too, so views can hide;
-	/// with no data at all (a scroller's list may then be null) the elements that are <see cref="IVirtualContentItem"/>s are hidden instead.
+	/// through <see cref="UpdateElementAtIndex"/>. An element past the end of the data is kept inactive, so it never starts nor acts
+	/// as a row, and is activated when it is handed data; its index is handed over too, so it clears, except with no data at all
+	/// (a scroller's list may then be null), when the elements that are <see cref="IVirtualContentItem"/>s are hidden instead.
 	/// </summary>
 	public abstract class VirtualContentScroller : ManagedMonoBehaviour
 	{
@@ -211,6 +212,7 @@ namespace CYNOVIA.UI
 				int across = index % _lines;
 
 				RectTransform element = _elements[i];
+				element.gameObject.SetActive(index < GetDataLength());
 				element.localPosition = _vertical
 					? new Vector3(across * (_elementSize.x + spacing.x), -line * Stride, 0f)
 					: new Vector3(line * Stride, -across * (_elementSize.y + spacing.y), 0f);
