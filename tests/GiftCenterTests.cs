@@ -95,6 +95,12 @@ namespace Tests
 			return popup.GetComponentsInChildren<GiftCenterIncomeView>().Single(v => v.GetMessage() != null && v.GetMessage().id == id);
 		}
 
+		/// <summary>The names on the invite rows that show a friend.</summary>
+		private static string[] InviteNames(GiftCenterPopup popup)
+		{
+			return popup.GetComponentsInChildren<GiftCenterInviteView>().Where(v => v.enableContent.activeSelf).Select(v => v.friendNameLabel.text).ToArray();
+		}
+
 		/// <summary>The <c>claimIds</c> of the player's <c>mailboxClaim</c> requests, oldest first.</summary>
 		private static string[] Claims(GameServer.PlayerState player)
 		{
@@ -261,9 +267,7 @@ namespace Tests
 				GiftCenterPopup popup = Open("InviteButton");
 
 				Assert.True(popup.invitesPanel.activeSelf);
-				GiftCenterInviteView[] rows = null;
-				Assert.True(TheGame.Until(() => (rows = popup.GetComponentsInChildren<GiftCenterInviteView>().Where(v => v.enableContent.activeSelf).ToArray()).Length == 2));
-				Assert.Equal(new[] { "Carol Example", "Dave Example" }, rows.Select(r => r.friendNameLabel.text));
+				Assert.True(TheGame.Until(() => InviteNames(popup).SequenceEqual(new[] { "Carol Example", "Dave Example" })));
 				Assert.True(TheGame.Until(() => Frames.Server.Requests.Any(r => r.Name == "content/AVkStandInInvitable0002/facebook_picture.png")));
 				Assert.Equal("Send All", popup.bottomButtonLabel.text);
 
@@ -273,13 +277,63 @@ namespace Tests
 				Assert.Equal("Carol Example,Dave Example", TheGame.Requests("invite", player)[0].Fields["recipients"]);
 				Assert.Equal("type=invite", FB.SentRequests.Last().data);
 				Assert.Equal(new[] { "AVkStandInInvitable0001", "AVkStandInInvitable0002" }, FB.SentRequests.Last().to);
-				Assert.True(TheGame.Until(() => !popup.GetComponentsInChildren<GiftCenterInviteView>().Any(v => v.enableContent.activeSelf)));
+				Assert.True(TheGame.Until(() => InviteNames(popup).Length == 0));
 				Close(popup);
 			}
 			finally
 			{
 				BackToGuest();
 			}
+		}
+
+		[Fact]
+		public void TypingInTheInvitesSearchListsTheFriendsWhoseNamesStartWithIt()
+		{
+			FacebookPlayer();
+			try
+			{
+				GiftCenterPopup popup = Open("InviteButton");
+				Assert.True(TheGame.Until(() => InviteNames(popup).Length == 2));
+
+				Assert.True(Host.GameHost.Type("GiftCenterPopup(Clone)/Panel/Invites/Search", "dav"));
+				Assert.True(TheGame.Until(() => InviteNames(popup).SequenceEqual(new[] { "Dave Example" })));
+				Assert.True(Host.GameHost.Type("GiftCenterPopup(Clone)/Panel/Invites/Search", ""));
+				Assert.True(TheGame.Until(() => InviteNames(popup).SequenceEqual(new[] { "Carol Example", "Dave Example" })));
+				Close(popup);
+			}
+			finally
+			{
+				BackToGuest();
+			}
+		}
+
+		[Fact]
+		public void AGiftClaimedWithTheNetworkDownReachesNoServerAndEndsInTheNoInternetErrorPopup()
+		{
+			GameServer.PlayerState player = Player(Gift("gift_welcome"));
+			GiftCenterPopup popup = Open("GiftButton");
+			Assert.True(TheGame.Until(() => GiftRows(popup).Length == 1));
+
+			Application.internetReachability = NetworkReachability.NotReachable;
+			try
+			{
+				TheGame.Click(GiftRow(popup, "gift_welcome"), "Item/Claim");
+				Assert.True(TheGame.Until(() => LogUtil.Log.Any(l => l.Contains("api/mailboxClaim"))));
+			}
+			finally
+			{
+				Application.internetReachability = NetworkReachability.ReachableViaLocalAreaNetwork;
+			}
+
+			// the error popup waits in the queue behind the gift center
+			TheGame.Click(popup, "Panel/Close");
+			GenericPopup error = TheGame.ShownWithItsAnimation<GenericPopup>();
+			Assert.Equal("Uh oh. There is no internet connection.", TheGame.Text(error, "Panel/Body"));
+			Assert.Empty(Claims(player));
+			Assert.Contains(player.Inbox, g => g.Id == "gift_welcome");
+			// The error popup has no button (the player restarts the app): the test takes it away.
+			Object.Destroy(error.gameObject);
+			TheGame.Closed(error);
 		}
 	}
 }

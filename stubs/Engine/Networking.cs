@@ -1,7 +1,8 @@
 // Stand-in for Unity's UnityEngine.Networking (UnityWebRequest, DownloadHandler, DownloadHandlerBuffer,
 // DownloadHandlerScript, DownloadHandlerTexture), WWWForm and WWW (engine stand-in; Unity cannot run here).
 // Requests are real HTTP through HttpClient; what arrives is handed to the download handler on the frame loop, never
-// from another thread, and a request is done on a later frame.
+// from another thread, and a request is done on a later frame. While Application.internetReachability is NotReachable, a
+// request fails as a network error without reaching the server, as on a device whose network is down.
 using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
@@ -139,6 +140,10 @@ namespace UnityEngine.Networking
 		{
 			try
 			{
+				if (Application.internetReachability == NetworkReachability.NotReachable)
+				{
+					throw new HttpRequestException("Cannot resolve destination host");
+				}
 				using (HttpRequestMessage request = new HttpRequestMessage(new HttpMethod(method), url))
 				{
 					byte[] body = uploadHandler?.data;
