@@ -99,17 +99,16 @@ namespace Host
 		/// </summary>
 		public static IEnumerable<string> Screen()
 		{
-			List<GameObject> objects = EngineLoop.AllObjects.Where(go => go.activeInHierarchy).ToList();
-			ILookup<string, GameObject> byPath = objects.ToLookup(go => PathOf(go.transform));
-			foreach (GameObject go in objects)
+			var objects = EngineLoop.AllObjects.Where(go => go.activeInHierarchy).Select(go => new { go, path = PathOf(go.transform) }).ToList();
+			ILookup<string, GameObject> byPath = objects.ToLookup(o => o.path, o => o.go);
+			foreach (var o in objects)
 			{
-				string shown = Shown(go);
+				string shown = Shown(o.go);
 				if (shown != null)
 				{
-					string path = PathOf(go.transform);
-					IEnumerable<GameObject> sharing = byPath[path];
-					string place = sharing.Count() > 1 ? "#" + (sharing.TakeWhile(o => o != go).Count() + 1) : string.Empty;
-					yield return path + place + ": " + shown;
+					IEnumerable<GameObject> sharing = byPath[o.path];
+					string place = sharing.Count() > 1 ? "#" + (sharing.TakeWhile(other => other != o.go).Count() + 1) : string.Empty;
+					yield return o.path + place + ": " + shown;
 				}
 			}
 		}

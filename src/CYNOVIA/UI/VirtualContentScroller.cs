@@ -203,7 +203,8 @@ namespace CYNOVIA.UI
 		private void PlaceElements(int firstLine)
 		{
 			_firstLine = firstLine;
-			bool noData = GetDataLength() == 0;
+			int dataLength = GetDataLength();
+			bool noData = dataLength == 0;
 
 			for(int i = 0; i < _elements.Count; i++)
 			{
@@ -212,7 +213,7 @@ namespace CYNOVIA.UI
 				int across = index % _lines;
 
 				RectTransform element = _elements[i];
-				element.gameObject.SetActive(index < GetDataLength());
+				element.gameObject.SetActive(index < dataLength);
 				element.localPosition = _vertical
 					? new Vector3(across * (_elementSize.x + spacing.x), -line * Stride, 0f)
 					: new Vector3(line * Stride, -across * (_elementSize.y + spacing.y), 0f);
