@@ -58,7 +58,7 @@ namespace CYNOVIA.FTUE
 					   )
 						return true;
 					// is the previous event finished and is this new event allowed to play music?
-					if ( _stageFinished )
+					if ( _stageFinished && _currentStage != null )
 						return _currentStage.canPlayIntroMusic && !_currentStage.ftueEvent
 							               .TestRequirements();
 					// the current FTUE event is not allowed to play music (but there's nothing to start playing)
