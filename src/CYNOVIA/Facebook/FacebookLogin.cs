@@ -109,6 +109,7 @@ namespace CYNOVIA.Facebook
 					Stat.FacebookConnectFailed( Settings.GetString( INCENTIVIZED_LOCATION, string.Empty ), "Error!  Initialization failed!" );
 				}
 
+				InvokeError( "FacebookLogin - Not Initialized!" );
 				Settings.SetInt( "LoginMethod", 1 );
 				
 				EventManager.TriggerEvent( "reset" );
@@ -145,6 +146,7 @@ namespace CYNOVIA.Facebook
 		{
 			if ( result == null )
 			{
+				InvokeError( "Error: Unknown" );
 				RevertToGuestAndReset();
 				return;
 			}
@@ -170,6 +172,7 @@ namespace CYNOVIA.Facebook
 		private static void LoginFailed( string reason )
 		{
 			Debug.LogWarning( "FacebookLogin Failed - " + reason );
+			InvokeError( reason );
 
 			RevertToGuestAndReset();
 		}
