@@ -418,13 +418,15 @@ namespace CYNOVIA.Facebook
 			{
 				LoginWithReadPermissions(() =>
 				{
-					FacebookLogin.LoginWithPublishPermissions(null, null);
+					FacebookLogin.LoginWithPublishPermissions((token, userId) => FB.API(apiCall, HttpMethod.POST, OnPostComplete), null);
 				});
+				return;
 			}
 
 			if (!FacebookManager.HasPermission(FacebookManager.PERMISSION_PUBLISH))
 			{
-				RequestPublishPermissions(() => { });
+				RequestPublishPermissions(() => FB.API(apiCall, HttpMethod.POST, OnPostComplete));
+				return;
 			}
 
 			FB.API(apiCall, HttpMethod.POST, OnPostComplete);
