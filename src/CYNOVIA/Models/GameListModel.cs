@@ -51,7 +51,8 @@ namespace CYNOVIA.Models
 		public List<SlotDataModel> GetSlotsByWorldId( int worldId )
 		{
 			List<SlotDataModel> slotsForWorld = null;
-			_worldSlotData.TryGetValue( worldId, out slotsForWorld );
+			if( _worldSlotData != null )
+				_worldSlotData.TryGetValue( worldId, out slotsForWorld );
 			return slotsForWorld;
 		}
 
