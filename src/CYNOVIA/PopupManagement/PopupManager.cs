@@ -219,6 +219,7 @@ namespace CYNOVIA.PopupManagement
 		private static void OnError(string error)
 		{
 			PopupConfig config = _popupLoadingQueue[0];
+			_processingPopup = false;
 			if(config.Data.isModal)
 			{
 				RemoveModal();
