@@ -72,7 +72,7 @@ namespace CYNOVIA.ResourceManagement
 					return true;
 				}
 
-				return _assets.Count == _resourceData.assets.Length*2;
+				return _assets.Count >= _resourceData.assets.Length*2;
 			}
 		}
 		public uint weight { get; set; }
@@ -108,17 +108,18 @@ namespace CYNOVIA.ResourceManagement
 
 		public void LoadAssetBundle(string assetBundleName, Action<AssetBundle> loadedCallback = null, Action<string> errorCallback = null)
 		{
-			if(!_bundles.ContainsKey(assetBundleName))
+			string bundleKey = BundleMapperModel.Instance.GetBundleName(assetBundleName);
+			if(!_bundles.ContainsKey(bundleKey))
 			{
 				if(loadedCallback != null)
 				{
-					if(_bundleCallbacks.ContainsKey(assetBundleName))
+					if(_bundleCallbacks.ContainsKey(bundleKey))
 					{
-						_bundleCallbacks[assetBundleName] = (Action<AssetBundle>)Delegate.Combine(_bundleCallbacks[assetBundleName], loadedCallback);
+						_bundleCallbacks[bundleKey] = (Action<AssetBundle>)Delegate.Combine(_bundleCallbacks[bundleKey], loadedCallback);
 					}
 					else
 					{
-						_bundleCallbacks[assetBundleName] = loadedCallback;
+						_bundleCallbacks[bundleKey] = loadedCallback;
 					}
 				}
 
@@ -126,7 +127,7 @@ namespace CYNOVIA.ResourceManagement
 			}
 			else if(loadedCallback != null)
 			{
-				loadedCallback(_bundles[assetBundleName]);
+				loadedCallback(_bundles[bundleKey]);
 			}
 		}
 
@@ -264,7 +265,14 @@ namespace CYNOVIA.ResourceManagement
 
 				if(!_textureLoaders.ContainsKey(uri))
 				{
-					_textureLoaders[uri] = AssetBundleManager.LoadTexture(uri, OnTextureLoaded, onErrorCallback);
+					_textureLoaders[uri] = AssetBundleManager.LoadTexture(uri, OnTextureLoaded, error =>
+					{
+						_textureLoaders.Remove(uri);
+						if(onErrorCallback != null)
+						{
+							onErrorCallback(error);
+						}
+					});
 				}
 
 				op = _textureLoaders[uri];
@@ -349,8 +357,8 @@ namespace CYNOVIA.ResourceManagement
 			{
 				string assetKey = GetAssetKey(BundleMapperModel.Instance.GetBundleName(request.BundleName), request.AssetName, asset.GetType());
 				string assetKeyNoType = GetAssetKey(BundleMapperModel.Instance.GetBundleName(request.BundleName), request.AssetName);
-				_assets.Add(assetKey, asset);
-				_assets.Add(assetKeyNoType, asset);
+				_assets[assetKey] = asset;
+				_assets[assetKeyNoType] = asset;
 				if(_assetCallbacks.ContainsKey(assetKey))
 				{
 					_assetCallbacks[assetKey](asset, request.BundleName);
