@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using UnityEngine;
 using System.IO;
+using System.Globalization;
 using SyneMex.ServerComs.Utils;
 using SyneMex.Utils;
 using AmazonUnity;
@@ -145,12 +146,12 @@ namespace CYNOVIA.Stats
             StatsField data;
             if (Attributes.TryGetValue(attrName, out data))
             {
-                data.value = attrValue.ToString();
+                data.value = attrValue.ToString(CultureInfo.InvariantCulture);
                 data.type = FieldType.Float;
             }
             else
             {
-                data = new StatsField(attrValue.ToString(), FieldType.Float);
+                data = new StatsField(attrValue.ToString(CultureInfo.InvariantCulture), FieldType.Float);
             }
 
             Attributes[attrName] = data;
@@ -161,12 +162,12 @@ namespace CYNOVIA.Stats
             StatsField data;
             if (Attributes.TryGetValue(attrName, out data))
             {
-                data.value = attrValue.ToString();
+                data.value = attrValue.ToString(CultureInfo.InvariantCulture);
                 data.type = FieldType.Double;
             }
             else
             {
-                data = new StatsField(attrValue.ToString(), FieldType.Double);
+                data = new StatsField(attrValue.ToString(CultureInfo.InvariantCulture), FieldType.Double);
             }
 
             Attributes[attrName] = data;
