@@ -126,6 +126,24 @@ namespace Tests
 		}
 
 		[Fact]
+		public void ACoinCountUpPastSixteenMillionShowsOnlyTheBalancesItPasses()
+		{
+			GameServer.PlayerState player = TheGame.RestartAsPlainPlayer(p => p.Credits = 50000001);
+			Frames.Server.Change(player.Id, p => p.Credits += 2);
+			ServerRefreshUtil.SendRefreshRequest("player");
+			Assert.True(TheGame.Until(() => PlayerModel.Instance.credits == 50000003));
+
+			HashSet<string> shown = new HashSet<string>();
+			EventManager.TriggerEvent("updatecoins");
+			Assert.True(TheGame.Until(() =>
+			{
+				shown.Add(TheGame.DashboardCoins);
+				return TheGame.DashboardCoins == "50,000,003" && TheGame.Find("Dashboard/CancelCountUpButton") == null;
+			}));
+			Assert.Subset(new HashSet<string> { "50,000,001", "50,000,002", "50,000,003" }, shown);
+		}
+
+		[Fact]
 		public void ScrollingMovesBetweenTheMachinesAndStopsAtTheEnds()
 		{
 			TheGame.RestartAsPlainPlayer();

@@ -1222,7 +1222,7 @@ namespace CYNOVIA.UI.Dashboard
         {
             if (_tycoonSeasonEnded)
             {
-                _player.CreditsDisplay = (long)Mathf.Max(_player.CreditsDisplay - BaseModel<TycoonModeSeasonRewardModel>.Instance.TotalCoinReward, 0);
+                _player.CreditsDisplay = Math.Max(_player.CreditsDisplay - BaseModel<TycoonModeSeasonRewardModel>.Instance.TotalCoinReward, 0);
                 _player.MonopolyBucksDisplay = (int)Mathf.Max(_player.MonopolyBucksDisplay - BaseModel<TycoonModeSeasonRewardModel>.Instance.TotalMbReward, 0);
             }
         }
@@ -1285,11 +1285,11 @@ namespace CYNOVIA.UI.Dashboard
                     if (coinScalar > 1.0)
                         coinScalar = 1;
 
-                    long currentCredits = Mathf.FloorToInt(
-                        coinScalar * (_player.credits - _player.CreditsDisplay))
+                    long currentCredits = (long)Math.Floor(
+                        coinScalar * (double)(_player.credits - _player.CreditsDisplay))
                         + _player.CreditsDisplay;
 
-                    _coinText.SetText((long)Mathf.Min(_player.credits, currentCredits));
+                    _coinText.SetText(Math.Min(_player.credits, currentCredits));
                 }
 
                 if (_player.MonopolyBucksDisplay != _player.MonopolyBucks)
