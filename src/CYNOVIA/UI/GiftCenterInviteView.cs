@@ -34,6 +34,7 @@ namespace CYNOVIA.UI
         private FriendDataModel     _friend;
         private FacebookFriendDataModel _faceBookFriend;
         private string              _id;
+        private string              _pictureUrl;
         private bool                _isOn;
 
         public MailCenterFriendValueChanged onValueChanged;
@@ -85,7 +86,7 @@ namespace CYNOVIA.UI
                     rewardAmountLabel.SetText(string.Empty);
                 }
 
-                 _resourceManager.LoadTexture(_faceBookFriend.pictureURL, OnFriendImageLoaded);
+                 LoadFriendPicture(_faceBookFriend.pictureURL);
             }
             else
             {
@@ -120,7 +121,7 @@ namespace CYNOVIA.UI
                     rewardAmountLabel.SetText(string.Empty);
                 }
 
-                 _resourceManager.LoadTexture(_friend.pictureUrl, OnFriendImageLoaded);
+                LoadFriendPicture(_friend.pictureUrl);
             }
             else
             {
@@ -128,6 +129,19 @@ namespace CYNOVIA.UI
 
                 SetItemVisible(false);
             }
+        }
+
+        private void LoadFriendPicture(string pictureUrl)
+        {
+            friendIcon.sprite = defaultIcon;
+            _pictureUrl = pictureUrl;
+            _resourceManager.LoadTexture(pictureUrl, texture =>
+            {
+                if (_pictureUrl == pictureUrl)
+                {
+                    OnFriendImageLoaded(texture);
+                }
+            });
         }
 
         private void OnFriendImageLoaded(Texture2D texture)
@@ -178,7 +192,11 @@ namespace CYNOVIA.UI
 
             if (_isOn)
             {
-                if(GiftCenter.CheckedFriends.Count < 50 && onValueChanged != null)
+                if(GiftCenter.CheckedFriends.Count >= 50)
+                {
+                    SetIsOn(false);
+                }
+                else if(onValueChanged != null)
                 {
                     onValueChanged(_id, _isOn);
                 }
