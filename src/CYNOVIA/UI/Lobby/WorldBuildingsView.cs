@@ -160,7 +160,10 @@ namespace CYNOVIA.UI.Lobby
         protected void ReplaceBuilding(string buildingId)
         {
             if (!_buildingTable.ContainsKey(buildingId))
+            {
+                OnBuildingStateSet();
                 return;
+            }
 
             WorldBuildingData buildingData = _buildingTable[buildingId];
             int buildingState = QuestModel.Instance.GetBuildingState(buildingId);
@@ -190,10 +193,16 @@ namespace CYNOVIA.UI.Lobby
                         }
                         PlaceBuilding(buildingData, i, prefabIndex);
                     }
+                    else
+                    {
+                        OnBuildingStateSet();
+                    }
 
                     return;
                 }
             }
+
+            OnBuildingStateSet();
         }
 
         ///<summary>
@@ -268,6 +277,10 @@ namespace CYNOVIA.UI.Lobby
                     }
                 }
 
+                if (prefabIndex < 0)
+                {
+                    OnBuildingStateSet();
+                }
             }
         }
 
