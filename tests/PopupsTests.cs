@@ -86,6 +86,22 @@ namespace Tests
 		}
 
 		[Fact]
+		public void ANewQuestPromoWithNoNewQuestsLetsTheOfferWidgetsSpawn()
+		{
+			TheGame.RestartAsPlainPlayer(p =>
+			{
+				p.StarterPackEnd = Frames.Now + DAY;
+				p.Widgets.Add("starterPack");
+				p.Popups.Add(JObject.FromObject(new { id = "promo_1", type = "newQuest", category = "newQuestsAvailable", availableTime = 0, triggers = new[] { new { type = "enter_game", priority = 1 } } }));
+			});
+
+			Assert.True(TheGame.Until(() => Host.GameHost.Click("starterPackWidget(Clone)"), 10));
+			StarterPackPopup offer = TheGame.Shown<StarterPackPopup>(5);
+			TheGame.TapUntilClosed(offer, "Panel/OfferCloseButton");
+			Assert.True(TheGame.Until(() => PopupManager.GetPopupCount() == 0 && !PopupManager.IsModalShown(), 5));
+		}
+
+		[Fact]
 		public void PromosShowOnePerTypeByPriorityWithinTheEventsLimitWhenAvailableAndTriggeredByTheEvent()
 		{
 			Func<string, string, long, string, int, JObject> promo = (id, type, availableTime, trigger, priority) => JObject.FromObject(new

@@ -207,6 +207,10 @@ namespace CYNOVIA.UI.PopupControllers
                             ShowNextPopup();
                         }
                     }
+                    else
+                    {
+                        ShowNextPopup();
+                    }
                     break;
 
                 case STORE_CATEGORY:
