@@ -1472,6 +1472,10 @@ namespace CYNOVIA.UI
         public void OnBundleLoadError(string errorMessage)
         {
             Debug.LogError("Lobby Bundle Error: " + errorMessage);
+            ToasterManager.RemoveToaster("LoadingContentToasterData");
+            _dialogOnExit = true;
+            DialogManager.ActivateDialogEvents(false);
+            _questLogAnimatorManager.SetParameter("bShow", false);
         }
 
         public void OnAlertsUpdated()
