@@ -15,6 +15,7 @@ namespace CYNOVIA.UI
 		protected bool			_recompileTest;
 		
 		protected float 		_shakeTimer;
+		private bool			_shaking;
 		[SerializeField]
 		protected float 		_waveHeight;
 		
@@ -43,8 +44,11 @@ namespace CYNOVIA.UI
 
 		public void Shake() 
 		{
-			StoreVerts();
-			StorePositions();
+			if (!_shaking) {
+				StoreVerts();
+				StorePositions();
+			}
+			_shaking = true;
 			_shakeTimer = 0;
 			_recompileTest = false;
 			EnableUpdate();
@@ -101,6 +105,7 @@ namespace CYNOVIA.UI
 
 			_shakeTimer += Time.deltaTime;
 			if (_shakeTimer >= _shakeTime) {
+				_shaking = false;
 				DisableUpdate();
 				return;
 			}
