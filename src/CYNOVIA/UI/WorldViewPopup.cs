@@ -30,6 +30,7 @@ namespace CYNOVIA.UI
         }
         public void OnCloseClicked()
         {
+            _slotToPlay = null;
             PlayCloseAnim();
         }
 
@@ -76,6 +77,7 @@ namespace CYNOVIA.UI
         private void OnSlotSelected(SlotDataModel sdm)
         {
             playButton.interactable = sdm.unlocked;
+            _slotToPlay = sdm.unlocked ? sdm : null;
             PlayButtonClickSound();
         }
 
