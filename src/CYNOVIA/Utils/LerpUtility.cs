@@ -18,7 +18,7 @@ namespace CYNOVIA.Utils
 
 
                 case LerpCurve.EASE_IN:
-                    f = Mathf.Cos(t * Mathf.PI * .5f);
+                    f = 1f - Mathf.Cos(t * Mathf.PI * .5f);
                     break;
 
 
