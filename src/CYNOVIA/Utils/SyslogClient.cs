@@ -121,6 +121,10 @@ namespace CYNOVIA.Utils
 		{
 			_started = true;
 			_msgQueue = new List<string>();
+			if (_client == null && _remoteEndPoint != null)
+			{
+				_client = new UdpClient();
+			}
 			
 			_appName = Application.productName.Replace(" ", string.Empty);
 			_appVersion = Application.version;
@@ -138,6 +142,7 @@ namespace CYNOVIA.Utils
 			if (_client != null)
 			{
 				_client.Close();
+				_client = null;
 			}
 		}
 		
