@@ -21,9 +21,10 @@ public class URLQueryUtil
                 var query = href.Split('?')[1];
                 _params = query
                     .Split('&').Where(x => !string.IsNullOrEmpty(x))
-                    .ToDictionary(x => x.Split('=')[0], x =>
+                    .GroupBy(x => x.Split('=')[0])
+                    .ToDictionary(g => g.Key, g =>
                     {
-                        var parts = x.Split('=');
+                        var parts = g.First().Split('=');
                         return parts.Length > 1 ? WWW.UnEscapeURL(parts[1]) : string.Empty;
                     });
             }
