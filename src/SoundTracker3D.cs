@@ -21,6 +21,8 @@ public class SoundTracker3D : ManagedMonoBehaviour
 
 		EventManager.StartListening("eventSoundOff", OnSoundMuted);
 		EventManager.StartListening("eventSoundOn", OnSoundUnMuted);
+
+		EnableAudioSources(!SoundManager.SoundMuted);
 	}
 
 	protected override void OnManagedDisable()
