@@ -204,7 +204,7 @@ namespace SyneMex.AssetBundles
 				return bundle;
 			}
 
-			if (!CheckUpdateDownloadInProgress(assetName, out bundle, null, onError))
+			if (!CheckUpdateDownloadInProgress(assetName, out bundle, onComplete, onError))
 			{
 				string hash = _looseAssetsMap[assetName];
 				bundle = new DownloadLooseAsset(hash, _baseUrl, _baseFilePath, retry, CanUseLocalBundles(), onComplete, onError);
@@ -277,6 +277,7 @@ namespace SyneMex.AssetBundles
 				{
 					bundle.Abort();
 					bundle.Dispose();
+					_loadingBundlesToAdd.Remove(assetBundleName);
 				}
 				return true;
 			}
@@ -354,6 +355,9 @@ namespace SyneMex.AssetBundles
 		{
 			_onRequestCompleteEvent = null;
 			AbortAll();
+			_loadingBundlesToAdd.Clear();
+			_loadingBundles.Clear();
+			_lastBundle = null;
 
 			foreach (KeyValuePair<string, BaseBundle> entry in _assetBundles)
 			{
