@@ -299,8 +299,8 @@ namespace SyneMex.AssetBundles.Bundles
 			{
 				if (_bundleName.EndsWith("*"))
 				{
-					string[] existingFiles = Directory.GetFiles(Path.GetDirectoryName(_filePath), _bundleName);
-					string filterName = _bundleName.Substring(0, _bundleName.Length - 1);
+					string[] existingFiles = Directory.GetFiles(Path.GetDirectoryName(_filePath), Path.GetFileName(_bundleName));
+					string filterName = Path.GetFileName(_bundleName.Substring(0, _bundleName.Length - 1));
 					foreach (string fileName in existingFiles)
 					{
 						if (Path.GetFileName(fileName).StartsWith(filterName))
