@@ -66,7 +66,7 @@ namespace SyneMex.AssetBundles.Utils
 			this._filePath = filePath;
 			this.usingTempFile = useTempFile;
 			string fname = usingTempFile ? GetTempDownloadFilename() : _filePath;
-			this._fileStream = new FileStream( fname,FileMode.OpenOrCreate );
+			this._fileStream = new FileStream( fname,FileMode.Create );
 		}
 
 		/// <summary>
