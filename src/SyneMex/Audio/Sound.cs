@@ -72,8 +72,9 @@ namespace SyneMex.Audio
 				// fire optional callback
 				if ( _onComplete!=null )
 				{
-					_onComplete();
+					Action onComplete = _onComplete;
 					_onComplete = null;
+					onComplete();
 				}
 			}
 		}
