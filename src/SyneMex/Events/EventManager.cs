@@ -125,6 +125,8 @@ namespace SyneMex.Events
         {
             _eventDictionary.Clear();
             _eventWithParamsDictionary.Clear();
+            _eventWithResultDictionary.Clear();
+            _eventWithParamsResultDictionary.Clear();
         }
     }
 }
