@@ -27,6 +27,7 @@ namespace SyneMex.ProcessManagement
 		/// <param name="process">Process.</param>
 		public static void RemoveProcess(IProcess process)
 		{
+			_processesToAdd.Remove(process);
 			_processesToRemove.Add(process);
 		}
 
