@@ -56,12 +56,12 @@ namespace SyneMex.ServerComs.Server
 					{
 						if (isFirst)
 						{
-							uri.AppendFormat("?{0}={1}", item.Key, item.Value);
+							uri.AppendFormat("?{0}={1}", System.Uri.EscapeDataString(item.Key), System.Uri.EscapeDataString(item.Value));
 							isFirst = false;
 						}
 						else
 						{
-							uri.AppendFormat("&{0}={1}", item.Key, item.Value);
+							uri.AppendFormat("&{0}={1}", System.Uri.EscapeDataString(item.Key), System.Uri.EscapeDataString(item.Value));
 						}
 					}
 					
