@@ -9,7 +9,7 @@ namespace SyneMex.Tools.SystemInfoPlus
         private string _androidId;
 
         public string AndroidID {
-            get { return _androidId + ' '; }
+            get { return _androidId; }
         }
 
         public override bool LowPowerMode {
