@@ -92,6 +92,7 @@ namespace SyneMex.Tools.SystemInfoPlus
             _deviceMemory = SystemInfo.systemMemorySize;
             _safeArea = new Rect(0.0f, 0.0f, Screen.width, Screen.height);
             LoadPlatformSpecificData();
+            _initializing = false;
         }
 
         public virtual void DebugLogAllValues()
