@@ -381,6 +381,8 @@ namespace CYNOVIA.UI
 			_selectedSlotIds.Add( -1 );
 
 			List<CYNOVIA.DataModels.SlotDataModel> slots = BaseModel<GameListModel>.Instance.GetSlotsByWorldId( _player.CurrentWorld );
+			if ( slots == null )
+				return;
 
 			foreach ( CYNOVIA.DataModels.SlotDataModel slot in slots )
 			{
