@@ -199,6 +199,7 @@ namespace CYNOVIA.AssetBundles
 		{
 			_clientBundleLoader.Reset();
 			_slotsBundleLoader.Reset();
+			_clientAssetLoader = new AssetLoader();
 			TextureLoader.Reset();
 		}
 
