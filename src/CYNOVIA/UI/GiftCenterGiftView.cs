@@ -233,7 +233,14 @@ namespace CYNOVIA.UI
             var friend = FriendsModel.Instance.getFriend(fbId);
             if (friend != null)
             {
-                _resourceManager.LoadTexture(friend.pictureUrl, OnFriendImageLoaded);
+                GiftDataModel gift = _gift;
+                _resourceManager.LoadTexture(friend.pictureUrl, texture =>
+                {
+                    if (_gift == gift)
+                    {
+                        OnFriendImageLoaded(texture);
+                    }
+                });
             }
             else
             {
