@@ -2,6 +2,7 @@ using UnityEngine;
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Globalization;
 using SyneMex.ServerComs.Models;
 using CYNOVIA.DataModels;
 using CYNOVIA.Audio;
@@ -146,12 +147,12 @@ namespace CYNOVIA.Stats
             StatsField statsField;
             if (_fields.TryGetValue(field, out statsField) == true)
             {
-                statsField.value = value.ToString();
+                statsField.value = value.ToString(CultureInfo.InvariantCulture);
                 statsField.type = FieldType.Float;
             }
             else
             {
-                statsField = new StatsField(value.ToString(), FieldType.Float);
+                statsField = new StatsField(value.ToString(CultureInfo.InvariantCulture), FieldType.Float);
             }
 
             _fields[field] = statsField;
@@ -162,12 +163,12 @@ namespace CYNOVIA.Stats
             StatsField statsField;
             if (_fields.TryGetValue(field, out statsField) == true)
             {
-                statsField.value = value.ToString();
+                statsField.value = value.ToString(CultureInfo.InvariantCulture);
                 statsField.type = FieldType.Double;
             }
             else
             {
-                statsField = new StatsField(value.ToString(), FieldType.Double);
+                statsField = new StatsField(value.ToString(CultureInfo.InvariantCulture), FieldType.Double);
             }
 
             _fields[field] = statsField;
