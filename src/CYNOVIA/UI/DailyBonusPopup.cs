@@ -107,7 +107,7 @@ namespace CYNOVIA.UI
 			{
 				float percentage = _displayUpdateTimer / _displayUpdateTime;
 
-				long displayedValue = Mathf.RoundToInt(percentage * _displayedReward);
+				long displayedValue = (long)System.Math.Round(percentage * (double)_displayedReward);
 
 				_rewardText.SetText(displayedValue);
 			}
