@@ -421,11 +421,11 @@ namespace CYNOVIA.UI
         {
             var invitedFriends = (List<string>)parameters[0];
             var anyInvitesAdded = false;
-            foreach (var id in invitedFriends)
+            foreach (var name in invitedFriends)
             {
-                if (!_recentlyInvited.Contains(id))
+                if (!_recentlyInvited.Contains(name))
                 {
-                    _recentlyInvited.Add(id);
+                    _recentlyInvited.Add(name);
                     anyInvitesAdded = true;
                 }
             }

@@ -140,10 +140,10 @@ namespace CYNOVIA.UI
 			
 			TokenListModel tokenDataList = TokenListModel.Instance;
 			
-			int[] temp = _player.tokens;
-			for(int i=0; i<temp.Length; i++)
+			int[] tokenIds = _player.tokens;
+			for(int i=0; i<tokenIds.Length; i++)
 			{
-				tdm = tokenDataList.GetTokenById(temp[i]);
+				tdm = tokenDataList.GetTokenById(tokenIds[i]);
 				
 				if(tdm != null)
 				{
@@ -153,7 +153,7 @@ namespace CYNOVIA.UI
 			
 			//Fill extra space at the end
 			int diff = 0;
-			int rem = temp.Length % NUM_COLUMNS;
+			int rem = tokenIds.Length % NUM_COLUMNS;
 			if(rem > 0)
 			{
 				diff = NUM_COLUMNS - rem;
