@@ -95,7 +95,7 @@ namespace CYNOVIA.PopupManagement
 			}
 			else
 			{
-				float t = (float)_fadeTimer / (float)_fadeTime;
+				float t = _fadeTimer / _fadeTime;
 				if(_fadeIn)
 				{
 					for( int i = 0; i < _blockerImages.Length; i++ )

@@ -96,7 +96,7 @@ namespace CYNOVIA.UI
 		private void StartWinCountUp()
 		{
 
-			_duration = 5.0f + 5.0f * (float)_winLevel;
+			_duration = 5.0f + 5.0f * _winLevel;
 			_timeSoFar = 0.0f;
 			_countingUp = true;
 			ProcessManager.AddProcess(this);

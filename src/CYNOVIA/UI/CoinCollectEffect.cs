@@ -165,7 +165,7 @@ namespace CYNOVIA.UI
                 return;
             }
 
-            float progress = (float)this._travelTimer / this._travelTime;
+            float progress = this._travelTimer / this._travelTime;
 
             // Get progress based on easing curve
             progress = this._easingCurve.Evaluate(progress);

@@ -154,11 +154,11 @@ namespace CYNOVIA.UI
 					{
 						if (model.lootPerDay[day].possibilities[i].id == COINS_ID)
 						{
-							rewardAmount += (int)model.lootPerDay[day].possibilities[i].min;
+							rewardAmount += model.lootPerDay[day].possibilities[i].min;
 						}
 						else if (model.lootPerDay[day].possibilities[i].id == BUCKS_ID)
 						{
-							monopolyBucksRewardAmount += (int)model.lootPerDay[day].possibilities[i].min;
+							monopolyBucksRewardAmount += model.lootPerDay[day].possibilities[i].min;
 						}
 					}
 

@@ -38,11 +38,7 @@ public class ShareExperimentalPopup : Popup {
 
 		public void OnClickButton () {
 			if (FacebookManager.IsLoggedIn()) {
-				string _link = linkName.text;
-				string _name = caption.text;
-				string _desc = desc.text;
-				string _pic = mediaSource.text;
-				FacebookManager.FeedPost(_desc, picUrl.text);
+				FacebookManager.FeedPost(desc.text, picUrl.text);
 				showParam.Bool = false;
 				}
 		}

@@ -55,7 +55,7 @@ namespace CYNOVIA.UI
 
 			for(int i = 0; i < poolSize; i++)
 			{
-				GameObject element = (GameObject)Instantiate(prefab);
+				GameObject element = Instantiate(prefab);
 				element.transform.SetParent(transform, false);
 				_elements.Add((RectTransform)element.transform);
 			}

@@ -59,7 +59,7 @@ namespace CYNOVIA.Utils
                 }
 
                 creditFloat = (float)credits / (float)thousandDivisor;
-                newValue = (long)Mathf.FloorToInt((float)(credits / thousandDivisor));
+                newValue = Mathf.FloorToInt(credits / thousandDivisor);
 
                 if (creditFloat < minFormattingValue)
                 {
@@ -100,7 +100,7 @@ namespace CYNOVIA.Utils
                 }
 
                 creditFloat = (float)bucks / (float)thousandDivisor;
-                newValue = Mathf.FloorToInt((float)(bucks / thousandDivisor));
+                newValue = Mathf.FloorToInt(bucks / thousandDivisor);
 
                 if (creditFloat < minFormattingValue)
                 {

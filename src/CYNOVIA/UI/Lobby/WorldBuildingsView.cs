@@ -80,7 +80,7 @@ namespace CYNOVIA.UI.Lobby
             ///</summary>
             void OnBuildingLoaded(System.Object asset, AssetRequest request)
             {
-                GameObject buildingInstance = UnityEngine.Object.Instantiate(asset as GameObject, BuildingParentTransform) as GameObject;
+                GameObject buildingInstance = UnityEngine.Object.Instantiate(asset as GameObject, BuildingParentTransform);
                 if (buildingInstance == null)
                 {
                     Debug.LogError("Unable to instantiate object " + request.AssetName + " from bundle " + request.BundleName);
