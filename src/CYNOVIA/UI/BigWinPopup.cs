@@ -96,7 +96,7 @@ namespace CYNOVIA.UI
 		private void StartWinCountUp()
 		{
 
-			_duration = 5.0f + 5.0f * _winLevel;
+			_duration = COUNT_UP_DURATION + 5.0f * _winLevel;
 			_timeSoFar = 0.0f;
 			_countingUp = true;
 			ProcessManager.AddProcess(this);

@@ -192,7 +192,7 @@ namespace CYNOVIA.UI
 
             if (_isOn)
             {
-                if(GiftCenter.CheckedFriends.Count >= 50)
+                if(GiftCenter.CheckedFriends.Count >= GiftCenter.MAX_SENDTO_PER_CALL)
                 {
                     SetIsOn(false);
                 }
