@@ -7,7 +7,7 @@ using Object = UnityEngine.Object;
 
 namespace Tests
 {
-	/// <summary>Job 5: the daily bonus popup that the lobby opens when the server says a bonus is due, its claim and its collect.</summary>
+	/// <summary>The daily bonus popup that the lobby opens when the server says a bonus is due, its claim and its collect.</summary>
 	public class DailyBonusTests
 	{
 		private static int Claims(GameServer.PlayerState player)

@@ -16,7 +16,7 @@ using Object = UnityEngine.Object;
 namespace Tests
 {
 	/// <summary>
-	/// Job 13: the dashboard's Facebook connect (login method, reset, the preloader's Facebook login, <c>facebookLogin</c>), a cancelled
+	/// The dashboard's Facebook connect (login method, reset, the preloader's Facebook login, <c>facebookLogin</c>), a cancelled
 	/// login back to guest, the invitable friends, and the big-win share's feed post. Each test ends as a new guest, logged out of Facebook.
 	/// </summary>
 	public class FacebookTests

@@ -11,7 +11,7 @@ using Object = UnityEngine.Object;
 
 namespace Tests
 {
-	/// <summary>Jobs 9 and 10: the tutorial (FTUE) stages from the preloader's branch, and choosing a player token.</summary>
+	/// <summary>The tutorial (FTUE) stages from the preloader's branch, and choosing a player token.</summary>
 	public class FtueTests
 	{
 		private static void Click(string button)

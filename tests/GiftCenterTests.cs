@@ -16,7 +16,7 @@ using Object = UnityEngine.Object;
 namespace Tests
 {
 	/// <summary>
-	/// Job 6: the gift center that the dashboard's gift, collect and invite buttons open (the server's mailbox as gift and
+	/// The gift center that the dashboard's gift, collect and invite buttons open (the server's mailbox as gift and
 	/// income rows, collects batched into <c>mailboxClaim</c>, the daily cap on player gifts, income cooldowns, invites), and
 	/// gifts sent to friends from the lobby's friend tokens.
 	/// </summary>

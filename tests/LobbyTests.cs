@@ -13,7 +13,7 @@ using Object = UnityEngine.Object;
 
 namespace Tests
 {
-	/// <summary>Job 2: the lobby (world scene, slot machines, scrolling) and its dashboard, from the server's player.</summary>
+	/// <summary>The lobby (world scene, slot machines, scrolling) and its dashboard, from the server's player.</summary>
 	public class LobbyTests
 	{
 		private const int DAY = 86400;

@@ -56,7 +56,7 @@ namespace Tests
 	}
 
 	/// <summary>
-	/// Jobs 14 and 15: the notifications and app badge of a pause and a resume, and the analytics (the stats that reach
+	/// The notifications and app badge of a pause and a resume, and the analytics (the stats that reach
 	/// the Firehose file and Upsight, Adjust's start, the log lines that reach the syslog server).
 	/// </summary>
 	public class NotificationsAndStatsTests

@@ -17,7 +17,7 @@ using Object = UnityEngine.Object;
 
 namespace Tests
 {
-	/// <summary>Jobs 16, 17 and 18: the popup queue and promos, toasters, the error popup, rate us and the age gate.</summary>
+	/// <summary>The popup queue and promos, toasters, the error popup, rate us and the age gate.</summary>
 	public class PopupsTests
 	{
 		private const int DAY = 86400;

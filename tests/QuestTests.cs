@@ -9,7 +9,7 @@ using Object = UnityEngine.Object;
 
 namespace Tests
 {
-	/// <summary>Job 7: the quest log from the dashboard's quest button: the server's tasks (select, reroll, claim) and quests (complete, dialog sequence, reward).</summary>
+	/// <summary>The quest log from the dashboard's quest button: the server's tasks (select, reroll, claim) and quests (complete, dialog sequence, reward).</summary>
 	public class QuestTests
 	{
 		/// <summary>The log's items of the open tab once they have all shown and the log takes input.</summary>

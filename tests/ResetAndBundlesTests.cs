@@ -17,7 +17,7 @@ using Object = UnityEngine.Object;
 namespace Tests
 {
 	/// <summary>
-	/// Jobs 20, 21 and 22: the reset after a long time in the background; bundles downloaded once as <c>name~hash</c> and then
+	/// The reset after a long time in the background; bundles downloaded once as <c>name~hash</c> and then
 	/// loaded from the cache; the country of an IP address from the shipped table.
 	/// </summary>
 	public class ResetAndBundlesTests

@@ -16,7 +16,7 @@ using Object = UnityEngine.Object;
 
 namespace Tests
 {
-	/// <summary>Jobs 11, 12 and 19: the settings popup (music and sound, the Facebook button), the sound bank, customer support and the log console.</summary>
+	/// <summary>The settings popup (music and sound, the Facebook button), the sound bank, customer support and the log console.</summary>
 	public class SettingsTests
 	{
 		/// <summary>Waits until a popup of the type is open, has started its show animation and has drawn a frame (when a player can tap it).</summary>

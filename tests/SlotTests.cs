@@ -21,7 +21,7 @@ using Object = UnityEngine.Object;
 
 namespace Tests
 {
-	/// <summary>Job 3: entering a slot machine from the lobby, spinning through the server, its popups, and the way back.</summary>
+	/// <summary>Entering a slot machine from the lobby, spinning through the server, its popups, and the way back.</summary>
 	public class SlotTests
 	{
 		private static void EnterSlot(int slotId)

@@ -8,7 +8,7 @@ using Xunit;
 
 namespace Tests
 {
-	/// <summary>Job 1: start-up through the preloader's stages into the lobby, and the code's error path when the config fails.</summary>
+	/// <summary>Start-up through the preloader's stages into the lobby, and the code's error path when the config fails.</summary>
 	public class StartUpTests
 	{
 		[Fact]

@@ -15,7 +15,7 @@ using Object = UnityEngine.Object;
 namespace Tests
 {
 	/// <summary>
-	/// Job 4: the stores that the server lists (dashboard buy button, promo, offer widgets) and purchases through
+	/// The stores that the server lists (dashboard buy button, promo, offer widgets) and purchases through
 	/// <c>Purchasing</c> over the Google billing stand-in, which answers unpaid unless a test pays one purchase.
 	/// </summary>
 	public class StoreTests

@@ -14,7 +14,7 @@ using Object = UnityEngine.Object;
 namespace Tests
 {
 	/// <summary>
-	/// Job 8: Tycoon mode: the lobby's indicator and the dashboard's trophy widget of the server's season, the hub's rewards and
+	/// Tycoon mode: the lobby's indicator and the dashboard's trophy widget of the server's season, the hub's rewards and
 	/// leaderboard, the intro, and the season's end through the server's rewards to the finished and top-finisher popups.
 	/// </summary>
 	public class TycoonTests

@@ -1,5 +1,5 @@
 // Stand-in for Unity's UnityEngine.AssetBundle, AssetBundleCreateRequest, AssetBundleRequest, AssetBundleManifest and
-// Hash128 (engine stand-in; Unity cannot run here). A bundle is one JSON file listing its assets (/work/notes/CONTENT.md);
+// Hash128 (engine stand-in; Unity cannot run here). A bundle is one JSON file listing its assets;
 // the assets are built the first time they are loaded; the scenes it holds can be loaded while it is.
 using System;
 using System.Collections.Generic;

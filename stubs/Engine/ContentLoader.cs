@@ -1,6 +1,6 @@
 // Stand-in for Unity's asset deserialization (engine stand-in; Unity cannot run here): builds the assets, prefabs and
-// scenes that Resources files, asset bundles and the host's built-in scenes describe in the stand-in's JSON form
-// (/work/notes/CONTENT.md). Null references to engine objects are filled with blank placeholders (unless written as
+// scenes that Resources files, asset bundles and the host's built-in scenes describe in the stand-in's JSON form.
+// Null references to engine objects are filled with blank placeholders (unless written as
 // null: Unity's "None"); art is always blank.
 using System;
 using System.Collections.Generic;

@@ -1,5 +1,5 @@
 // Stand-in for Unity's UnityEngine.Resources (engine stand-in; Unity cannot run here): files under Resources/ next to the
-// program. "<path>.json" holds one content entry (a data asset or a prefab, /work/notes/CONTENT.md); other files, or any
+// program. "<path>.json" holds one content entry (a data asset or a prefab); other files, or any
 // file loaded as a TextAsset, give a TextAsset.
 using System;
 using System.Collections.Generic;

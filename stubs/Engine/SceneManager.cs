@@ -1,5 +1,5 @@
 // Stand-in for Unity's UnityEngine.SceneManagement.SceneManager and LoadSceneMode (engine stand-in; Unity cannot run here).
-// A scene is a content entry ({"objects": [GameObject entries]}, /work/notes/CONTENT.md) found by name: first among the
+// A scene is a content entry ({"objects": [GameObject entries]}) found by name: first among the
 // scenes of the bundles loaded now, then among the built-in scenes the host registers. Loads finish on the next frame.
 using System.Collections.Generic;
 using System.IO;
