@@ -7,6 +7,7 @@ using CYNOVIA;
 using CYNOVIA.AssetBundles;
 using CYNOVIA.Controllers;
 using CYNOVIA.Models;
+using CYNOVIA.ResourceManagement;
 using CYNOVIA.Utils;
 using SyneMex.Tools.IPCountryMapper;
 using UnityEngine;
@@ -142,6 +143,26 @@ namespace Tests
 			TheGame.StartedInLobby();
 
 			Assert.True(TheGame.Until(() => TheGame.BackgroundListsDownloaded), "the background lists stopped before their end");
+		}
+
+		[Fact]
+		public void AResourceListLoadsToItsEndPastAMissingAssetAndFindsAnAssetAskedForByItsBaseType()
+		{
+			TheGame.StartedInLobby();
+			ResourceData data = ScriptableObject.CreateInstance<ResourceData>();
+			data.assetBundles = new[] { "dailybonus" };
+			data.assets = new[]
+			{
+				new AssetData { id = "book", bundleName = "dailybonus", assetName = "DailyBonusSpriteBook", assetType = "UnityEngine.ScriptableObject, UnityEngine" },
+				new AssetData { id = "missing", bundleName = "dailybonus", assetName = "NoSuchAsset" }
+			};
+			bool loaded = false;
+
+			ResourceManager resources = new ResourceManager(data, () => loaded = true);
+
+			Assert.True(TheGame.Until(() => loaded), "the resource list never finished loading");
+			Assert.IsType<SpriteBook>(resources.GetAsset("book"));
+			Assert.Null(resources.GetAsset("missing"));
 		}
 
 		[Fact]

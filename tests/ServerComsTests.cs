@@ -63,5 +63,15 @@ namespace Tests
 				Frames.Server.ErrorAnswers.Remove("config");
 			}
 		}
+
+		[Fact]
+		public void ABodyThatIsNotJsonCallsTheErrorCallback()
+		{
+			string reason = null;
+
+			ServerComsManager.SendRequest(HttpRequestMethod.get, Frames.Server.BaseUrl + "content/facebook_picture.png", new Dictionary<string, string>(), 0, null, r => reason = r);
+
+			Assert.True(Frames.Until(() => reason != null, eachFrame: ServerComsManager.Update));
+		}
 	}
 }

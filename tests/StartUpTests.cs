@@ -1,3 +1,6 @@
+using System;
+using System.Diagnostics;
+using System.IO;
 using System.Linq;
 using CYNOVIA;
 using CYNOVIA.Models;
@@ -5,6 +8,7 @@ using CYNOVIA.StateMachine;
 using CYNOVIA.UI;
 using UnityEngine;
 using Xunit;
+using Object = UnityEngine.Object;
 
 namespace Tests
 {
@@ -24,6 +28,32 @@ namespace Tests
 			Assert.Empty(TheGame.StartErrors);
 			Assert.NotNull(Object.FindObjectOfType<CYNOVIA.Controllers.LobbyController>());
 			Assert.Contains(Frames.Server.Requests, r => r.Name == "refresh" && r.Fields["refreshList"].Contains("mailbox"));
+		}
+
+		[Fact]
+		public void TheHostStopsAtTheEndOfItsInput()
+		{
+			TheGame.StartedInLobby();
+			ProcessStartInfo start = new ProcessStartInfo("dotnet") { RedirectStandardInput = true, RedirectStandardOutput = true };
+			start.ArgumentList.Add(Path.Combine(AppContext.BaseDirectory, "Host.dll"));
+			start.ArgumentList.Add("--scene");
+			start.ArgumentList.Add("IPLookupExample");
+			start.ArgumentList.Add("--seconds");
+			start.ArgumentList.Add("60");
+			start.Environment["CYNOVIA_DATA_DIR"] = Path.Combine(Path.GetTempPath(), "cynovia-host-" + Guid.NewGuid().ToString("N"));
+
+			using (Process host = Process.Start(start))
+			{
+				host.StandardInput.Close();
+				host.StandardOutput.ReadToEndAsync();
+				bool stopped = host.WaitForExit(30000);
+				if (!stopped)
+				{
+					host.Kill();
+				}
+
+				Assert.True(stopped, "the host ran on past the end of its input");
+			}
 		}
 
 		[Fact]

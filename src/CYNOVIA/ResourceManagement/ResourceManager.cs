@@ -192,7 +192,7 @@ namespace CYNOVIA.ResourceManagement
 					}
 				}
 
-				loader = AssetBundleManager.LoadClientAssetAsync(assetBundleName, assetName, OnAssetLoaded);
+				loader = AssetBundleManager.LoadClientAssetAsync(assetBundleName, assetName, (asset, request) => OnAssetLoaded(asset, request, null));
 			}
 			else if(callback != null)
 			{
@@ -220,7 +220,7 @@ namespace CYNOVIA.ResourceManagement
 					}
 				}
 
-				loader = AssetBundleManager.LoadClientAssetAsync(assetBundleName, assetName, type, OnAssetLoaded);
+				loader = AssetBundleManager.LoadClientAssetAsync(assetBundleName, assetName, type, (asset, request) => OnAssetLoaded(asset, request, type));
 			}
 			else if(callback != null)
 			{
@@ -347,15 +347,17 @@ namespace CYNOVIA.ResourceManagement
 			Debug.LogErrorFormat("ResourceManager::OnBundleLoadError - {0}", error);
 		}
 
-		private void OnAssetLoaded(Object asset, AssetRequest request)
+		private void OnAssetLoaded(Object asset, AssetRequest request, Type type)
 		{
 			if(asset == null)
 			{
 				Debug.LogErrorFormat("ResourceManager::OnAssetLoaded - Could not find asset '{0}' in bundle '{1}'", request.AssetName, request.BundleName);
+				_assets[GetAssetKey(BundleMapperModel.Instance.GetBundleName(request.BundleName), request.AssetName)] = null;
+				_assets[GetAssetKey(BundleMapperModel.Instance.GetBundleName(request.BundleName), request.AssetName, type ?? typeof(Object))] = null;
 			}
 			else 
 			{
-				string assetKey = GetAssetKey(BundleMapperModel.Instance.GetBundleName(request.BundleName), request.AssetName, asset.GetType());
+				string assetKey = GetAssetKey(BundleMapperModel.Instance.GetBundleName(request.BundleName), request.AssetName, type ?? asset.GetType());
 				string assetKeyNoType = GetAssetKey(BundleMapperModel.Instance.GetBundleName(request.BundleName), request.AssetName);
 				_assets[assetKey] = asset;
 				_assets[assetKeyNoType] = asset;

@@ -32,6 +32,7 @@ namespace CYNOVIA.UI
 
 		public void OnPointerDown(PointerEventData a_eventData){
 			Cleanup();
+			_autoTriggered = false;
 			_isPointerDown = true;
             if (_onHoldEffect != null)
             {
@@ -79,7 +80,6 @@ namespace CYNOVIA.UI
 			_pointerDownCount = 0;
 			_buildUpSndStarted = false;
 			if(!_autoTriggered){
-				_autoTriggered = false;
 				SyneMex.Events.EventManager.TriggerEvent("slotGameAutoSpinBuildUpEnd");
 			}
             if (_onHoldEffect != null)

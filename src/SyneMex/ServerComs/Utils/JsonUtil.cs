@@ -8,7 +8,15 @@ namespace SyneMex.ServerComs.Utils
 	{
 		public static ServerResponse ParseServerResponse(string json)
 		{
-			ServerResponse serverResponse = JsonUtility.FromJson<ServerResponse>(json);
+			ServerResponse serverResponse;
+			try
+			{
+				serverResponse = JsonUtility.FromJson<ServerResponse>(json);
+			}
+			catch (System.ArgumentException)
+			{
+				return null;
+			}
 			StringBuilder builder = new StringBuilder();
 			int arrayCount = 0;
 			int jsonCount = 0;
